@@ -1,7 +1,6 @@
 using System;
 using ELVEVIO;
 using Microsoft.Xna.Framework;
-using ELVEVIO.Math;
 using System.Globalization;
 using System.Text;
 

@@ -200,7 +200,7 @@ namespace Implode
         uint levelNum = (uint)((0xFF & i) << 24);
 
         downloadID = m_pADM.download(urlappend + "level" + i + ".dat", ref bIsMaxDownload,
-                          (uint)(downLoadEnum.PHYS) | levelNum, m_uiCurrentZoneID, this);
+                          (uint)(eLevelDownloadFlags.LDL_FLG_FILE_PHYS) | levelNum, m_uiCurrentZoneID, this);
 
         // On a zero ID or a full manager the loop stops, leaving the files already queued listed
         // on the zone for the cancel below.
@@ -209,14 +209,14 @@ namespace Implode
         inf.addDownloadId(downloadID);
 
         downloadID = m_pADM.download(urlappend + deviceName + i + ".png", ref bIsMaxDownload,
-                           (uint)(downLoadEnum.SPRITE) | levelNum, m_uiCurrentZoneID, this);
+                           (uint)(eLevelDownloadFlags.LDL_FLG_FILE_PREV) | levelNum, m_uiCurrentZoneID, this);
 
         if (downloadID == 0 || bIsMaxDownload) break;
 
         inf.addDownloadId(downloadID);
 
         downloadID = m_pADM.download(urlappend + "score" + i + ".dat", ref bIsMaxDownload,
-                          (uint)(downLoadEnum.SCORE) | levelNum, m_uiCurrentZoneID, this);
+                          (uint)(eLevelDownloadFlags.LDL_FLG_FILE_SCORE) | levelNum, m_uiCurrentZoneID, this);
 
         if (downloadID == 0 || bIsMaxDownload) break;
 
@@ -313,7 +313,7 @@ namespace Implode
         if (!FileIO.fileExists(folder))
         {
           uint downloadID = m_pADM.download(urlappend + as_device + i + ".png", ref bIsMaxDownload,
-                            (uint)(downLoadEnum.SPRITE) | levelNum, downLoadId, this);
+                            (uint)(eLevelDownloadFlags.LDL_FLG_FILE_PREV) | levelNum, downLoadId, this);
   
           // Unlike downloadZone, a failure here returns at once and leaves the files already
           // re-queued listed on the zone.
@@ -333,7 +333,7 @@ namespace Implode
         if (!FileIO.fileExists(folder))
         {
           uint downloadID = m_pADM.download(urlappend + "score" + i + ".dat", ref bIsMaxDownload,
-                            (uint)(downLoadEnum.SCORE) | levelNum, downLoadId, this);
+                            (uint)(eLevelDownloadFlags.LDL_FLG_FILE_SCORE) | levelNum, downLoadId, this);
   
           if (downloadID == 0)
           {
@@ -351,7 +351,7 @@ namespace Implode
         if (!FileIO.fileExists(folder))
         {
           uint downloadID = m_pADM.download(urlappend + "level" + i + ".dat", ref bIsMaxDownload,
-                            (uint)(downLoadEnum.PHYS) | levelNum, downLoadId, this);
+                            (uint)(eLevelDownloadFlags.LDL_FLG_FILE_PHYS) | levelNum, downLoadId, this);
   
           if (downloadID == 0)
           {
@@ -422,7 +422,7 @@ namespace Implode
     /// <param name="data">file data from web</param>
     /// <param name="downloadID">id from the load manager directly</param>
     /// <param name="associativeID">id from our system for associating files</param>
-    /// <param name="flags">Bit32 structure, see itlLevel::downLoadEnum</param>
+    /// <param name="flags">Bit32 structure, see eLevelDownloadFlags</param>
     public void downloadComplete(int returnCode, byte[] data,
                            uint downloadID, uint associativeID, uint flags)
     {
@@ -447,15 +447,15 @@ namespace Implode
         string      ext = null;
         // SCORE is tested before PHYS and SPRITE, so if several kind bits were set the file would
         // be saved as ".dat".
-        if (Convert.ToBoolean(flags & (uint)downLoadEnum.SCORE))
+        if (Convert.ToBoolean(flags & (uint)eLevelDownloadFlags.LDL_FLG_FILE_SCORE))
         {
           ext = ".dat";
         }
-        else if (Convert.ToBoolean(flags & (uint)downLoadEnum.PHYS))
+        else if (Convert.ToBoolean(flags & (uint)eLevelDownloadFlags.LDL_FLG_FILE_PHYS))
         {
           ext = ".phys";
         }
-        else if (Convert.ToBoolean(flags & (uint)downLoadEnum.SPRITE))
+        else if (Convert.ToBoolean(flags & (uint)eLevelDownloadFlags.LDL_FLG_FILE_PREV))
         {
           ext = ".png";
         }

@@ -1,4 +1,3 @@
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Windows;
 

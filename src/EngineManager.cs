@@ -8,7 +8,7 @@ namespace Implode
 {
     using Microsoft.Xna.Framework.Graphics;
 
-    public delegate void FUNC_PTR(itrBaseView pView);
+    public delegate void FUNC_PTR(object sender);
 
     /// <summary>
     /// Singleton that holds the shared libraries, the HUD, the views and the managers. Setup fills

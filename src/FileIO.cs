@@ -46,7 +46,8 @@ namespace Implode
                 return null;
             }
 
-            file.m_pFilename = filename;
+            // The store separates directories with '/'; the game's names use '\\'.
+            file.m_pFilename = filename.Replace('\\', '/');
 
             IsolatedStorageFile IFS = IsolatedStorageFile.GetUserStoreForApplication();
             IsolatedStorageFileStream MyStream = null;
@@ -114,7 +115,7 @@ namespace Implode
             // IndexOutOfRangeException rather than growing it.
             file.m_iLength = iLength;
             file.m_pBuffer = new byte[file.m_iLength];
-            file.m_pFilename = filename;
+            file.m_pFilename = filename.Replace('\\', '/');
             file.m_eType = FileIOType.WRITE;
 
             return file;
@@ -161,7 +162,7 @@ namespace Implode
 
             try
             {
-                return IFS.FileExists(filename);
+                return IFS.FileExists(filename.Replace('\\', '/'));
             }
             catch (Exception e)
             {
@@ -176,7 +177,7 @@ namespace Implode
 
             try
             {
-                return IFS.DirectoryExists(directoryName);
+                return IFS.DirectoryExists(directoryName.Replace('\\', '/'));
             }
             catch (Exception e)
             {
@@ -191,7 +192,7 @@ namespace Implode
 
             try
             {
-                IFS.CreateDirectory(directoryName);
+                IFS.CreateDirectory(directoryName.Replace('\\', '/'));
             }
             catch (Exception e)
             {
@@ -247,6 +248,7 @@ namespace Implode
         // removing a file.
         public static void remove(string filename, bool isDirectory)
         {
+            filename = filename.Replace('\\', '/');
             IsolatedStorageFile IFS = IsolatedStorageFile.GetUserStoreForApplication();
 
             try
@@ -256,10 +258,10 @@ namespace Implode
                     if (IFS.DirectoryExists(filename))
                     {
                         // Recursively delete the files, then the directory.
-                        string[] files = IFS.GetFileNames(filename + "\\*");
+                        string[] files = IFS.GetFileNames(filename + "/*");
                         for (int i = 0; i < files.Length; ++i)
                         {
-                            IFS.DeleteFile(filename + "\\" + files[i]);
+                            IFS.DeleteFile(filename + "/" + files[i]);
                         }
 
                         IFS.DeleteDirectory(filename);
@@ -489,6 +491,16 @@ namespace Implode
             return returnMe;
         }
 
+        // Read out a byte stream from the file.
+        public void readStream(byte[] pDst, uint size)
+        {
+            // Mirrors writeStream: size bytes are copied from the cursor into pDst[0..size-1].
+            for (uint i = 0; i < size; ++i)
+            {
+                pDst[i] = m_pBuffer[m_iByteAt++];
+            }
+        }
+
         // Rename a file/folder.
         public static void rename(string pszFilename, string pszNewFilename)
         {
@@ -498,7 +510,7 @@ namespace Implode
             IsolatedStorageFile IFS = IsolatedStorageFile.GetUserStoreForApplication();
             try
             {
-                IFS.DeleteFile(pszFilename);
+                IFS.DeleteFile(pszFilename.Replace('\\', '/'));
             }
             catch (Exception e)
             {
@@ -508,6 +520,8 @@ namespace Implode
         // Copy a file (or a folder, if it is expected to copy an entire folder).
         public static bool copy(string pszFilename, string pszNewFilename, bool bIsDirectory)
         {
+            pszFilename = pszFilename.Replace('\\', '/');
+            pszNewFilename = pszNewFilename.Replace('\\', '/');
             IsolatedStorageFile IFS = IsolatedStorageFile.GetUserStoreForApplication();
 
             IsolatedStorageFileStream MyStream = null;
@@ -521,12 +535,12 @@ namespace Implode
                     if (IFS.DirectoryExists(pszFilename))
                     {
                         // Copy each file of the directory.
-                        string[] files = IFS.GetFileNames(pszFilename + "\\*");
+                        string[] files = IFS.GetFileNames(pszFilename + "/*");
                         for (int i = 0; i < files.Length; ++i)
                         {
                             // Files are processed one at a time, and copying stops at the first
                             // exception, leaving a partial copy with false returned.
-                            MyStream = IFS.OpenFile(pszFilename + "\\" + files[i], FileMode.Open);
+                            MyStream = IFS.OpenFile(pszFilename + "/" + files[i], FileMode.Open);
                             bytes = new byte[MyStream.Length];
                             MyStream.Read(bytes, 0, bytes.Length);
                             MyStream.Close();

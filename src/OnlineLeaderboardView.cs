@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text;
-using Microsoft.Devices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using ELVEVIO;
-using ELVEVIO.Audio;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Phone.Tasks;
 
 namespace Implode
 {
@@ -558,13 +555,12 @@ namespace Implode
 			        item = m_pPayoutLabels[i];
 			        // The column value goes through object→string→Int32, so a non-numeric or
 			        // oversized value throws and ends up as the fail popup in the callback.
-			        item.setText(syveTiaManager.getInstance().GetCommon().convertToDollarString(Convert.ToInt32(((object)kEntry.Columns["BestScore"]).ToString())));
+			        item.setText(syveTiaManager.getInstance().GetCommon().convertToDollarString(Convert.ToInt32(((object)kEntry.Columns["Score"]).ToString())));
 			        item.setCenter(xOffset + 10, 350); 
 			        m_pScrollView.AddSubview(item, true, false);
 			
 			
-			        // LastPlayedDateTime is parsed as raw DateTime ticks.
-			        highScoreDate = new DateTime(Convert.ToInt64(((object) kEntry.Columns["LastPlayedDateTime"]).ToString()));
+			        highScoreDate = (DateTime)kEntry.Columns["TimeStamp"];
 			        item = m_pDateLabels[i];
 			        item.setText(highScoreDate.ToShortDateString());
 			        item.setCenter(xOffset , 650); 

@@ -222,7 +222,7 @@ namespace Implode
 					
 			// The UI config for the options screen is loaded into this view once the callbacks are
 			// registered.
-			syveTiaManager.getInstance().LoadHudView(view, EngineManager.Instance.getUiConfigFilename((int)UtilConstants.UI_INDEX.UI_INDEX_OPTIONS));
+			syveTiaManager.getInstance().LoadHudView(view, EngineManager.Instance.getUiConfigFilename(5));
 			
 			return view;
 		}
@@ -372,19 +372,19 @@ namespace Implode
 			base.LoadData( pFile );
 
 			itrUIObjectButton buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btBack") );
-			buttonObject.setTitle( EngineManager.Instance.GetString( (int)TextConstants.TEXT_INDEX.TEXT_INDEX_BACK ) );
+			buttonObject.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_BACK ) );
 
 			buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btTips") );
-			buttonObject.setTitle( EngineManager.Instance.GetString( (int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_TIPS ) );
+			buttonObject.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_TIPS ) );
 
 			buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btCredits") );
-			buttonObject.setTitle( EngineManager.Instance.GetString( (int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_CREDITS ) );
+			buttonObject.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CREDITS ) );
 
 			m_pBtnAudioGame = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btAudioGame") );
-            m_pBtnAudioGame.setTitle( EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_AUDIO_GAME));
+            m_pBtnAudioGame.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_AUDIO_GAME));
 
 			m_pBtnAudioOff = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btAudioOff") );
-            m_pBtnAudioOff.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_AUDIO_OFF));
+            m_pBtnAudioOff.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_AUDIO_OFF));
 
 			m_pBtnCasual = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btCasual") );
 			m_pBtnVeteran = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btVeteran") );
@@ -395,9 +395,9 @@ namespace Implode
 			m_pBtnFailPopup = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btFailPopup") );
 			m_pBtnCheat = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btCheat") );
 
-            m_pBtnCasual.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_CASUAL));
-            m_pBtnVeteran.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_VETERAN));
-            m_pBtnExpert.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_EXPERT));
+            m_pBtnCasual.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CASUAL));
+            m_pBtnVeteran.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_VETERAN));
+            m_pBtnExpert.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXPERT));
 
 			m_pBtnEffectsSlider = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btEffectsSlider") );
 			m_pBtnMusicSlider = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btMusicSlider") );
@@ -422,31 +422,31 @@ namespace Implode
 			m_vMusicSliderMin = buttonObject.getPosition();
 
 			itrUIObjectText textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtTitle") );
-			textObject.setText( EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS).ToUpper() );
+			textObject.setText( EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS).ToUpper() );
 
 			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtAudioHdr") );
-			textObject.setText( EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_AUDIO) );
+			textObject.setText( EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_AUDIO) );
 
 			m_pTxtMusicLabel = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtMusic") );
-            m_pTxtMusicLabel.setText( EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_MUSIC));
+            m_pTxtMusicLabel.setText( EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_MUSIC));
 
 			m_pTxtEffectsLabel = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtEffects") );
-            m_pTxtEffectsLabel.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_EFFECTS));
+            m_pTxtEffectsLabel.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_EFFECTS));
 			
 			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtMagnifierHdr") );
-            textObject.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_PLACEMENT));
+            textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_MAGNIFIER));
 
 			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtBombHdr") );
-            textObject.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_BOMBS));
+            textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_BOMB_PLACEMENT));
 
 			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtFailHdr") );
-            textObject.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_PENALTY));
+            textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_FAILPOPUP));
 
 			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtDifficultyHdr") );
-            textObject.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_DIFFICULTY));
+            textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CHOOSE_DIFFICULTY));
 
 			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtCheatHdr") );
-            textObject.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_CHEAT));
+            textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS_CHEAT_NAME));
 
 			m_pTxtCheatLabel = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtCheatLabel") );
 								
@@ -501,9 +501,9 @@ namespace Implode
 
             // Help text for the options trigger is checked only when returning into a single-type
             // level.
-            if ((ViewManager.getInstance().getCurrentView() != syveTiaManager.getInstance().MainMenu) && (syveTiaManager.getInstance().GetCommon().LevelType == syveTiaManager.eLevelType.LEVEL_TYPE_SINGLE))
+            if ((ViewManager.getInstance().getCurrentView() != syveTiaManager.getInstance().MainMenu) && (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_TELTEVEL))
             {
-                syveTiaManager.getInstance().GetCommon().checkHelpTextConditions((int)dcCommon.HELP_TEXT_TRIGGER.HELP_TEXT_TRIGGER_OPTIONS);
+                syveTiaManager.getInstance().GetCommon().checkHelpTextConditions(dcHudView.NUMBER_HELP_TEXT_STRINGS);
             }
 		}
 
@@ -534,7 +534,7 @@ namespace Implode
 			int iOption = (int)EngineManager.Instance.GetAudioManager().getSoundOption();
 
 			// set the correct audio button display
-			if (iOption == (int)itlAudioManager.eSoundOption.AUDIO_SOUND_FX)
+			if (iOption == (int)itlAudioManager.eSoundOption.AUDIO_MUSIC_IPOD)
 			{			
 				m_pTxtEffectsLabel.setHidden(false);
 				m_pBtnEffectsSlider.setHidden(false);
@@ -564,7 +564,7 @@ namespace Implode
 
                 // The music label changes to the prompt text here and is not restored to the plain
                 // music label while the view stays loaded.
-                m_pTxtMusicLabel.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_MUSIC_PROMPT));
+                m_pTxtMusicLabel.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_BGSOUND));
 				m_pBtnAudioGame.setImage( pAtlas, itrUIObjectButton.EventType.NORMAL, uiAtlasId, m_iButtonSelectedSpriteId );
 				m_pBtnAudioOff.setImage( pAtlas, itrUIObjectButton.EventType.NORMAL, uiAtlasId, m_iButtonNormalSpriteId );
 			}
@@ -580,7 +580,7 @@ namespace Implode
 				m_pImgMusicFull.setHidden(true);
 				m_pImgMusicEmpty.setHidden(true);
 
-                m_pTxtMusicLabel.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_MUSIC_PROMPT));
+                m_pTxtMusicLabel.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_BGSOUND));
 				m_pBtnAudioGame.setImage( pAtlas, itrUIObjectButton.EventType.NORMAL, uiAtlasId, m_iButtonNormalSpriteId );
 				m_pBtnAudioOff.setImage( pAtlas, itrUIObjectButton.EventType.NORMAL, uiAtlasId, m_iButtonSelectedSpriteId );
 			}
@@ -608,43 +608,43 @@ namespace Implode
 			// set the correct focus button display
 			if (syveTiaManager.getInstance().FlipButtons)
 			{
-                m_pBtnMagnifier.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_PLACEMENT_RIGHT));
+                m_pBtnMagnifier.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_MAGNIFIER_RIGHT));
 			}
 			else
 			{
-                m_pBtnMagnifier.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_PLACEMENT_LEFT));
+                m_pBtnMagnifier.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_MAGNIFIER_LEFT));
 			}
 
 			// set the correct bomb placement display
 		    if (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG)
 			{
-                m_pBtnBombs.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_BOMBS_EXPLOSION));
+                m_pBtnBombs.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_CONTROL_DRAG));
 			}
 			else
 			{
-			    m_pBtnBombs.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_BOMBS_INTENSITY));
+			    m_pBtnBombs.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_CONTROL_TOUCH));
 			}
 
 			// set the correct death type display
 			if (syveTiaManager.getInstance().FailPopupType == syveTiaManager.eFailPopupType.FAIL_POPUP_TYPE_QUICK)
 			{
-                m_pBtnFailPopup.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_PENALTY_POPUP));
+                m_pBtnFailPopup.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_CONTROL_QUICK));
 			}
 			else
 			{
-                m_pBtnFailPopup.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_PENALTY_FADE));
+                m_pBtnFailPopup.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_CONTROL_WAIT));
 			}
 
 			// set the cheat mode button
 			if (syveTiaManager.getInstance().GetCommon().CheatModeOn)
 			{
-                m_pBtnCheat.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_CHEAT_UNRESTRICTED));
-                m_pTxtCheatLabel.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_CHEAT_DRAG));
+                m_pBtnCheat.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS_CHEAT_ON));
+                m_pTxtCheatLabel.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS_CHEAT_NO_SAVE));
 			}
 			else
 			{
-                m_pBtnCheat.setTitle(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_CHEAT_STANDARD));
-                m_pTxtCheatLabel.setText(EngineManager.Instance.GetString((int)TextConstants.TEXT_INDEX.TEXT_INDEX_OPTIONS_CHEAT_TAP));
+                m_pBtnCheat.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS_CHEAT_OFF));
+                m_pTxtCheatLabel.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS_CHEAT_YES_SAVE));
 			}
 		}
 

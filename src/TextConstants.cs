@@ -476,5 +476,8 @@ namespace Implode
         public const short TEXT_CONFIRM_SWITCH_AUDIO_GAME = 383;
         public const short TEXT_SWITCH_AUDIO_GAME_TTL = 384;
         public const short TEXT_NO_CUSTOM_ZONES = 385;
+        public const short TEXT_CREATED_DATE = 386;
+        public const short TEXT_OPTION_MAGNIFIER_LEFT = 387;
+        public const short TEXT_OPTION_MAGNIFIER_RIGHT = 388;
     }
 }

@@ -73,7 +73,7 @@ namespace Implode
 			m_pCurrentView.close();
 		}
 
-		public void pushView(itrBaseView pView, bool bSuspend)
+		public void pushView(itrBaseView pView, bool bSuspend = true)
 		{
 			if(m_pCurrentView != pView)
 			{

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Threading;
-using Microsoft.Phone.Tasks;
 
 
 namespace Implode

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
-using renteTraGameLib;
 
 namespace Implode
 {
@@ -67,7 +66,7 @@ namespace Implode
             dcAchievementsTableViewCell pAchievementsCell = (dcAchievementsTableViewCell)cell;
             string sName = pAchievementsCell.m_sName;
             string sDescription = pAchievementsCell.m_sDescription;
-            bool bHighlight = cell.getShouldHighlight();
+            bool bHighlight = pAchievementsCell.getShouldHighlight();
 
             Microsoft.Xna.Framework.GamerServices.AchievementCollection pCollection = syveTiaManager.getInstance().AchievementsView.getAchievementCollection();
             // Only iRow indexes the collection, because there is one section. If the collection is

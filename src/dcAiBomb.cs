@@ -243,77 +243,77 @@ namespace Implode
             {
                 case eBombType.BOMB_TYPE_NORMAL:
                     instance.m_fForceAmt = 50f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_NORMAL);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_NORMAL_EXPLOSION);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBANIMATIONS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBANIMATIONS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_DYNAMITE_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_EXPLOSION);
                     break;
                 case eBombType.BOMB_TYPE_BLAST:
                     instance.m_fForceAmt = 200.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_EXPLOSION];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_BLUE_IDLE);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_BLUE_EXPLOSION);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBANIMATIONS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBBLAST];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_B_BOMB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_2_BB_EXP);
                     break;
                 case eBombType.BOMB_TYPE_DIR_UP:
                     instance.m_fForceAmt = 500.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_SEQUENCE];
-                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_IDLE);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_EXPLOSION);
-                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_UP);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIREXPLOSION];
+                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_EXPLOSION);
+                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_ARROW_UP);
                     break;
                 case eBombType.BOMB_TYPE_DIR_DOWN:
                     instance.m_fForceAmt = 500.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_SEQUENCE];
-                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_IDLE);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_EXPLOSION);
-                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_DOWN);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIREXPLOSION];
+                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_EXPLOSION);
+                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_ARROW_D);
                     break;
                 case eBombType.BOMB_TYPE_DIR_LEFT:
                     instance.m_fForceAmt = 500.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_SEQUENCE];
-                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_IDLE);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_EXPLOSION);
-                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_LEFT);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIREXPLOSION];
+                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_EXPLOSION);
+                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_ARROW_L);
                     break;
                 case eBombType.BOMB_TYPE_DIR_RIGHT:
                     instance.m_fForceAmt = 500.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_SEQUENCE];
-                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_UP];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_IDLE);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_SEQUENCE_EXPLOSION);
-                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_RIGHT);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIREXPLOSION];
+                    instance.m_pArrowAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DIRBOMBS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_EXPLOSION);
+                    instance.m_iArrowAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_ARROW_R);
                     break;
                 case eBombType.BOMB_TYPE_DELAY_1:
                     instance.m_iDelayTime = 1000;
                     instance.m_fForceAmt = 400.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_TIMER];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_TIMER);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_NORMAL_EXPLOSION);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DELAYBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBANIMATIONS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_EXPLOSION);
                     break;
                 case eBombType.BOMB_TYPE_DELAY_3:
                     instance.m_iDelayTime = 3000;
                     instance.m_fForceAmt = 400.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_TIMER];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_TIMER);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_NORMAL_EXPLOSION);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DELAYBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBANIMATIONS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_EXPLOSION);
                     break;
                 case eBombType.BOMB_TYPE_DELAY_5:
                     instance.m_iDelayTime = 5000;
                     instance.m_fForceAmt = 400.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_TIMER];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_TIMER);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_NORMAL_EXPLOSION);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DELAYBOMBS];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_BOMBANIMATIONS];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_EXPLOSION);
                     break;
                 case eBombType.BOMB_TYPE_BLACKHOLE:
                     // The black hole pulls for 500 ms at 200 times mass, over a radius of 10
@@ -321,10 +321,10 @@ namespace Implode
                     instance.m_iForceTime = 500;
                     instance.m_fForceAmt = 200.0f;
                     instance.m_fRadiusForce = 10.0f;
-                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BOMB_BLACKHOLE];
-                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[(int)PhysicsConstants.RESERVED_ANIM_CONTROLLER_BLACK_HOLE_EXPLOSION];
-                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_BLACKHOLE_IDLE);
-                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID((int)AnimationConstants.eLevelAnims.ANIM_BOMB_BLACKHOLE_EXPLOSION);
+                    instance.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_U6_BHBOMB];
+                    instance.m_pExplosionAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_U6_BHEXPLOSION];
+                    instance.m_iMainAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_10_BHB_PLACED);
+                    instance.m_iExplodeAnim = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_10_BH_EXPL);
                     break;
             }
 
@@ -443,7 +443,7 @@ namespace Implode
 
         public override int GetType()
         {
-            return (int)ACTOR_TYPE.ACTOR_TYPE_BOMB;
+            return (int)dcMessageTypes.ReceiverTypes.RT_BOMB;
         }
 
         public eBombType GetBombType()
@@ -867,16 +867,16 @@ namespace Implode
         {
             switch (pMsg.Message)
             {
-                case (int)dcCommon.eMessageType.eMsgDetonate:
+                case (int)dcMessageTypes.General.DETONATE:
                     this.setEvent((int)dcEvents.BOMB_STATE_DETONATE);
                     return true;
-                case (int)dcCommon.eMessageType.eMsgReturnFromTouch:
+                case (int)dcMessageTypes.General.DETACH:
                     this.CommandDetachShape();
                     m_vSize.X = 2f;
                     m_vSize.Y = 3f;
                     m_vOffset = Vector2.Zero;
                     return true;
-                case (int)dcCommon.eMessageType.eMsgReturnAttach:
+                case (int)dcMessageTypes.General.ATTACH:
 
                     // A pending snap attaches the bomb to the block. With none, the bomb goes back
                     // to stock and the stock count is restored.
@@ -916,7 +916,7 @@ namespace Implode
                         m_bSnappedToBody = false;
                         this.m_vSnappedPos = new Vector2(0f, 0f);
                         this.m_pSnappedShape = null;
-                        EngineManager.Instance.GetAudioManager().PlaySound((int)AudioConstants.eAudio.AUDIO_BOMB_RETURN_TO_STOCK);
+                        EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_BOMB_MISS);
 
                         if (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_TOUCH)
                         {
@@ -935,7 +935,7 @@ namespace Implode
 
                 // A bomb on a body starts its countdown. A bomb with no body still counts as
                 // detonated, so the detonation tally can complete.
-                case dcCommon.BT_FORCE:
+                case (int)dcMessageTypes.General.COUNTDOWN:
                     if (this.m_pBody != null)
                     {
                         this.m_bDetonate = true;
@@ -951,7 +951,7 @@ namespace Implode
 
                     return true;
 
-                case (int)dcCommon.eMessageType.eMsgSnapToTerrain:
+                case (int)dcMessageTypes.General.ORIENTATE:
 
                     itlPhysicsLevel level = PhysicsView.getInstance().m_pCurrentLevel;
 
@@ -1045,7 +1045,7 @@ namespace Implode
 
                     // A body that already holds a bomb (GetBody matches) is refused, so only one
                     // bomb goes on each body.
-                    List<itlAiActor> pBombList = level.GetActorManager().GetActorsFromType((int)ACTOR_TYPE.ACTOR_TYPE_BOMB);
+                    List<itlAiActor> pBombList = level.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
 
                     if (pBombList != null)
                     {
@@ -1392,7 +1392,7 @@ namespace Implode
                         }
                         else if (!common.DelaySoundPlayed)
                         {
-                            EngineManager.Instance.GetAudioManager().PlaySound((int)AudioConstants.eAudio.AUDIO_BOMB_TIMER_EXPLODING);
+                            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NORMAL);
                             common.DelaySoundPlayed = true;
                         }
                     }

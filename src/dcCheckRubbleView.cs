@@ -38,7 +38,7 @@ namespace Implode
             // touch input.
             pMenuView.close();
             // Any win state other than cleared leads to the failed screen.
-            if (syveTiaManager.getInstance().OldWinState == syveTiaManager.eWinState.WIN_STATE_CLEARED)
+            if (syveTiaManager.getInstance().OldWinState == dcCommon.eWinState.WIN_STATE_CLEARED)
             {
                 ViewManager.getInstance().pushView(syveTiaManager.getInstance().ClearedView);
             }

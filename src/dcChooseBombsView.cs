@@ -190,7 +190,7 @@ namespace Implode
 
 		public override void Render()
 		{
-			if (mHidden)
+			if (m_bHidden)
 			{
 				return;
 			}
@@ -204,7 +204,7 @@ namespace Implode
 		
 		public override void HandleInputBegan(Microsoft.Xna.Framework.Input.Touch.TouchCollection touches, ref bool bValid)
 		{
-			if (mHidden)
+			if (m_bHidden)
 			{
 				return;
 			}
@@ -214,7 +214,7 @@ namespace Implode
 
 		public override void HandleInputMove(Microsoft.Xna.Framework.Input.Touch.TouchCollection touches)
 		{
-			if (mHidden)
+			if (m_bHidden)
 			{
 				return;
 			}
@@ -224,7 +224,7 @@ namespace Implode
 		
 		public override void HandleInputEnd(Microsoft.Xna.Framework.Input.Touch.TouchCollection touches)
 		{
-			if (mHidden)
+			if (m_bHidden)
 			{
 				return;
 			}
@@ -234,7 +234,7 @@ namespace Implode
 		
 		public override void HandleInputPersist(Microsoft.Xna.Framework.Input.Touch.TouchCollection touches, ref bool bValid)
 		{
-			if (mHidden)
+			if (m_bHidden)
 			{
 				return;
 			}
@@ -394,12 +394,12 @@ namespace Implode
 
         public void setHidden(bool bHidden)
         {
-			mHidden = bHidden;
+			m_bHidden = bHidden;
         }
 		
         public bool getHidden()
         {
-            return mHidden;
+            return m_bHidden;
         }
 		
 		public override void initImages()

@@ -179,7 +179,7 @@ namespace Implode
             dcTemplateManager pTemplateManager = syveTiaManager.getInstance().LevelEditor.GetTemplateManager();
             string text = null;
 
-            for(int iGroup = 0; iGroup < (int)dcTemplateManager.eTemplateGroupIds.TEMPL_GROUP_MAX; iGroup++)
+            for(int iGroup = 0; iGroup < (int)dcTemplateManager.eTemplateGroupType.TEMPLATE_GROUP_COUNT; iGroup++)
             {
                 // Get group frame
                 pimgGroup = getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgGroup" + (iGroup + 1)));
@@ -198,7 +198,7 @@ namespace Implode
                 ptxtGroupTitle.setCenter((startX + (spaceX * iGroup)) - 35, 250);
                 ptxtGroupTitle.setAlignment(Font.Alignment.ALIGN_CENTER);
                 ptxtGroupTitle.setTextAlignment(Font.TextAlignment.ALIGN_TEXT_CENTER);
-                ptxtGroupTitle.setFont(eFontFace.FONT_ELVEVIO_INVISION_OUTLINE);
+                ptxtGroupTitle.setFont((int)Font.FONTID.FONT_GENERIC_UI_12);
                 ptxtGroupTitle.setText(text);
                 m_pTemplateLabels.Add(ptxtGroupTitle);
                 m_pScrollView.AddSubview(ptxtGroupTitle, true, false);
@@ -206,7 +206,7 @@ namespace Implode
                 iTemplateCountIndex = pTemplateManager.getTemplateCount(iGroup);
                 iEmptyCount = 0;
 
-                for(int nSizeIndex = 0; nSizeIndex < (int)dcTemplateManager.eTemplateSizes.TEMPL_SIZE_MAX; nSizeIndex++)
+                for(int nSizeIndex = 0; nSizeIndex < (int)dcTemplateManager.eTemplateSize.TEMPLATE_SIZE_COUNT; nSizeIndex++)
                 {
                     // Templates in a group are assumed to be sorted by size. Any size slot with no
                     // matching template becomes a blank tile. With two templates the cursor stays
@@ -246,9 +246,9 @@ namespace Implode
 
             //  Reassign sprites - broken to allow inner-loop above to predictably loop
             int iButtonTemplateIndex = 0;
-            itlTexture pSpriteTexture = EngineManager.Instance.getImage((UInt32)SpriteConstants.SP_SETID(8704));
+            itlTexture pSpriteTexture = EngineManager.Instance.getImage(SpriteConstants.SP_SETID(8704));
 
-            for(int iGroup = 0; iGroup < (int)dcTemplateManager.eTemplateGroupIds.TEMPL_GROUP_MAX; iGroup++)
+            for(int iGroup = 0; iGroup < (int)dcTemplateManager.eTemplateGroupType.TEMPLATE_GROUP_COUNT; iGroup++)
             {
                 pimgGroup = (itrUIObjectImage)m_pTemplateGroupImages[iGroup];
                 iTemplateCountIndex = pTemplateManager.getTemplateCount(iGroup);
@@ -264,21 +264,21 @@ namespace Implode
                     // Change sprite depending on template size
                     switch(pTemplate.m_iSize)
                     {
-                        case (int)dcTemplateManager.eTemplateSizes.TEMPL_SIZE_SMALL:
+                        case (int)dcTemplateManager.eTemplateSize.TEMPLATE_SIZE_SM:
                         {
-                            pbtTemplate.setImage(pSpriteTexture, itrUIObjectButton.EventType.NORMAL, (UInt32)SpriteConstants.SP_SETID(8704), iSmallSprite);
+                            pbtTemplate.setImage(pSpriteTexture, itrUIObjectButton.EventType.NORMAL, SpriteConstants.SP_SETID(8704), iSmallSprite);
                         }
                         break;
 
-                        case (int)dcTemplateManager.eTemplateSizes.TEMPL_SIZE_MEDIUM:
+                        case (int)dcTemplateManager.eTemplateSize.TEMPLATE_SIZE_MED:
                         {
-                            pbtTemplate.setImage(pSpriteTexture, itrUIObjectButton.EventType.NORMAL, (UInt32)SpriteConstants.SP_SETID(8704), iMediumSprite);
+                            pbtTemplate.setImage(pSpriteTexture, itrUIObjectButton.EventType.NORMAL, SpriteConstants.SP_SETID(8704), iMediumSprite);
                         }
                         break;
 
-                        case (int)dcTemplateManager.eTemplateSizes.TEMPL_SIZE_LARGE:
+                        case (int)dcTemplateManager.eTemplateSize.TEMPLATE_SIZE_LG:
                         {
-                            pbtTemplate.setImage(pSpriteTexture, itrUIObjectButton.EventType.NORMAL, (UInt32)SpriteConstants.SP_SETID(8704), iLargeSprite);
+                            pbtTemplate.setImage(pSpriteTexture, itrUIObjectButton.EventType.NORMAL, SpriteConstants.SP_SETID(8704), iLargeSprite);
                         }
                         break;
                     }
@@ -289,7 +289,7 @@ namespace Implode
             for(int nBlank = 0; nBlank < m_pTemplateBlankImages.Count; nBlank++)
             {
                 pimgGroup = (itrUIObjectImage)m_pTemplateBlankImages[nBlank];
-                pimgGroup.setImage(pSpriteTexture, (UInt32)SpriteConstants.SP_SETID(8704), iEmptySprite);
+                pimgGroup.setImage(pSpriteTexture, SpriteConstants.SP_SETID(8704), iEmptySprite);
             }
 
             // Scroll View

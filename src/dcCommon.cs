@@ -1033,7 +1033,7 @@ namespace Implode
 
             m_eWinState = dcCommon.eWinState.WIN_STATE_NONE;
 
-            List<itlAiActor> pActorList = pLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+            List<itlAiActor> pActorList = pLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
             if (pActorList != null)
             {
                 int iSize = pActorList.Count;
@@ -1308,7 +1308,7 @@ namespace Implode
             
             // Reads the actors from the current level in PhysicsView, while new bombs are
             // registered into pLevel, so both should be the same level.
-            List<itlAiActor> currActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+            List<itlAiActor> currActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
             
             //find existing bomb anchor
             int count = currActorList.Count;
@@ -1440,7 +1440,7 @@ namespace Implode
             m_pSavedBombOffsetList.Clear();
             dcAiBomb pBomb = null;
 
-            List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+            List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
             if (pActorList == null)
                 return;
             int size = pActorList.Count;
@@ -1480,7 +1480,7 @@ namespace Implode
             Microsoft.Xna.Framework.Vector2 vCurPos = Microsoft.Xna.Framework.Vector2.Zero;
             Microsoft.Xna.Framework.Vector2 vSavedPos = Microsoft.Xna.Framework.Vector2.Zero;
 
-            List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+            List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
             if (pActorList == null)
             {
                 this.m_bLoadBombPos = false;
@@ -1531,13 +1531,13 @@ namespace Implode
                     fPointArray[0] = vCurPos.X;
                     fPointArray[1] = vCurPos.Y;
                     PhysicsView.getInstance().m_pCurrentLevel.GetMessageDispatcher().DispatchMessage(
-                        0, -1, pBomb.UniqueId, (uint)dcEnums.eActorType.ACTOR_TYPE_BOMB, -1, (byte)dcEnums.eLogicMsg.ACTOR_MSG_UPDATE_BOMB_OFFSET, fPointArray, 2);
+                        0, -1, pBomb.UniqueId, (int)dcMessageTypes.ReceiverTypes.RT_BOMB, -1, (int)dcMessageTypes.General.ORIENTATE, fPointArray, 2);
 
                     // Send bomb message to set polarity point in case PP button is available
                     fPolarityPointArray[0] = vCurPos.X;
                     fPolarityPointArray[1] = vCurPos.Y;
                     PhysicsView.getInstance().m_pCurrentLevel.GetMessageDispatcher().DispatchMessage(
-                        0, -1, pBomb.UniqueId, (uint)dcEnums.eActorType.ACTOR_TYPE_BOMB, -1, (byte)dcEnums.eLogicMsg.ACTOR_MSG_SET_POLARITY_POINT, fPolarityPointArray, 2);                            
+                        0, -1, pBomb.UniqueId, (int)dcMessageTypes.ReceiverTypes.RT_BOMB, -1, (int)dcMessageTypes.General.ATTACH, fPolarityPointArray, 2);                            
                 }
             }
             
@@ -1684,7 +1684,7 @@ namespace Implode
                 return;
             }
 
-            if (syveTiaManager.getInstance().DetonateState == syveTiaManager.eDetonateState.DEMOLITION_DETONATE_STATE_ENABLED)
+            if (syveTiaManager.getInstance().DetonateState == syveTiaManager.eDetonateState.DEMOLITION_DETONATE_STATE_WAITING)
             {
                 if (bDelayBomb)
                 {
@@ -1731,7 +1731,7 @@ namespace Implode
                 if (m_iBombCount1 > 0)
                 {
                     // Grab an inactive bomb for use.
-                    List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+                    List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
                     int iSize = pActorList.Count;
                     for (int i = 0; i < iSize; i++)
                     {
@@ -1765,7 +1765,7 @@ namespace Implode
                 if (m_iBombCount2 > 0)
                 {
                     // Grab an inactive bomb for use.
-                    List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+                    List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
                     int iSize = pActorList.Count;
                     for (int i = 0; i < iSize; i++)
                     {
@@ -1864,7 +1864,7 @@ namespace Implode
         {
             dcAiBomb pBomb = null;
 
-            List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((uint)dcEnums.eActorType.ACTOR_TYPE_BOMB);
+            List<itlAiActor> pActorList = PhysicsView.getInstance().m_pCurrentLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB);
             if (pActorList != null)
             {
                 int size = pActorList.Count;
@@ -2213,7 +2213,7 @@ namespace Implode
                                     //gather vertex data
                                     for (int j = 0; j < poly._vertexCount; j++)
                                     {
-                                        Microsoft.Xna.Framework.Vector2[] vertices = poly._vertices;
+                                        FixedArray8<Microsoft.Xna.Framework.Vector2> vertices = poly._vertices;
 
                                         //translate to world space
                                         worldPoint = fixture.GetBody().GetWorldPoint(vertices[j]);
@@ -2237,7 +2237,7 @@ namespace Implode
                                     //gather vertex data
                                     for (int j = 0; j < poly._vertexCount; j++)
                                     {
-                                        Microsoft.Xna.Framework.Vector2[] vertices = poly._vertices;
+                                        FixedArray8<Microsoft.Xna.Framework.Vector2> vertices = poly._vertices;
 
                                         //translate to world space
                                         worldPoint = fixture.GetBody().GetWorldPoint(vertices[j]);
@@ -2457,7 +2457,7 @@ namespace Implode
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 0 && 
-                (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_CLICK) )
+                (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG) )
             {
                 pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(69));
                 iDisplayCount++;
@@ -2501,7 +2501,7 @@ namespace Implode
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 13 && 
-                (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_CLICK) )
+                (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG) )
             {
                 pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(120));
                 iDisplayCount++;
@@ -2753,7 +2753,7 @@ namespace Implode
                 dcSaveGame.dcSaveLevel pUnlockLevel = m_pSaveGame.UnlockLevel(PhysicsView.getInstance().getLevelHash());
 
                 if (iLastLevelGrade != (int) eDemolitionGrade.DEMOLITION_GRADE_S 
-                    && pUnlockLevel.levelGrade == eDemolitionGrade.DEMOLITION_GRADE_S)
+                    && pUnlockLevel.levelGrade == (int)eDemolitionGrade.DEMOLITION_GRADE_S)
                 {
                     if (m_pSaveGame.getAllLevelsGradeS())
                     {

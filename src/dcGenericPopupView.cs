@@ -720,7 +720,7 @@ namespace Implode
 			if( pImageTutorialScreen7A != null )
 			{
 				pImageTutorialScreen7A.setHidden( true );
-				pImageTutorialScreen7A.setImage( null );
+				pImageTutorialScreen7A.setImage( null, 255, 255 );
 			}
 			itrUIObjectText pTextEndCaps = getTextByName( elvevioHash.hashValue("m_txtEndCaps") );
 			if( pTextEndCaps != null )
@@ -815,7 +815,7 @@ namespace Implode
 			if( pImageTutorialScreen7A != null )
 			{
 				pImageTutorialScreen7A.setHidden( true );
-				pImageTutorialScreen7A.setImage( null );
+				pImageTutorialScreen7A.setImage( null, 255, 255 );
 			}		
 			itrUIObjectText pTextEndCaps = getTextByName( elvevioHash.hashValue("m_txtEndCaps") );
 			if( pTextEndCaps != null )

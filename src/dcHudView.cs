@@ -350,7 +350,7 @@ namespace Implode
                 // 150 is the text object's size argument. The points and height texts below use
                 // 10.
                 itrUIObjectText pHelpText = itrUIObjectText.createInstance(150, this);
-                pHelpText.setFont((uint)Font.FONTID.FONT_GENERIC_UI_12);
+                pHelpText.setFont((int)Font.FONTID.FONT_GENERIC_UI_12);
                 pHelpText.setAlignment(Font.Alignment.ALIGN_CENTER);
                 pHelpText.setTextAlignment(Font.TextAlignment.ALIGN_TEXT_CENTER);
                 pHelpText.setCenter(0, 0);
@@ -373,7 +373,7 @@ namespace Implode
                 PushViewRender(pPointsBg);
 
                 itrUIObjectText pPointsText = itrUIObjectText.createInstance(10, this);
-                pPointsText.setFont((uint)Font.FONTID.FONT_GENERIC_UI_12);
+                pPointsText.setFont((int)Font.FONTID.FONT_GENERIC_UI_12);
                 pPointsText.setAlignment(Font.Alignment.ALIGN_CENTER);
                 pPointsText.setTextAlignment(Font.TextAlignment.ALIGN_TEXT_CENTER);
                 pPointsText.setCenter(0, 0);
@@ -392,7 +392,7 @@ namespace Implode
             PushViewRender(m_pHeightBg);
 
             m_pHeightText = itrUIObjectText.createInstance(10, this);
-            m_pHeightText.setFont((uint)Font.FONTID.FONT_GENERIC_UI_12);
+            m_pHeightText.setFont((int)Font.FONTID.FONT_GENERIC_UI_12);
             m_pHeightText.setAlignment(Font.Alignment.ALIGN_CENTER);
             m_pHeightText.setTextAlignment(Font.TextAlignment.ALIGN_TEXT_CENTER);
             m_pHeightText.setCenter(0, 0);
@@ -516,12 +516,12 @@ namespace Implode
             m_pBtnRemoveBombs = getButtonByName(m_iRemoveBombsName);
 
             // Localize everything
-            if (m_pBtnPan != null) { m_pBtnPan.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_BTN_PAN)); }
-            if (m_pBtnRemoveBombs != null) { m_pBtnRemoveBombs.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_BTN_REMOVEBOMBS)); }
+            if (m_pBtnPan != null) { m_pBtnPan.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PAN_ZOOM)); }
+            if (m_pBtnRemoveBombs != null) { m_pBtnRemoveBombs.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_REMOVE_BOMBS)); }
             
             // Get Buttons and Text from name
             m_pBtnRetry = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("Retry"));
-            if (m_pBtnRetry != null) { m_pBtnRetry.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_BTN_RETRY).ToUpper()); }
+            if (m_pBtnRetry != null) { m_pBtnRetry.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RETRY).ToUpper()); }
             m_pPauseButton = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("Pause"));
             // In test mode the pause button serves as the way back to the editor, so it carries
             // the Edit title.
@@ -529,12 +529,12 @@ namespace Implode
             {
                 if (m_pPauseButton != null)
                 {
-                    m_pPauseButton.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_BTN_EDIT).ToUpper());
+                    m_pPauseButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT).ToUpper());
                 }
             }
             else
             {
-                if (m_pPauseButton != null) { m_pPauseButton.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_BTN_PAUSE).ToUpper()); }
+                if (m_pPauseButton != null) { m_pPauseButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PAUSE).ToUpper()); }
             }
 
             byte bSpriteSetId = 0, bSpriteId = 0;
@@ -544,8 +544,8 @@ namespace Implode
             // Detonate
             if (m_pBtnDetonate != null)
             {
-                bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_EXTRA_DETONATE);
-                bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_EXTRA_DETONATE);
+                bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_PLUNGER_PUSH);
+                bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_PLUNGER_PUSH);
                 iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                     EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                 bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -614,11 +614,11 @@ namespace Implode
                 m_pBtTest = getButtonByName(m_iLeBtTest);
                 m_pBtEndTutorial = getButtonByName(m_iLeBtEndTutorial);
 
-                m_pBtExit.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_EDITOR_MAIN_MENU));
-                m_pBtEndTutorial.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_EDITOR_END_TUTORIAL));
-                m_pBtTemplates.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_EDITOR_TEMPLATES));
-                m_pBtSettings.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_EDITOR_ADVANCED));
-                m_pBtChangeBomb.setTitle(EngineManager.Instance.GetString(StringTableGame.STR_EDITOR_BOMBS));
+                m_pBtExit.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXIT));
+                m_pBtEndTutorial.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_END));
+                m_pBtTemplates.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_TEMPLATES));
+                m_pBtSettings.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_SETTINGS));
+                m_pBtChangeBomb.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CHANGE_BOMBS));
 
                 // The edge, duplicate and material buttons are stored as offsets from the rotation
                 // circle, so they can later be placed around a selected frame. Without the circle
@@ -678,8 +678,8 @@ namespace Implode
                 // layout is loaded. ClearObjects passes 0 to release the popups once the mode is
                 // no longer the editor.
                 m_pChangeBombsView = dcChooseBombsView.createInstance();
-                syveTiaManager.getInstance().LoadHudView(syveTiaManager.getInstance().ChooseTemplateView, EngineManager.Instance.getUiConfigFilename(EngineManager.eUIConfig.CONFIG_HUD_LE_FRAMETYPE));
-                syveTiaManager.getInstance().LoadHudView(syveTiaManager.getInstance().EditorSettingsPopup, EngineManager.Instance.getUiConfigFilename(EngineManager.eUIConfig.CONFIG_HUD_LE_ADVANCED));
+                syveTiaManager.getInstance().LoadHudView(syveTiaManager.getInstance().ChooseTemplateView, EngineManager.Instance.getUiConfigFilename(20));
+                syveTiaManager.getInstance().LoadHudView(syveTiaManager.getInstance().EditorSettingsPopup, EngineManager.Instance.getUiConfigFilename(21));
 
                 m_pBtSliderTop = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btSliderTop"));
                 m_pBtSliderBottom = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btSliderBottom"));
@@ -1304,7 +1304,7 @@ namespace Implode
                 {
                     // Scaling is disabled until the tutorial reaches the size-frame step.
                     if (syveTiaManager.getInstance().LevelEditor.isTutorialActive() && (syveTiaManager.getInstance().LevelEditor.getTutorialState()
-                        < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_SIZE_FRAME))
+                        < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_SCALE_FRAME))
                     {
                         syveTiaManager.getInstance().LeScale = false;
                         return;
@@ -1471,7 +1471,7 @@ namespace Implode
                         if (fDelta > 5000)
                         {
                             if (syveTiaManager.getInstance().LevelEditor.isTutorialActive() && syveTiaManager.getInstance().LevelEditor.getTutorialState()
-                                < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_FRAME_SLIDERS)
+                                < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_ZOOM_OUT)
                             {
                                 return;
                             }
@@ -1750,12 +1750,12 @@ namespace Implode
                 m_pProjectBg.setFrame(fMaxFrameWidth + PROJECT_TEXT_WIDTH_PADDING, m_pProjectBg.getDimensions().Y);
             }
 
-            if (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_CAMPAIGN)
+            if (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_TELTEVEL)
             {
                 dcSaveGame.dcSaveLevel pSaveLevel = syveTiaManager.getInstance().GetCommon().m_pSaveGame.UnlockLevel(PhysicsView.getInstance().getLevelHash());
                 if (m_pBestScoreText != null)
                 {
-                    m_pBestScoreText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_HISCORE) + ": " +
+                    m_pBestScoreText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION) + ": " +
                         syveTiaManager.getInstance().GetCommon().convertToDollarString(pSaveLevel.highestScoreAchieved) + "(" +
                         syveTiaManager.getInstance().GetCommon().getGradeString((dcCommon.eDemolitionGrade)pSaveLevel.levelGrade) + ")");
                 }
@@ -1767,7 +1767,7 @@ namespace Implode
                 dcCustomZone pCustomZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(syveTiaManager.getInstance().GetCommon().CurrentCustomZone - 1);
                 if (m_pBestScoreText != null)
                 {
-                    m_pBestScoreText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_HISCORE)
+                    m_pBestScoreText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
                         + ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(pCustomZone.getLevelScore(syveTiaManager.getInstance().GetCommon().CurrentCustomLevelId - 1)));
                 }
             }
@@ -1776,7 +1776,7 @@ namespace Implode
                 dcCustomZone pCustomZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(syveTiaManager.getInstance().GetCommon().CurrentDownloadZone, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
                 if (m_pBestScoreText != null)
                 {
-                    m_pBestScoreText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_HISCORE)
+                    m_pBestScoreText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
                         + ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(pCustomZone.getLevelScore(syveTiaManager.getInstance().GetCommon().CurrentDownloadLevelId - 1)));
                 }
             }
@@ -1786,7 +1786,7 @@ namespace Implode
                 float fBgX = m_fBestDemoBgX;
                 int iDiffPos = 5;
 
-                if (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_CAMPAIGN)
+                if (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_TELTEVEL)
                 {
                     dcSaveGame.dcSaveLevel pSaveLevel = syveTiaManager.getInstance().GetCommon().m_pSaveGame.UnlockLevel(PhysicsView.getInstance().getLevelHash());
                     // With no best score the background is shrunk to half height plus 5 and
@@ -2275,8 +2275,8 @@ namespace Implode
             switch (eBombType)
             {
                 case dcAiBomb.eBombType.BOMB_TYPE_NORMAL:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_NORMALBOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_NORMALBOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_DYNAMITE);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_DYNAMITE);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2299,8 +2299,8 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_BLAST:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_BLASTBOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_BLASTBOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_BLAST_BOMB);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_BLAST_BOMB);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2323,8 +2323,8 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DIR_UP:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_UPBOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_UPBOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_UP_B);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_UP_B);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2347,8 +2347,8 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DIR_DOWN:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_DNBOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_DNBOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_DOWN_B);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_DOWN_B);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2371,8 +2371,8 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DIR_LEFT:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_LFBOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_LFBOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_LEFT_B);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_LEFT_B);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2395,8 +2395,8 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DIR_RIGHT:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_RTBOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_RTBOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_RIGHT_B);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_RIGHT_B);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2419,14 +2419,14 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DELAY_1:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_DELAY1BOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_DELAY1BOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
-                    bCSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_CIRCLEONE);
-                    bCSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_CIRCLEONE);
+                    bCSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_TIME_1);
+                    bCSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_TIME_1);
                     iCFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bCSpriteSetId));
                     bCCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2459,14 +2459,14 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DELAY_3:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_DELAY1BOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_DELAY1BOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
-                    bCSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_CIRCLETHREE);
-                    bCSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_CIRCLETHREE);
+                    bCSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_TIME_3);
+                    bCSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_TIME_3);
                     iCFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bCSpriteSetId));
                     bCCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2497,14 +2497,14 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_DELAY_5:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_DELAY1BOMB);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_DELAY1BOMB);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_BOMB);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
-                    bCSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_CIRCLEFIVE);
-                    bCSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_CIRCLEFIVE);
+                    bCSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_TIME_5);
+                    bCSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_8_DELAY_TIME_5);
                     iCFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bCSpriteSetId));
                     bCCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2535,8 +2535,8 @@ namespace Implode
                     }
                     break;
                 case dcAiBomb.eBombType.BOMB_TYPE_BLACKHOLE:
-                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANI_MISC_ICON_BLACKHOLE);
-                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANI_MISC_ICON_BLACKHOLE);
+                    bSpriteSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_10_BHB);
+                    bSpriteId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_10_BHB);
                     iFilenameHash = EngineManager.Instance.GetSpriteLibrary().getFileName(
                         EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(bSpriteSetId));
                     bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(
@@ -2725,7 +2725,7 @@ namespace Implode
                 // Test mode always shows Expert, whatever difficulty is set.
                 if (syveTiaManager.getInstance().GameMode == syveTiaManager.eGameMode.GAME_MODE_TEST)
                 {
-                    m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_EXPERT));
+                    m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXPERT));
                 }
                 else
                 {
@@ -2734,34 +2734,34 @@ namespace Implode
                         case dcCommon.eDifficulty.DIFFICULTY_CASUAL:
                             if (syveTiaManager.getInstance().GetCommon().CheatModeOn)
                             {
-                                m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_CASUAL) + " " +
-                                    EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_CHEATS_ENABLED));
+                                m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CASUAL) + " " +
+                                    EngineManager.Instance.GetString(TextConstants.TEXT_CHEAT_ADDON));
                             }
                             else
                             {
-                                m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_CASUAL));
+                                m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CASUAL));
                             }
                             break;
                         case dcCommon.eDifficulty.DIFFICULTY_VETERAN:
                             if (syveTiaManager.getInstance().GetCommon().CheatModeOn)
                             {
-                                m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_VETERAN) + " " +
-                                    EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_CHEATS_ENABLED));
+                                m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_VETERAN) + " " +
+                                    EngineManager.Instance.GetString(TextConstants.TEXT_CHEAT_ADDON));
                             }
                             else
                             {
-                                m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_VETERAN));
+                                m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_VETERAN));
                             }
                             break;
                         case dcCommon.eDifficulty.DIFFICULTY_EXPERT:
                             if (syveTiaManager.getInstance().GetCommon().CheatModeOn)
                             {
-                                m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_EXPERT) + " " +
-                                    EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_CHEATS_ENABLED));
+                                m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXPERT) + " " +
+                                    EngineManager.Instance.GetString(TextConstants.TEXT_CHEAT_ADDON));
                             }
                             else
                             {
-                                m_pDifficultyText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DIFFICULTY_EXPERT));
+                                m_pDifficultyText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXPERT));
                             }
                             break;
                     }
@@ -2775,14 +2775,14 @@ namespace Implode
         /// </summary>
         public void setupAPlusScoreText()
         {
-            if (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_CAMPAIGN)
+            if (syveTiaManager.getInstance().GetCommon().LevelType == dcCommon.eLevelType.LEVEL_TYPE_TELTEVEL)
             {
                 dcSaveGame.dcSaveLevel pSaveLevel = syveTiaManager.getInstance().GetCommon().m_pSaveGame.UnlockLevel(PhysicsView.getInstance().getLevelHash());
                 if (m_pAPlusScoreText != null)
                 {
                     if (pSaveLevel.highestScoreAchieved > 0)
                     {
-                        m_pAPlusScoreText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_APLUS) + ": " +
+                        m_pAPlusScoreText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HUD_APLUS_SCORE) + ": " +
                             syveTiaManager.getInstance().GetCommon().convertToDollarString(syveTiaManager.getInstance().GetCommon().LevelParPayout));
                     }
                     else
@@ -2798,7 +2798,7 @@ namespace Implode
                 {
                     if (pCustomZone != null && pCustomZone.getLevelScore(syveTiaManager.getInstance().GetCommon().CurrentDownloadLevelId - 1) > 0)
                     {
-                        m_pAPlusScoreText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_APLUS) + ": " +
+                        m_pAPlusScoreText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HUD_APLUS_SCORE) + ": " +
                             syveTiaManager.getInstance().GetCommon().convertToDollarString(syveTiaManager.getInstance().GetCommon().LevelParPayout));
                     }
                     else
@@ -2823,7 +2823,7 @@ namespace Implode
             {
                 if (syveTiaManager.getInstance().GetCommon().Enhanced)
                 {
-                    m_pProjectText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_PROJECT) + " " +
+                    m_pProjectText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HUD_PROJECT) + " " +
                         syveTiaManager.getInstance().GetCommon().getCurrentZone() + "-" +
                         syveTiaManager.getInstance().GetCommon().getCurrentLevelId() + "*");
                 }
@@ -2831,7 +2831,7 @@ namespace Implode
                 {
                     if (syveTiaManager.getInstance().GetCommon().LevelType != dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD)
                     {
-                        m_pProjectText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_PROJECT) + " " +
+                        m_pProjectText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HUD_PROJECT) + " " +
                             syveTiaManager.getInstance().GetCommon().getCurrentZone() + "-" +
                             syveTiaManager.getInstance().GetCommon().getCurrentLevelId());
                     }
@@ -2839,7 +2839,7 @@ namespace Implode
                     {
                         // Downloaded zones are 0-based, so one is added for display. Other types
                         // show the zone as stored.
-                        m_pProjectText.setText(EngineManager.Instance.GetString(StringTableGame.STR_DEMOLITION_MAIN_PROJECT) + " " +
+                        m_pProjectText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HUD_PROJECT) + " " +
                             (syveTiaManager.getInstance().GetCommon().getCurrentZone() + 1) + "-" +
                             syveTiaManager.getInstance().GetCommon().getCurrentLevelId());
                     }
@@ -3138,7 +3138,7 @@ namespace Implode
         {
             if (PhysicsView.getInstance().m_pCurrentLevel != null)
             {
-                EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_ENTER);
+                EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_RETRY);
                 if (syveTiaManager.getInstance().DetonateState == syveTiaManager.eDetonateState.DEMOLITION_DETONATE_STATE_NONE)
                 {
                     syveTiaManager.getInstance().GetCommon().saveBombPositions();
@@ -3165,7 +3165,7 @@ namespace Implode
                 if ((pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_BLAST && pCommon.BombCount1 < syveTiaManager.getInstance().GetCommon().InitialBomb1Count) ||
                     (pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_BLAST && pCommon.BombCount2 < pCommon.InitialBomb2Count))
                 {
-                    EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_BOMB_FAIL);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_BLAST);
                 }
                 else if ((pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_DIR_UP ||
                     pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_DIR_DOWN ||
@@ -3176,17 +3176,17 @@ namespace Implode
                          pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_DIR_LEFT ||
                          pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_DIR_RIGHT) && pCommon.BombCount2 < pCommon.InitialBomb2Count)
                 {
-                    EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_MOVE_BAD);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NORMAL);
                 }
                 else if ((pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_NONE && pCommon.BombCount1 < pCommon.InitialBomb1Count) ||
                     (pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_NONE && pCommon.BombCount2 < pCommon.InitialBomb2Count))
                 {
-                    EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_MOVE_BAD);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NORMAL);
                 }
                 else if (pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_BLACKHOLE && pCommon.BombCount1 < pCommon.InitialBomb1Count ||
                     pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_BLACKHOLE && pCommon.BombCount2 < pCommon.InitialBomb2Count)
                 {
-                    EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_BOMB_FAIL);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_BLAST);
                 }
                 else if ((pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_DELAY_1 ||
                     pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_DELAY_3 ||
@@ -3250,7 +3250,7 @@ namespace Implode
                 {
                     case syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG:
                         syveTiaManager.getInstance().SelectedBomb = syveTiaManager.getInstance().GetCommon().getUnusedBomb();
-                        EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_BOMB_SEL);
+                        EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
                         if (syveTiaManager.getInstance().SelectedBomb != null)
                         {
                             Vector2 vTouch = syveTiaManager.getInstance().GetCommon().getBombButtonPos(syveTiaManager.getInstance().GetCommon().BombType);
@@ -3285,7 +3285,7 @@ namespace Implode
                 {
                     case syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG:
                         syveTiaManager.getInstance().SelectedBomb = syveTiaManager.getInstance().GetCommon().getUnusedBomb();
-                        EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_BOMB_SEL);
+                        EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
                         if (syveTiaManager.getInstance().SelectedBomb != null)
                         {
                             Vector2 vTouch = syveTiaManager.getInstance().GetCommon().getBombButtonPos(syveTiaManager.getInstance().GetCommon().BombType);
@@ -3371,7 +3371,7 @@ namespace Implode
             {
                 dcLevelEditor pEditor = syveTiaManager.getInstance().LevelEditor;
 
-                if (pEditor.GetFrameCount() == dcLevelEditor.MAX_NUMBER_FRAMES)
+                if (pEditor.GetFrameCount() == dcLevelEditor.CUSTOM_MAX_FRAMES)
                 {
                     syveTiaManager.getInstance().soundMenuBack2();
                     syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_EDITOR_MAX_FRAMES);
@@ -3462,7 +3462,7 @@ namespace Implode
             if (!syveTiaManager.getInstance().GetCommon().overlapTest())
             {
                 syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_FAILED);
-                syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(StringTableGame.STR_EDITOR_RED_FRAMES));
+                syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_TOO_MANY_OVERLAPS));
                 ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, false);
                 return;
             }
@@ -3611,7 +3611,7 @@ namespace Implode
         }
         public static void Button_LeTest_Edit(object sender)
         {
-            EngineManager.Instance.GetAudioManager().PlaySound(StringTableGame.STR_AUDIO_UI_PREPARE_BOMB);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_RETRY);
             PhysicsView.getInstance().PhysInput = false;
             syveTiaManager.getInstance().returnToEditor();
         }

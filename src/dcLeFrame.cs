@@ -23,6 +23,8 @@ namespace Implode
             MIDDLE_SIXTEEN,
             MIDDLE_EIGHTEEN,
             MIDDLE_TWENTY,
+            MIDDLE_THIRTYTWO,
+            MIDDLE_SIXTYFOUR,
         }
 
         public enum eMaterial
@@ -193,7 +195,7 @@ namespace Implode
         {
             // During the tutorial, highlighting is held back until the tutorial reaches the first
             // frame pickup step.
-            if (syveTiaManager.getInstance().LevelEditor.isTutorialActive() && syveTiaManager.getInstance().LevelEditor.getTutorialState() < dcLevelEditor.eTutorialState.TUT_FIRST_FRAME_PICKUP)
+            if (syveTiaManager.getInstance().LevelEditor.isTutorialActive() && syveTiaManager.getInstance().LevelEditor.getTutorialState() < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_MOVE_FRAME)
             {
                 return;
             }
@@ -222,7 +224,7 @@ namespace Implode
         public void ChangeSelectedHold()
         {
             // Likewise, the hold colours stay off until the tutorial reaches the drag step.
-            if ( syveTiaManager.getInstance().LevelEditor.isTutorialActive() && syveTiaManager.getInstance().LevelEditor.getTutorialState() < dcLevelEditor.eTutorialState.TUT_FIRST_DRAG)
+            if ( syveTiaManager.getInstance().LevelEditor.isTutorialActive() && syveTiaManager.getInstance().LevelEditor.getTutorialState() < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_MOVE_FRAME)
             {
                 return;
             }
@@ -531,16 +533,16 @@ namespace Implode
                     switch (iRanAnim)
                     {
                         case 1:
-                            dAnimSetID = AnimationConstants.ANI_SETID(Entities.Concrete01_2);
-                            dAnimID = AnimationConstants.ANI_ANIMID(Entities.Concrete01_2);
+                            dAnimSetID = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL);
+                            dAnimID = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL);
                             break;
                         case 2:
-                            dAnimSetID = AnimationConstants.ANI_SETID(Entities.Concrete02_2);
-                            dAnimID = AnimationConstants.ANI_ANIMID(Entities.Concrete02_2);
+                            dAnimSetID = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_2);
+                            dAnimID = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_2);
                             break;
                         case 3:
-                            dAnimSetID = AnimationConstants.ANI_SETID(Entities.Concrete03_2);
-                            dAnimID = AnimationConstants.ANI_ANIMID(Entities.Concrete03_2);
+                            dAnimSetID = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_3);
+                            dAnimID = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_3);
                             break;
 
                     }
@@ -549,16 +551,16 @@ namespace Implode
                     switch (iRanAnim)
                     {
                         case 1:
-                            dAnimSetID = AnimationConstants.ANI_SETID(Entities.Steel01_2);
-                            dAnimID = AnimationConstants.ANI_ANIMID(Entities.Steel01_2);
+                            dAnimSetID = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL);
+                            dAnimID = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL);
                             break;
                         case 2:
-                            dAnimSetID = AnimationConstants.ANI_SETID(Entities.Steel02_2);
-                            dAnimID = AnimationConstants.ANI_ANIMID(Entities.Steel02_2);
+                            dAnimSetID = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_2);
+                            dAnimID = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_2);
                             break;
                         case 3:
-                            dAnimSetID = AnimationConstants.ANI_SETID(Entities.Steel03_2);
-                            dAnimID = AnimationConstants.ANI_ANIMID(Entities.Steel03_2);
+                            dAnimSetID = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_3);
+                            dAnimID = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_3);
                             break;
 
                     }
@@ -1132,16 +1134,16 @@ namespace Implode
                             switch (iRanAnim)
                             {
                                 case 1:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete01);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete01);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP);
                                     break;
                                 case 2:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete02);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete02);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2);
                                     break;
                                 case 3:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete03);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete03);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3);
                                     break;
                             }
                             break;
@@ -1149,16 +1151,16 @@ namespace Implode
                             switch (iRanAnim)
                             {
                                 case 1:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel01);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel01);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP);
                                     break;
                                 case 2:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel02);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel02);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_2);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_2);
                                     break;
                                 case 3:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel03);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel03);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_3);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_3);
                                     break;
                             }
                             break;
@@ -1171,16 +1173,16 @@ namespace Implode
                             switch (iRanAnim)
                             {
                                 case 1:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete01_5);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete01_5);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_90);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_90);
                                     break;
                                 case 2:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete02_5);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete02_5);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_90_2);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_90_2);
                                     break;
                                 case 3:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete03_5);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete03_5);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_90_3);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_90_3);
                                     break;
                             }
                             break;
@@ -1188,16 +1190,16 @@ namespace Implode
                             switch (iRanAnim)
                             {
                                 case 1:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel01_5);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel01_5);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_90_CAP);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_90_CAP);
                                     break;
                                 case 2:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel02_5);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel02_5);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_90_CAP_2);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_90_CAP_2);
                                     break;
                                 case 3:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel03_5);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel03_5);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_90_CAP_3);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_90_CAP_3);
                                     break;
                             }
                             break;
@@ -1210,16 +1212,16 @@ namespace Implode
                             switch (iRanAnim)
                             {
                                 case 1:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete01_3);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete01_3);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_WEDGE_CAP);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_WEDGE_CAP);
                                     break;
                                 case 2:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete02_3);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete02_3);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_WEDGE_CAP_2);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_WEDGE_CAP_2);
                                     break;
                                 case 3:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Concrete03_3);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Concrete03_3);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_WEDGE_CAP_3);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_WEDGE_CAP_3);
                                     break;
                             }
                             break;
@@ -1227,16 +1229,16 @@ namespace Implode
                             switch (iRanAnim)
                             {
                                 case 1:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel01_3);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel01_3);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_WEDGE_CAP);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_WEDGE_CAP);
                                     break;
                                 case 2:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel02_3);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel02_3);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_WEDGE_CAP_2);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_WEDGE_CAP_2);
                                     break;
                                 case 3:
-                                    iSetId = AnimationConstants.ANI_SETID(Entities.Steel03_3);
-                                    iId = AnimationConstants.ANI_ANIMID(Entities.Steel03_3);
+                                    iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_WEDGE_CAP_3);
+                                    iId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_WEDGE_CAP_3);
                                     break;
                             }
                             break;

@@ -245,7 +245,7 @@ namespace Implode
                 pLeFrame = m_lFrames[i];
                 if (pLeFrame != null)
                 {
-                    if (pLeFrame.Material == dcLeFrame.eMaterial.CONCRETE)
+                    if (pLeFrame.Material == dcLeFrame.eMaterial.MATERIAL_CONCRETE)
                     {
                         iCount += 1;
                     }

@@ -11,6 +11,7 @@ namespace Implode
             ATTACH,
             COUNTDOWN,
             ORIENTATE,
+            DETONATE,
         };
 
         public enum ReceiverTypes

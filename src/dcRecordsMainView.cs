@@ -251,31 +251,31 @@ namespace Implode
             // Set Localized text
 
             itrUIObjectButton pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btSubmit"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_SUBMIT));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_SUBMIT_ONLINE));
 
             pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btBack"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_BACK));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 
             pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btMyRecords"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_MYRECORDS));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_MY_RECORDS));
 
             pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btLeaderboards"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_LEADERBOARDS));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_WORLDWIDE_BEST));
 
             itrUIObjectText pText = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
-            pText.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_RECORDS));
+            pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS));
 
             pText = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtPayout1"));
-            pText.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_PAYOUT1));
+            pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS_PAYOUT_PART1));
 
             pText = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtPayout2"));
-            pText.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_PAYOUT2));
+            pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS_PAYOUT_PART2));
 
             pText = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtSuccessHdr"));
-            pText.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_SUCCESSES));
+            pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SUCCESSFUL_DEMOLITIONS));
 
             pText = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtAPlusHdr"));
-            pText.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_A_PLUSES));
+            pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_S_GRADE_DEMOLITIONS));
 
             // Cache off text objects for easier modification
             m_pTxtPayoutScore = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtPayoutScore"));
@@ -377,7 +377,7 @@ namespace Implode
             // gamertag.
             if (Gamer.SignedInGamers.Count == 0)
             {
-                m_pTxtGamerTag.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_GUEST));
+                m_pTxtGamerTag.setText(EngineManager.Instance.GetString(TextConstants.TEXT_GUEST_NAME));
                 return;
             }
 
@@ -385,7 +385,7 @@ namespace Implode
 
             if (gamer.IsGuest)
             {
-                m_pTxtGamerTag.setText(EngineManager.Instance.GetString((int)Config.E_LOC_CONST.LOC_GUEST));
+                m_pTxtGamerTag.setText(EngineManager.Instance.GetString(TextConstants.TEXT_GUEST_NAME));
             }
             else
             {

@@ -224,7 +224,7 @@ namespace Implode {
 					    }
 
 					    // An S grade counts even when the level is not in LEVEL_COMPLETE state.
-					    if (pSaveLevel.levelGrade == (int)dcCommon.eGrade.SCORE_GRADE_S) {
+					    if (pSaveLevel.levelGrade == (int)dcCommon.eDemolitionGrade.DEMOLITION_GRADE_S) {
 						    m_vZoneSGradeCounts[sCounter]++;
 						    m_iGrade_S_Demos++;
 					    }

@@ -125,7 +125,7 @@ namespace Implode
 			
 			if (pView.m_iCurrentLevelList == dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD)
 			{
-				EngineManager.Instance.GetAudioManager().PlaySound((int)syveTiaManager.eSoundId.eSoundButtonPressMenu);
+				EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
 				int iZoneIndex = -1;
 				if (!pView.m_bReturnedFromGame)
 				{
@@ -146,7 +146,7 @@ namespace Implode
 			}
 			else
 			{
-				EngineManager.Instance.GetAudioManager().PlaySound((int)syveTiaManager.eSoundId.eSoundButtonPressMenu);
+				EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
 				
 				syveTiaManager.getInstance().GetCommon().setCurrentZone(pView.m_iZoneDisplayed);
 				syveTiaManager.getInstance().GetCommon().setCurrentLevelId(pView.m_iLevelDisplayed);
@@ -201,7 +201,7 @@ namespace Implode
 				dcCustomZone pZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(
 					pView.m_iZoneDisplayed-1, dcCustomZone.eZoneType.ZONE_TYPE_CUSTOM);
 				pPopupView = syveTiaManager.getInstance().GenericPopupView;
-				pPopupView.setDescriptionText(EngineManager.Instance.GetString((int)dcStringTable.eText.eAreYouSureDeleteZone)
+				pPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_DELETE)
 					+ " '" + pZone.getDisplayName() + "'?");
 				pPopupView.setPopupType(ePopupType.POPUP_DELETE_ZONE);
 				ViewManager.getInstance().pushView(pPopupView);
@@ -211,7 +211,7 @@ namespace Implode
 				dcCustomZone pZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(
 					pView.m_iZoneDisplayed, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
 				pPopupView = syveTiaManager.getInstance().GenericPopupView;
-				pPopupView.setDescriptionText(EngineManager.Instance.GetString((int)dcStringTable.eText.eAreYouSureDeleteZone)
+				pPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_DELETE)
 					+ " '" + pZone.getDisplayName() + "'?");
 				pPopupView.setPopupType(ePopupType.POPUP_DELETE_ZONE);
 				ViewManager.getInstance().pushView(pPopupView);
@@ -229,7 +229,7 @@ namespace Implode
 			
 			dcCustomZone pZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(pView.m_iZoneDisplayed-1);
 			dcGenericPopupView pPopupView = syveTiaManager.getInstance().GenericPopupView;
-			pPopupView.setDescriptionText(EngineManager.Instance.GetString((int)dcStringTable.eText.eAreYouSureDeleteProject)
+			pPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CONFIRM_PROJ_DELETE)
 				+ " '" + pZone.getDisplayName() + " - " + (pView.m_iDeleteId+1) + "'?");
 			pPopupView.setPopupType(ePopupType.POPUP_DELETE_PROJECT);
 			ViewManager.getInstance().pushView(pPopupView);
@@ -377,7 +377,7 @@ namespace Implode
 			
 			pView.close();
 			ViewManager.getInstance().popTillView(PhysicsView.getInstance());
-			EngineManager.Instance.GetAudioManager().PlaySound((int)syveTiaManager.eSoundId.eSoundButtonPressMenu);
+			EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
 			
 			syveTiaManager.getInstance().setGameMode(syveTiaManager.eGameMode.GAME_MODE_EDITOR);
 			
@@ -426,14 +426,14 @@ namespace Implode
 				pView.m_eCurrentState = eSelectState.SELECT_STATE_EDIT;
 				pView.m_fFadeAlpha = 0.0f;
 				pView.m_bFadeDeleteBtns = true;
-				pView.m_pBtnEdit.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eDone));
+				pView.m_pBtnEdit.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_DONE));
 			}
 			else
 			{
 				pView.m_eCurrentState = eSelectState.SELECT_STATE_NORMAL;
 				pView.m_fFadeAlpha = 1.0f;
 				pView.m_bFadeDeleteBtns = true;
-				pView.m_pBtnEdit.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eEdit));
+				pView.m_pBtnEdit.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT));
 			}
 			
 			itrUIObjectButton pDeleteBtn = null;
@@ -665,20 +665,20 @@ namespace Implode
 			m_pTxtNoDownloads = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtNoDownloads"));
 			m_pTxtBestDemolition = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtBestDemolition"));
 			
-			m_pTxtTitle.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eSelectProject));
-			m_pTxtNoDownloads.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eNoDownloads));
-			m_pBtnPlay.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.ePlay));
-			m_pBtnFind.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eFind));
-			m_pBtnBack.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eBack));
-			m_pBtnRecords.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eRecords));
-			m_pBtnDelete.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eDelete));
-			m_pBtnReportConcern.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eReportConcern));
-			m_pBtnEditor.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eEditor));
-			m_pBtnUpload.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eUpload));
-			m_pBtnEdit.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eEdit));
-			m_pBtnCreate.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eCreate));
-			m_pBtnNextZone.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.eNext));
-			m_pBtnPrevZone.setTitle(EngineManager.Instance.GetString((int) dcStringTable.eText.ePrevious));
+			m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_SELECT_A_PROJECT));
+			m_pTxtNoDownloads.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PSELECT_CUSTOM_NO_ZONES));
+			m_pBtnPlay.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PLAY));
+			m_pBtnFind.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_FIND));
+			m_pBtnBack.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
+			m_pBtnRecords.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS));
+			m_pBtnDelete.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_DELETE));
+			m_pBtnReportConcern.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_REPORT_CONCERN));
+			m_pBtnEditor.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDITOR));
+			m_pBtnUpload.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_SUBMIT_ONLINE));
+			m_pBtnEdit.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT));
+			m_pBtnCreate.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CREATE_ZONE));
+			m_pBtnNextZone.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_NEXT_ZONE));
+			m_pBtnPrevZone.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_PREVIOUS_ZONE));
 			
 			m_pImgLevelPreview = getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgPreview"));
 			m_pImgPreviewBorder = getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgBorder"));
@@ -739,7 +739,7 @@ namespace Implode
 			PushViewRender(m_pImageActivity);
 			PushViewRender(m_pDownloadActivity);
 			
-			syveTiaManager.getInstance().LoadHudView(m_pZoneNamePopup, EngineManager.Instance.getUiConfigFilename((int)dcUIConfigFilenames.eMatchDonePopup));
+			syveTiaManager.getInstance().LoadHudView(m_pZoneNamePopup, EngineManager.Instance.getUiConfigFilename(18));
 			
 			m_bLoaded = true;
 		}
@@ -832,7 +832,7 @@ namespace Implode
 			m_pBtnPlay.setEnable(true);
 			m_pBtnEditor.setEnable(true);
 			
-			m_pBtnEdit.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eEdit));
+			m_pBtnEdit.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT));
 			
 			m_pZoneNamePopup.initImages();
 			
@@ -930,54 +930,54 @@ namespace Implode
 				}
 				dcSaveGame.dcSaveLevel pLevel = pCommon.m_pSaveGame.UnlockLevel(ELVEVIO.elvevioHash.hashValue(sLevelName));
 
-				m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+				m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 					+ ": " + pCommon.convertToDollarString(pLevel.highestScoreAchieved));
 				switch (m_iZoneDisplayed)
 				{
 				case 1:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone1));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_1_NAME));
 					break;
 				case 2:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone2));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_2_NAME));
 					break;
 				case 3:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone3));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_3_NAME));
 					break;
 				case 4:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone4));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_4_NAME));
 					break;
 				case 5:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone5));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_5_NAME));
 					break;
 				case 6:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone6));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_6_NAME));
 					break;
 				case 7:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone7));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_7_NAME));
 					break;
 				case 8:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone8));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_8_NAME));
 					break;
 				case 9:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone9));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_9_NAME));
 					break;
 				case 10:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone10));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_10_NAME));
 					break;
 				case 11:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone11));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_11_NAME));
 					break;
 				case 12:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone12));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_12_NAME));
 					break;
 				case 13:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone13));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_13_NAME));
 					break;
 				case 14:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone14));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_14_NAME));
 					break;
 				case 15:
-					m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eZone15));
+					m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_15_NAME));
 					break;
 				default:
 					break;
@@ -1095,14 +1095,14 @@ namespace Implode
 					iZoneLevelsCompleted < 7)
 				{
 					// zone not complete yet, display what they need to complete it
-					m_pTxtZonePayout.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eComplete)
+					m_pTxtZonePayout.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PROJ_SELECT_COMPLETE_A)
 						+ " " + (7 - iZoneLevelsCompleted)
-						+ " " + EngineManager.Instance.GetString((int)dcStringTable.eText.eMoreDemolitionsToUnlock));
+						+ " " + EngineManager.Instance.GetString(TextConstants.TEXT_PROJ_SELECT_COMPLETE_B));
 				}
 				else
 				{
-					m_pTxtZonePayout.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eZonePayout)
-						+ " " + EngineManager.Instance.GetString((int)dcStringTable.eText.eOf)
+					m_pTxtZonePayout.setText(EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS_PAYOUT_PART1)
+						+ " " + EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS_PAYOUT_PART2)
 						+ ":\n" + pCommon.convertToDollarString(pCommon.m_pSaveGame.getZoneScore(m_iZoneDisplayed)));
 				}
 			}
@@ -1228,11 +1228,11 @@ namespace Implode
 								m_pBtnEditor.setHidden(true);
 							}
 							m_pBtnPlay.setPosition(new Vector2(m_vPlayPosition.X, m_vPlayPosition.Y));
-							m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+							m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 								+ ": " + pCommon.convertToDollarString(iLevelScore));
 						}
 						
-						m_pTxtZoneName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eCustomZone));
+						m_pTxtZoneName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PSELECT_LABEL_MY_CUSTOM));
 						m_pTxtCreatorName.setText(pCustomZone.getDisplayName());
 						m_sZoneName = pCustomZone.getDisplayName();
 						m_sCreatorName = pCustomZone.getCreatorName();
@@ -1418,13 +1418,13 @@ namespace Implode
 						m_pBtnDownload.setHidden(true);
 						dcCustomZone pCustomZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(iZoneId, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
 						m_pTxtZoneName.setText(pCustomZone.getDisplayName());
-						m_pTxtCreatorName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eMadeBy)
+						m_pTxtCreatorName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CREATOR_BY)
 							+ " " + pCustomZone.getCreatorName());
 						m_sZoneName = pCustomZone.getDisplayName();
 						m_sCreatorName = pCustomZone.getCreatorName();
 						
 						int iLevelScore = pCustomZone.getLevelScore(m_iLevelDisplayed-1);
-						m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+						m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 							+ ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(iLevelScore));
 						
 						pDownloadView.loadCustomPreviewImg(ref m_pImgLevelPreview, false, iZoneId, m_iLevelDisplayed);
@@ -1515,7 +1515,7 @@ namespace Implode
 						pDownloadView.loadCustomPreviewImg(ref m_pImgLevelPreview, true, m_iZoneDisplayed, m_iLevelDisplayed);
 						
 						m_pTxtZoneName.setText(pZoneInfo.m_sName);
-						m_pTxtCreatorName.setText(EngineManager.Instance.GetString((int) dcStringTable.eText.eMadeBy)
+						m_pTxtCreatorName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CREATOR_BY)
 							+ " " + pZoneInfo.m_sCreator);
 						m_sZoneName = pZoneInfo.m_sName;
 						m_sCreatorName = pZoneInfo.m_sCreator;
@@ -1585,7 +1585,7 @@ namespace Implode
 				}
 				dcSaveGame.dcSaveLevel pLevel = syveTiaManager.getInstance().GetCommon().m_pSaveGame.UnlockLevel(ELVEVIO.elvevioHash.hashValue(sLevelName));
 
-				m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+				m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 					+ ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(pLevel.highestScoreAchieved));
 				loadTeltevelPreviewImg();
 				
@@ -1662,7 +1662,7 @@ namespace Implode
 								m_pBtnPlay.setHidden(true);
 							}
 							m_pBtnPlay.setPosition(m_vPlayPosition);
-							m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+							m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 								+ ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(iLevelScore));
 						}
 
@@ -1707,7 +1707,7 @@ namespace Implode
 						loadCustomPreviewImg();
 						
 						int iLevelScore = pZone.getLevelScore(m_iLevelDisplayed-1);
-						m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+						m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 							+ ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(iLevelScore));
 						
 						for (int i = 0; i < pZone.getLevelCount(); ++i)
@@ -1756,7 +1756,7 @@ namespace Implode
 					dcCustomZone pCustomZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(iZoneId, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
 					
 					int iLevelScore = pCustomZone.getLevelScore(m_iLevelDisplayed-1);
-					m_pTxtBestDemolition.setText(EngineManager.Instance.GetString((int)dcStringTable.eText.eBestDemolitionColon)
+					m_pTxtBestDemolition.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BEST_DEMOLITION)
 						+ ": " + syveTiaManager.getInstance().GetCommon().convertToDollarString(iLevelScore));
 					
 					pDownloadView.loadCustomPreviewImg(ref m_pImgLevelPreview, false, iZoneId, m_iLevelDisplayed);
@@ -2169,7 +2169,7 @@ namespace Implode
 				m_eCurrentState = eSelectState.SELECT_STATE_NORMAL;
 				m_fFadeAlpha = 1.0f;
 				m_bFadeDeleteBtns = true;
-				m_pBtnEdit.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eEdit));
+				m_pBtnEdit.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT));
 				itrUIObjectButton pDeleteBtn = null;
 				for (int i = 0; i < 10; ++i)
 				{
@@ -2232,7 +2232,7 @@ namespace Implode
 			if (pPopupView != null)
 			{
 				pPopupView.setPopupType(ePopupType.POPUP_CONNECTING);
-				pPopupView.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eChecking));
+				pPopupView.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CONNECTING_ZONE_NAME));
 				ViewManager.getInstance().pushView(pPopupView);
 			}
 			m_bUploadZoneNameValid = false;
@@ -2288,7 +2288,7 @@ namespace Implode
 				if (pErrorView != null)
 				{
 					pErrorView.setPopupType(ePopupType.POPUP_CONNECTING);
-					pErrorView.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eConnecting));
+					pErrorView.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_CONNECTING_1));
 					ViewManager.getInstance().pushView(pErrorView);
 				}
 				if (m_pAuthentication != null)
@@ -2400,7 +2400,7 @@ namespace Implode
 					if (pErrorView != null)
 					{
 						pErrorView.setPopupType(ePopupType.POPUP_CONNECTING);
-						pErrorView.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eConnecting));
+						pErrorView.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_CONNECTING_1));
 						ViewManager.getInstance().pushView(pErrorView);
 					}
 					if (m_pAuthentication != null)
@@ -2424,7 +2424,7 @@ namespace Implode
 			case (int)eServerResponseCode.RESPONSE_CODE_UNAUTHORIZED:
 				m_eUploadState = eUploadState.UPLOAD_STATE_NONE;
 				syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-				syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString((int)dcStringTable.eText.eCheckConnection));
+				syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
 				ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, false);
 				break;
 				case (int)eServerResponseCode.RESPONSE_CODE_INVALID_ZONE_NAME:
@@ -2441,7 +2441,7 @@ namespace Implode
 				case (int)eServerResponseCode.RESPONSE_CODE_UNKNOWN_ERROR:
 				m_eUploadState = eUploadState.UPLOAD_STATE_NONE;
 				syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_UNKNOWN_ERROR);
-				syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString((int)dcStringTable.eText.eError) + ": " + 24);
+				syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_UNKNOWN_ERROR) + ": " + 24);
 				ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, false);
 				break;
 				
@@ -2480,7 +2480,7 @@ namespace Implode
 					{
 						pPopupView.m_pCallback = this;
 						pPopupView.setPopupType(ePopupType.POPUP_CONNECTING);
-						pPopupView.setTitle(EngineManager.Instance.GetString((int)dcStringTable.eText.eRegistering));
+						pPopupView.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ACCOUNT_REGISTRATION));
 						ViewManager.getInstance().pushView(pPopupView, true);
 					}
 					if (m_pAuthentication != null)
@@ -2500,7 +2500,7 @@ namespace Implode
 				{
 					m_eUploadState = eUploadState.UPLOAD_STATE_NONE;
 					syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-					syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString((int)dcStringTable.eText.eCheckConnection));
+					syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
 					ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, false);
 				}
 				break;

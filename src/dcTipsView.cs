@@ -41,7 +41,7 @@ namespace Implode
 			instance.setFunction(new FUNC_PTR(dcTipsView.backPressed), ELVEVIO.elvevioHash.hashValue("backPressed"));
 			instance.m_bOpaque = true;
 
-			syveTiaManager.getInstance().LoadHudView(instance, EngineManager.Instance.getUiConfigFilename((int)syveTiaManager.UI_CONFIG_FILES.UI_CONFIG_TIPS));
+			syveTiaManager.getInstance().LoadHudView(instance, EngineManager.Instance.getUiConfigFilename(12));
 
 			return instance;
 		}
@@ -70,10 +70,10 @@ namespace Implode
 
 			// General
 			itrUIObjectButton backButton = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btBack"));
-			backButton.setTitle(EngineManager.Instance.GetString((int)syveTiaManager.TEXT.TEXT_MAIN_BACK));
+			backButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 
 			itrUIObjectText pTitle = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
-			pTitle.setText(EngineManager.Instance.GetString((int)syveTiaManager.TEXT.TEXT_TIPS_TITLE));
+			pTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_TIPS));
 
 			itrUIObjectImage pBorder = getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgBorder"));
 			// Scroll area is inset from the border image, 50 wide and 30 tall, e.g. a 400x300
@@ -91,7 +91,7 @@ namespace Implode
 		{
 			base.initImages();
 
-			string text = EngineManager.Instance.GetString((int)syveTiaManager.TEXT.TEXT_TIPS);
+			string text = EngineManager.Instance.GetString(TextConstants.TEXT_TIPS_TEXTVIEW);
 			// Capacity is the character count of the tips string, not a line count.
 			int lines = text.Length;
 
@@ -100,7 +100,7 @@ namespace Implode
 			m_pTxtTips.setTextAlignment(Font.TextAlignment.ALIGN_TEXT_LEFT);
 			m_pTxtTips.setAlignment(Font.Alignment.ALIGN_LEFT);
 			m_pTxtTips.setRotation(90);
-			m_pTxtTips.setFont((int)syveTiaManager.FONT.FONT_ARIAL);
+			m_pTxtTips.setFont((int)Font.FONTID.FONT_GENERIC_UI_12);
 			m_pTxtTips.setText(text); 
 			// The text is rotated 90 degrees, so its render height runs along the scroll
 			// direction.

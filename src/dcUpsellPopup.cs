@@ -6,13 +6,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Phone.Net.NetworkInformation;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Phone.Tasks;
 using Microsoft.Xna.Framework.Media;
-using Implode.Achievements;
 using ELVEVIO;
-using Implode.Views;
 
 #if WINDOWS_PHONE
 using MainApp = Implode.MainPhoneApp;
@@ -78,8 +73,8 @@ namespace Implode
             if (pObject == null)
                 return null;
 
-			pObject.setFunction(new itrBaseUIObject.FUNC_PTR(laterPressed), elvevioHash.hashValue("laterPressed"));
-			pObject.setFunction(new itrBaseUIObject.FUNC_PTR(purchasePressed), elvevioHash.hashValue("purchasePressed"));
+			pObject.setFunction(new FUNC_PTR(laterPressed), elvevioHash.hashValue("laterPressed"));
+			pObject.setFunction(new FUNC_PTR(purchasePressed), elvevioHash.hashValue("purchasePressed"));
 			return pObject;
 		}
 		

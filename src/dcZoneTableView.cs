@@ -62,8 +62,8 @@ namespace Implode
             UInt32 iPlayPressed = ELVEVIO.elvevioHash.hashValue("playPressed");
             UInt32 iDownloadPressed = ELVEVIO.elvevioHash.hashValue("downloadPressed");
 
-			pObject.setFunction(new ELVEVIO.FUNC_PTR(dcZoneTableViewCell.playPressed), iPlayPressed);
-			pObject.setFunction(new ELVEVIO.FUNC_PTR(dcZoneTableViewCell.downloadPressed), iDownloadPressed);
+			pObject.setFunction(new FUNC_PTR(dcZoneTableViewCell.playPressed), iPlayPressed);
+			pObject.setFunction(new FUNC_PTR(dcZoneTableViewCell.downloadPressed), iDownloadPressed);
 
 			byte set = SpriteConstants.SP_SETID(7424);
 						
@@ -96,13 +96,13 @@ namespace Implode
 			pObject.m_pBtnQuickDownload.setImage(EngineManager.Instance.getImage(set), itrUIObjectButton.EventType.NORMAL, set, SpriteConstants.SP_SPRITEID(7430));
 			// Fires on a release inside the button. The handler finds the zone through the cell's
 			// tag.
-			pObject.m_pBtnQuickDownload.setEvent(new ELVEVIO.FUNC_PTR(dcZoneTableViewCell.downloadPressed), itrUIObjectButton.EventType.END_INSIDE);
+			pObject.m_pBtnQuickDownload.setEvent(new FUNC_PTR(dcZoneTableViewCell.downloadPressed), itrUIObjectButton.EventType.END_INSIDE);
 			pObject.AddSubview(pObject.m_pBtnQuickDownload, true, true);
 
 			pObject.m_pBtnQuickPlay = itrUIObjectButton.createInstance(pObject, new Vector2(50, 50), new Vector2(pObject.getDimensions().Y / 2.0f, pObject.getDimensions().X - 60));
 			pObject.m_pBtnQuickPlay.setRotation(-90);
 			pObject.m_pBtnQuickPlay.setImage(EngineManager.Instance.getImage(set), itrUIObjectButton.EventType.NORMAL, set, SpriteConstants.SP_SPRITEID(7431));
-			pObject.m_pBtnQuickPlay.setEvent(new ELVEVIO.FUNC_PTR(dcZoneTableViewCell.playPressed), itrUIObjectButton.EventType.END_INSIDE);
+			pObject.m_pBtnQuickPlay.setEvent(new FUNC_PTR(dcZoneTableViewCell.playPressed), itrUIObjectButton.EventType.END_INSIDE);
             pObject.AddSubview(pObject.m_pBtnQuickPlay, true, true);
 			
 			pObject.m_pTxtZoneName = itrUIObjectText.createInstance(25, pObject);
@@ -421,7 +421,7 @@ namespace Implode
 
 			// Section headers are half a row tall.
 			pObject.m_pCustomSectionHeader = dcZoneTableViewHeader.createInstance(pObject, new Vector2(dimensions.X, pObject.m_fCellHeight/2));
-            pObject.m_pCustomSectionHeader.TitleText.setText(EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_CUSTOM));
+            pObject.m_pCustomSectionHeader.TitleText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CUSTOM));
 
             pObject.m_pDownloadSectionHeader = dcZoneTableViewHeader.createInstance(pObject, new Vector2(dimensions.X, pObject.m_fCellHeight / 2));
 
@@ -571,21 +571,21 @@ namespace Implode
 					{
 						switch(iRow+1)
 						{
-							case 1: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_HELLO_WORLD); break;
-							case 2: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_RIDGE); break;
-							case 3: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_HILL); break;
-							case 4: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_LITTLE); break;
-							case 5: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_STRING); break;
-							case 6: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_BLEND); break;
-							case 7: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_DRIFT); break;
-							case 8: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_TOMBSTONE); break;
-							case 9: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_SCAR); break;
-							case 10: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_HOLE); break;
-							case 11: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_HOOK); break;
-							case 12: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_SHORELINE); break;
-							case 13: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_CORE); break;
-							case 14: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_DOME); break;
-							case 15: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_BEYOND); break;
+							case 1: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_1_NAME); break;
+							case 2: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_2_NAME); break;
+							case 3: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_3_NAME); break;
+							case 4: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_4_NAME); break;
+							case 5: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_5_NAME); break;
+							case 6: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_6_NAME); break;
+							case 7: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_7_NAME); break;
+							case 8: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_8_NAME); break;
+							case 9: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_9_NAME); break;
+							case 10: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_10_NAME); break;
+							case 11: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_11_NAME); break;
+							case 12: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_12_NAME); break;
+							case 13: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_13_NAME); break;
+							case 14: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_14_NAME); break;
+							case 15: pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_15_NAME); break;
 						}
 
 						pZoneCell.m_sCreatorName = "Blue Kite Games";
@@ -605,7 +605,7 @@ namespace Implode
                     {
                         // Example: with 4 zones unlocked, row 4 reads "11" followed by the
                         // more-levels text.
-                        pZoneCell.m_sZoneName = (15 - syveTiaManager.getInstance().GetCommon().m_pSaveGame.getZoneUnlockCount()) + " " + EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_MORE_LEVELS);
+                        pZoneCell.m_sZoneName = (15 - syveTiaManager.getInstance().GetCommon().m_pSaveGame.getZoneUnlockCount()) + " " + EngineManager.Instance.GetString(TextConstants.TEXT_MORE_ZONES_TO_UNLOCK);
                         pZoneCell.m_sCreatorName = "";
                         pZoneCell.m_iTag = iRow;
                         pZoneCell.setCellType(eZoneCellType.ZONE_CELLTYPE_OFFICIAL);
@@ -622,7 +622,7 @@ namespace Implode
 							// tag 0.
 							if (iRow == 0 && syveTiaManager.getInstance().ZoneManager.getNumZones(dcCustomZone.eZoneType.ZONE_TYPE_CUSTOM) == 0)
 							{
-								pZoneCell.m_sZoneName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_INSTRUCTIONS);
+								pZoneCell.m_sZoneName = EngineManager.Instance.GetString(TextConstants.TEXT_NO_CUSTOM_ZONES);
 								pZoneCell.m_sCreatorName = "";
 								pZoneCell.m_iTag = iRow;
 								pZoneCell.setCellType(eZoneCellType.ZONE_CELLTYPE_CUSTOM);
@@ -640,7 +640,7 @@ namespace Implode
 							{
 								dcCustomZone pZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(iRow);
 								pZoneCell.m_sZoneName = pZone.getDisplayName();
-								pZoneCell.m_sCreatorName = EngineManager.Instance.GetString(EngineManager.eSTRINGS.STR_CREATED_DATE);
+								pZoneCell.m_sCreatorName = EngineManager.Instance.GetString(TextConstants.TEXT_CREATED_DATE);
 								// Custom rows carry 1-based tags, matching the current zone number
 								// they are compared with.
 								pZoneCell.m_iTag = iRow+1;

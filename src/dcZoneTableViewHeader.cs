@@ -27,12 +27,12 @@ namespace Implode
             // Width and height are swapped because the header is drawn rotated 90 degrees, so the
             // centre is (height/2, width/2).
             pZone.m_vCenter = new Vector2(vDimensions.Y / 2, vDimensions.X / 2);
-            // Bounds are measured from the swapped centre, so for dimensions 200x40 ai is 0, aj is
-            // 40, ak is 0 and al is 200.
-            pZone.ai = pZone.m_vCenter.X - (pZone.m_vDimensions.Y / 2);
-            pZone.aj = pZone.m_vCenter.X + (pZone.m_vDimensions.Y / 2);
-            pZone.ak = pZone.m_vCenter.Y - (pZone.m_vDimensions.X / 2);
-            pZone.al = pZone.m_vCenter.Y + (pZone.m_vDimensions.X / 2);
+            // Bounds are measured from the swapped centre, so for dimensions 200x40 m_fLeft is 0,
+            // m_fRight is 40, m_fTop is 0 and m_fBottom is 200.
+            pZone.m_fLeft = pZone.m_vCenter.X - (pZone.m_vDimensions.Y / 2);
+            pZone.m_fRight = pZone.m_vCenter.X + (pZone.m_vDimensions.Y / 2);
+            pZone.m_fTop = pZone.m_vCenter.Y - (pZone.m_vDimensions.X / 2);
+            pZone.m_fBottom = pZone.m_vCenter.Y + (pZone.m_vDimensions.X / 2);
 
             itrUIObjectImage pzoneView = itrUIObjectImage.createInstance(vDimensions, new Vector2(vDimensions.Y / 2, vDimensions.X / 2), pZone);
             pzoneView.setColor(0.07f, 0.18f, 0.07f);

@@ -326,6 +326,7 @@ namespace Implode
 			for( int i = 0; i < itlSensorContactListener.k_maxSensorContacts; ++i )
 			{
 				level.ListOfSensorContacts[ i ]	= new itlSensorContact( null, null );
+				level.ListOfTimedSensorActions[ i ]	= new TimedSensorAction( );
 			}
         
             for( int i = 0; i < itlPhysicsLevel.k_maxContactPoints; ++i )

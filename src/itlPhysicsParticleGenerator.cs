@@ -217,7 +217,7 @@ namespace Implode
 
 				switch (eType)
 				{
-					case itlRenderObject.eRenderObjType.eRenderObjType_BASICRENDER:
+					case itlRenderObject.eRenderObjType.eRenderObjType_NONE:
 					{
 						break;
 					}

@@ -53,6 +53,9 @@ namespace Implode
 		bool m_bRequestCancelled = false;
 		int m_iTimeOut;
 
+		// WebClient completions arrive on pool threads; this lock lets them reach the delegates one at a time.
+		static readonly object m_pCompletionLock = new object();
+
 		public static itlURLConnection createInstance(
 					string URL,
 					itlURLConnectionDelegate pDelegate)
@@ -65,6 +68,7 @@ namespace Implode
 			}
 
 			pConnection.m_pWebRequest = (HttpWebRequest)HttpWebRequest.Create(URL);
+			pConnection.m_pWebRequest.AllowReadStreamBuffering = true;
 			pConnection.m_pDelegate = pDelegate;
 			pConnection.m_sURL = URL;
 
@@ -84,6 +88,7 @@ namespace Implode
 			}
 
 			pConnection.m_pWebRequest = (HttpWebRequest)HttpWebRequest.Create(URL);
+			pConnection.m_pWebRequest.AllowReadStreamBuffering = true;
 			// The authorization string must already be in encoded form; only the "Basic " prefix
 			// is added here.
 			pConnection.m_pWebRequest.Headers["Authorization"] = "Basic " + authorization;
@@ -122,6 +127,7 @@ namespace Implode
 				case eURLConnectionType.URL_CONNECTION_BASIC:
 					{
 						pConnection.m_pWebRequest = (HttpWebRequest)WebRequest.Create(pRequest.m_sURL);
+						pConnection.m_pWebRequest.AllowReadStreamBuffering = true;
 						if (pRequest.m_sAuthorization != null)
 						{
 							pConnection.m_pWebRequest.Headers["Authorization"] = "Basic " + pRequest.m_sAuthorization;
@@ -141,7 +147,7 @@ namespace Implode
 						// The handlers are static and find their connection through the
 						// RequestState passed as user state.
 						pConnection.m_pWebClient.DownloadProgressChanged += webClient_downloadStateChanged;
-						pConnection.m_pWebClient.OpenReadCompleted += webClient_openReadCompleted;
+						pConnection.m_pWebClient.OpenReadCompleted += (sender, e) => { lock (m_pCompletionLock) { webClient_openReadCompleted(sender, e); } };
 
 						pConnection.m_sURL = pRequest.m_sURL;
 						break;
@@ -178,11 +184,14 @@ namespace Implode
 				// Marked complete before reading, so a cancel call after this point does nothing.
 				pState.connection.m_bRequestComplete = true;
 
-				Stream stream = e.Result;
+				// The result stream is read into memory so that its Length is known.
+				Stream stream = new MemoryStream();
+				e.Result.CopyTo(stream);
+				stream.Position = 0;
 
 				if (pState.connection.m_pDelegate != null)
 				{
-					pState.connection.m_pDelegate.didReceiveResponse(pState.connection, null, e.Result.Length);
+					pState.connection.m_pDelegate.didReceiveResponse(pState.connection, null, stream.Length);
 				}
 
 				byte[] pData = new byte[stream.Length];

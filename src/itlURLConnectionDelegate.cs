@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Windows;
 

@@ -41,6 +41,7 @@ namespace Implode
         protected float m_fRed = 1.0f;
         protected float m_fGreen = 1.0f;
         protected float m_fBlue = 1.0f;
+        protected bool m_bHidden = false;
 
         /// <summary>
         /// This constructor leaves m_vOffset at its default of zero, as the struct default already

@@ -75,7 +75,7 @@ namespace Implode
             pButton.m_pAnimCoordsDictionary = new Dictionary<byte, Vector2[]>();
             pButton.m_pPressDownAnimCoordsDictionary = new Dictionary<byte, Vector2[]>();
 
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 pButton.m_renderVertexData[i].Color = new XnaColor(pButton.m_fRed, pButton.m_fGreen, pButton.m_fBlue, pButton.m_fAlpha);
                 pButton.m_renderVertexData[i].TextureCoordinate = new Vector2(0.0f, 0.0f);
@@ -100,7 +100,7 @@ namespace Implode
             pButton.m_pAnimCoordsDictionary = new Dictionary<byte, Vector2[]>();
             pButton.m_pPressDownAnimCoordsDictionary = new Dictionary<byte, Vector2[]>();
 
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 pButton.m_renderVertexData[i].Color = new XnaColor(pButton.m_fRed, pButton.m_fGreen, pButton.m_fBlue, pButton.m_fAlpha);
                 pButton.m_renderVertexData[i].TextureCoordinate = new Vector2(0.0f, 0.0f);
@@ -160,7 +160,7 @@ namespace Implode
                             // This loop reads the dictionary without checking for the key, so
                             // setupTextureCoords must already have cached the current press-down
                             // sprite id.
-                            for (int i = 0; i < MAX_VERTICES; ++i)
+                            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
                             {
                                 m_pPressDownRenderVertexData[i].TextureCoordinate.X = m_pPressDownAnimCoordsDictionary[m_pPressDownAnimationInfo.iSpriteId][i].X;
                                 m_pPressDownRenderVertexData[i].TextureCoordinate.Y = m_pPressDownAnimCoordsDictionary[m_pPressDownAnimationInfo.iSpriteId][i].Y;
@@ -184,7 +184,7 @@ namespace Implode
                         // vertices already hold.
                         if (m_bAnimated && m_pAnimCoordsDictionary.ContainsKey(m_pAnimationInfo.iSpriteId))
                         {
-                            for (int i = 0; i < MAX_VERTICES; ++i)
+                            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
                             {
                                 m_renderVertexData[i].TextureCoordinate.X = m_pAnimCoordsDictionary[m_pAnimationInfo.iSpriteId][i].X;
                                 m_renderVertexData[i].TextureCoordinate.Y = m_pAnimCoordsDictionary[m_pAnimationInfo.iSpriteId][i].Y;
@@ -720,7 +720,7 @@ namespace Implode
             base.setColor(red, green, blue);
             // The pressed colours are premultiplied by alpha. For example, red 1.0 at alpha 0.5
             // gives R = 127.
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 m_pPressDownRenderVertexData[i].Color.R = (byte)(m_fRed * m_fAlpha * 255f);
                 m_pPressDownRenderVertexData[i].Color.G = (byte)(m_fGreen * m_fAlpha * 255f);
@@ -731,7 +731,7 @@ namespace Implode
         public override void setAlpha(float alpha)
         {
             base.setAlpha(alpha);
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 m_pPressDownRenderVertexData[i].Color.A = (byte)(m_fAlpha * 255f);
             }
@@ -878,8 +878,8 @@ namespace Implode
                                 {
                                     setupPrecision(m_u1, m_u2, m_v1, m_v2, m_pPressDownAnimationInfo.iSpriteSetId, m_pPressDownAnimationInfo.getSpriteId(), EventType.PRESS_DOWN);
 
-                                    vAnimCoords = new Vector2[MAX_VERTICES];
-                                    for (int j = 0; j < MAX_VERTICES; ++j)
+                                    vAnimCoords = new Vector2[UI_IMAGE_VERTEX_COUNT];
+                                    for (int j = 0; j < UI_IMAGE_VERTEX_COUNT; ++j)
                                     {
                                         vAnimCoords[j] = new Vector2(m_pPressDownRenderVertexData[j].TextureCoordinate.X,
                                             m_pPressDownRenderVertexData[j].TextureCoordinate.Y);
@@ -996,7 +996,7 @@ namespace Implode
             SetupMinMax();
 
             base.RebuildVerts();
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 // The pressed quad copies its positions from the normal quad after the base has
                 // rebuilt them, so both images are drawn in the same place.
@@ -1012,7 +1012,7 @@ namespace Implode
             Transform C = new Transform(Vector2.Zero, ref R);
 
             Vector2 v = new Vector2(0.0f, 0.0f);
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 v = vPosition + MathUtils.Multiply(ref C, new Vector2(m_localVertices[i].X, m_localVertices[i].Y));
                 m_worldTouchVertices[i] = v;
@@ -1031,7 +1031,7 @@ namespace Implode
         public override void setOffset(Vector2 vOffset)
         {
             m_vOffset = vOffset;
-            for (int i = 0; i < MAX_VERTICES; ++i)
+            for (int i = 0; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 // Both quads share the same world positions, shifted by the offset.
                 m_renderVertexData[i].Position = new Vector3(m_worldVertices[i].X + m_vOffset.X, m_worldVertices[i].Y + m_vOffset.Y, 0.0f);
@@ -1052,7 +1052,7 @@ namespace Implode
             m_fMaxX = vert.X;
             m_fMinY = vert.Y;
             m_fMaxY = vert.Y;
-            for (int i = 1; i < MAX_VERTICES; ++i)
+            for (int i = 1; i < UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 vert = m_worldTouchVertices[i] + m_vOffset;
                 if (vert.X < m_fMinX)
@@ -1094,8 +1094,8 @@ namespace Implode
         }
         private Vector2 m_vTouchSize;
         private Vector2 m_vTouchOffset;
-        protected Vector2[] m_worldTouchVertices = new Vector2[MAX_VERTICES];
-        protected VertexPositionColorTexture[] m_pPressDownRenderVertexData = new VertexPositionColorTexture[MAX_VERTICES];
+        protected Vector2[] m_worldTouchVertices = new Vector2[UI_IMAGE_VERTEX_COUNT];
+        protected VertexPositionColorTexture[] m_pPressDownRenderVertexData = new VertexPositionColorTexture[UI_IMAGE_VERTEX_COUNT];
 
         private bool PointInside(float x1, float y1)
         {

@@ -189,9 +189,9 @@ namespace Implode
 
 		public override void Render(BasicEffect pEffect)
 		{
-			// ah is the hidden flag; the title text is still asked to render because it keeps its
+			// m_bHidden is the hidden flag; the title text is still asked to render because it keeps its
 			// own hidden state.
-			if(!ah)
+			if(!m_bHidden)
 			{
 				if(m_pTextureNormal != null)
 				{
@@ -249,7 +249,7 @@ namespace Implode
 
 		public override void Update(float fTimeElapsed)
 		{
-			if(!ah &&
+			if(!m_bHidden &&
 				m_bAnimated &&
 				m_bShouldAnimate &&
 				m_pAnimationInfo != null)
@@ -423,7 +423,7 @@ namespace Implode
 
 		public void setHidden(bool hidden)
 		{
-			ah = hidden;
+			m_bHidden = hidden;
 			m_pTitleText.setHidden(hidden);
 		}
 
@@ -499,7 +499,7 @@ namespace Implode
 		public void setTitle(string pString)
 		{
 			m_pTitleText.setText(pString);
-			m_pTitleText.setHidden(ah);
+			m_pTitleText.setHidden(m_bHidden);
 		}
 
 		public void setRotation(float fDegrees)
@@ -675,7 +675,7 @@ namespace Implode
 
 		public bool getHidden()
 		{
-			return ah;
+			return m_bHidden;
 		}
 
 		protected void setupTextureCoords()
@@ -794,7 +794,7 @@ namespace Implode
 		/// Maps the requested UV rectangle into the sprite's region of its sheet: coordinate *
 		/// scale + translation. E.g. u = 1 with scale 0.25 and translation 0.5 gives 0.75.
 		/// </summary>
-		protected void setupPrecision(float u1, float u2, float v1, float v2, byte iSpriteSet, byte iSpriteId)
+		protected void setupPrecision(float u1, float u2, float fV1, float fV2, byte iSpriteSet, byte iSpriteId)
 		{
 			float scaleU = 1.0f;
 			float scaleV = 1.0f;
@@ -822,12 +822,12 @@ namespace Implode
 				transV = 0.0f;
 			}
 
-			// v2 goes to the bottom corners and v1 to the top, matching the vertex order built in
+			// fV2 goes to the bottom corners and fV1 to the top, matching the vertex order built in
 			// RebuildVerts.
-			Vector2 v0 = new Vector2((u1*scaleU + transU), (v2*scaleV + transV));
-			Vector2 v1 = new Vector2((u1*scaleU + transU), (v1*scaleV + transV));
-			Vector2 v2 = new Vector2((u2*scaleU + transU), (v1*scaleV + transV));
-			Vector2 v3 = new Vector2((u2*scaleU + transU), (v2*scaleV + transV));
+			Vector2 v0 = new Vector2((u1*scaleU + transU), (fV2*scaleV + transV));
+			Vector2 v1 = new Vector2((u1*scaleU + transU), (fV1*scaleV + transV));
+			Vector2 v2 = new Vector2((u2*scaleU + transU), (fV1*scaleV + transV));
+			Vector2 v3 = new Vector2((u2*scaleU + transU), (fV2*scaleV + transV));
 
 			m_renderVertexData[0].TextureCoordinate.X = v0.X;
 			m_renderVertexData[0].TextureCoordinate.Y = v0.Y;

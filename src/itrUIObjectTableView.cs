@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using renteTraGameLib;
 
 namespace Implode
 {
@@ -76,7 +75,7 @@ namespace Implode
         /// Rebuilds section headers and content length from the delegate. With bInitialize it also
         /// creates the containers, so the first call must pass true.
         /// </summary>
-        protected void setup(bool bInitialize)
+        protected void setup(bool bInitialize = true)
         {
             if (bInitialize)
             {

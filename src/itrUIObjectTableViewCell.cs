@@ -25,6 +25,7 @@ namespace Implode
 		/// <summary>Is the cell selected</summary>
 		protected bool m_bSelected;
 		protected bool m_bHighlight;
+		protected bool m_bDisableInput = false;
 		
 		public int Row
 		{
@@ -77,11 +78,11 @@ namespace Implode
 			
 			// Width and height swap here because the cell is drawn rotated by 90 degrees, so its
 			// on-screen X extent comes from the Y dimension.
-			m_fMinX = m_vCenter.X - m_vDimensions.Y / 2.0f;
-			m_fMaxX = m_vCenter.X + m_vDimensions.Y / 2.0f;
+			m_fLeft = m_vCenter.X - m_vDimensions.Y / 2.0f;
+			m_fRight = m_vCenter.X + m_vDimensions.Y / 2.0f;
 			
-			m_fMinY = m_vCenter.Y - m_vDimensions.X / 2.0f;
-			m_fMaxY = m_vCenter.Y + m_vDimensions.X / 2.0f;
+			m_fTop = m_vCenter.Y - m_vDimensions.X / 2.0f;
+			m_fBottom = m_vCenter.Y + m_vDimensions.X / 2.0f;
 			
 			m_vPressDownIds = new List<TouchLocation>();
 		}
@@ -105,11 +106,11 @@ namespace Implode
 			
 			// Bounds must be recomputed after every resize, or PointInside keeps testing the old
 			// size.
-			m_fMinX = m_vCenter.X - m_vDimensions.Y / 2.0f;
-			m_fMaxX = m_vCenter.X + m_vDimensions.Y / 2.0f;
+			m_fLeft = m_vCenter.X - m_vDimensions.Y / 2.0f;
+			m_fRight = m_vCenter.X + m_vDimensions.Y / 2.0f;
 			
-			m_fMinY = m_vCenter.Y - m_vDimensions.X / 2.0f;
-			m_fMaxY = m_vCenter.Y + m_vDimensions.X / 2.0f;
+			m_fTop = m_vCenter.Y - m_vDimensions.X / 2.0f;
+			m_fBottom = m_vCenter.Y + m_vDimensions.X / 2.0f;
 		}
 		
 		/// <summary>Should the cell appear to be highlighted?</summary>
@@ -141,14 +142,14 @@ namespace Implode
 			m_vCenter.X = x;
 			m_vCenter.Y = y;
 			
-			m_fMinX = m_vCenter.X - m_vDimensions.Y / 2.0f;
-			m_fMaxX = m_vCenter.X + m_vDimensions.Y / 2.0f;
+			m_fLeft = m_vCenter.X - m_vDimensions.Y / 2.0f;
+			m_fRight = m_vCenter.X + m_vDimensions.Y / 2.0f;
 			
-			m_fMinY = m_vCenter.Y - m_vDimensions.X / 2.0f;
-			m_fMaxY = m_vCenter.Y + m_vDimensions.X / 2.0f;
+			m_fTop = m_vCenter.Y - m_vDimensions.X / 2.0f;
+			m_fBottom = m_vCenter.Y + m_vDimensions.X / 2.0f;
 			
 			// now offset all of our render children by the center so they appear correct
-			Vector2 vHalfSize = new Vector2(m_fMaxX, m_fMaxY);
+			Vector2 vHalfSize = new Vector2(m_fRight, m_fBottom);
 			Vector2 vPosition;
 			
 			// Only image, button and text children are offset; any other render child keeps its
@@ -190,7 +191,7 @@ namespace Implode
 			base.Render();
 		}
 		
-		public override void AddSubview( itrBaseUIObject pView, bool bRender, bool bInput )
+		public override void AddSubview( itrBaseUIObject pView, bool bRender, bool bInput = false )
 		{
 			PushView( pView );
 
@@ -205,7 +206,7 @@ namespace Implode
 			}
 			
 			// now offset all of our render children by the center so they appear correct
-			Vector2 vHalfSize = new Vector2(m_fMaxX, m_fMaxY);
+			Vector2 vHalfSize = new Vector2(m_fRight, m_fBottom);
 			Vector2 vPosition;
 			
 			int listCount = m_listOfElementsRender.Count;
@@ -250,14 +251,14 @@ namespace Implode
 		/// <summary>Is this point inside the cell?</summary>
 		public bool PointInside( float x1, float y1)
 		{
-			if ((m_fMinX > x1) || (m_fMaxX < x1))
+			if ((m_fLeft > x1) || (m_fRight < x1))
 			{
 				return false;
 			}
 			
 			// invert the y, as we want bottom left origin
-			if ((m_fMinY > MainApp.getInstance.getActualScreenHeight() - y1) ||
-			    (m_fMaxY < MainApp.getInstance.getActualScreenHeight() - y1))
+			if ((m_fTop > MainApp.getInstance.getActualScreenHeight() - y1) ||
+			    (m_fBottom < MainApp.getInstance.getActualScreenHeight() - y1))
 			{
 				return false;
 			}

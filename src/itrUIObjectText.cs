@@ -105,7 +105,7 @@ namespace Implode
         {
             // Drawing needs a string, a font and at least one filled vertex. A null string hides
             // the text even when m_iVertexCount is still left over from earlier text.
-            if (!ah && m_pFont != null && m_pString != null && m_iVertexCount > 0)
+            if (!m_bHidden && m_pFont != null && m_pString != null && m_iVertexCount > 0)
             {
                 pEffect.Texture = m_pFont.m_pTexture.m_texture;
 
@@ -251,7 +251,7 @@ namespace Implode
 
         public void setHidden(bool bHidden)
         {
-            ah = bHidden;
+            m_bHidden = bHidden;
         }
 
         public void setRotation(float fDegrees)
@@ -309,7 +309,7 @@ namespace Implode
             m_eAlignment = (Font.Alignment)pFile.readByte();
             m_eTextAlignment = (Font.TextAlignment)pFile.readByte();
 
-            Int32 name = pFile.readInt();
+            Int32 name = (int)pFile.readInt();
 
             m_iMaxChars = (int)name;
 
@@ -344,7 +344,7 @@ namespace Implode
             this.setColor(m_fRed, m_fGreen, m_fBlue);
             this.setAlpha(m_fAlpha);
 
-            Int32 fontNameLen = pFile.readInt();
+            Int32 fontNameLen = (int)pFile.readInt();
             // The font must be set before setText, because setText measures and prunes with
             // m_pFont.
             this.setFont((int)fontNameLen);
@@ -366,7 +366,7 @@ namespace Implode
 
         public bool getHidden()
         {
-            return ah;
+            return m_bHidden;
         }
 
         public float getAlpha()

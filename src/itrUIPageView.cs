@@ -60,10 +60,10 @@ namespace Implode
             pObject.m_fHalfWidth = dimensions.X * 0.5f;
             pObject.m_fThirdHalfWidth = pObject.m_fHalfWidth * 0.667f;
 
-            pObject.ai = center.X - dimensions.Y / 2;
-            pObject.aj = center.X + dimensions.Y / 2;
-            pObject.ak = center.Y - dimensions.X / 2;
-            pObject.al = center.Y + dimensions.X / 2;
+            pObject.m_fLeft = center.X - dimensions.Y / 2;
+            pObject.m_fRight = center.X + dimensions.Y / 2;
+            pObject.m_fTop = center.Y - dimensions.X / 2;
+            pObject.m_fBottom = center.Y + dimensions.X / 2;
 
             pObject.m_pRasterizeState = new RasterizerState();
             pObject.m_pRasterizeState.ScissorTestEnable = true;
@@ -338,7 +338,7 @@ namespace Implode
 
         public bool PointInside( float x1, float y1)
         {
-            if (ai > x1 || aj < x1 || ak > MainApp.getInstance.getActualScreenHeight() - y1 || al < MainApp.getInstance.getActualScreenHeight() - y1)
+            if (m_fLeft > x1 || m_fRight < x1 || m_fTop > MainApp.getInstance.getActualScreenHeight() - y1 || m_fBottom < MainApp.getInstance.getActualScreenHeight() - y1)
                 return false;
 
             return true;

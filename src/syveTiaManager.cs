@@ -807,6 +807,7 @@ namespace Implode
             m_pChooseTemplateView = dcChooseTemplateView.createInstance();
             m_pExitGameView = dcExitGameView.createInstance();
             LoadHudView(m_pExitGameView, EngineManager.Instance.getUiConfigFilename(28));
+            LoadHudView(m_pNotificationPopup, EngineManager.Instance.getUiConfigFilename(9));
             if (MainApp.getInstance.IsTrialMode() == true)
             {
                 m_pUpsellPopup = dcUpsellPopup.createInstance();
@@ -1089,7 +1090,7 @@ namespace Implode
                             if (m_bReplayImplosion == false)
                             {
                                 dcSaveGame.dcSaveLevel saveLevel = m_pCommon.m_pSaveGame.UnlockLevel(pView.getLevelHash());
-                                saveLevel.levelState = (int)dcSaveGame.eLevelState.LEVELSTATE_COMPLETE;
+                                saveLevel.levelState = (int)dcSaveGame.eLevelStates.LEVEL_COMPLETE;
                                 m_pCommon.LevelClearMessage = -1;
 
                                 oldGrade = saveLevel.levelGrade;
@@ -1349,7 +1350,7 @@ namespace Implode
             itrUIObjectImage pUIImage = m_pHudView.ImgRotatedCircle;
             if (pUIImage != null)
             {
-                if (m_pLevelEditor.isTutorialActive() == false || (m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() >= dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_FRAME_SELECTED))
+                if (m_pLevelEditor.isTutorialActive() == false || (m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() >= dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_MOVE_FRAME))
                 {
                     if (m_pSelectedFrame != null && m_bPaintFrame == false)
                     {
@@ -1366,7 +1367,7 @@ namespace Implode
 
                         if (m_bHold == true && m_bLeDrag == false)
                         {
-                            if (m_pLevelEditor.isTutorialActive() == false || (m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() >= dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_SELECT_FRAME_EDGES))
+                            if (m_pLevelEditor.isTutorialActive() == false || (m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() >= dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_CHANGE_ENDCAPS))
                             {
                                 ShowEdges(new Vector2((float)screenPosX, (float)screenPosY), Vector2.Zero);
                             }
@@ -2871,7 +2872,7 @@ namespace Implode
 
             // concrete blockers
             if (m_eGameMode != eGameMode.GAME_MODE_EDITOR && m_eGameMode != eGameMode.GAME_MODE_TEST && m_eGameMode != eGameMode.GAME_MODE_SCREENSHOT && m_eGameMode != eGameMode.GAME_MODE_TEST_SAVE &&
-               m_pCommon.Difficulty == dcCommon.eDifficulty.DIFFICULTY_EASY && m_pCommon.NearbyBuildings == true)
+               m_pCommon.Difficulty == dcCommon.eDifficulty.DIFFICULTY_CASUAL && m_pCommon.NearbyBuildings == true)
 
             {
                 PhysicsView.getInstance().m_pCurrentLevel.GetPhysicsBodies(m_pCommon.ConcreteBlockerHash, ref m_pListOfBodies);
@@ -3213,7 +3214,7 @@ namespace Implode
                         {
                             Body pBody = pEditorLevel.GetBody(worldPoint, true);
 
-                            if ((pBody != null && m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() >= dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_SELECT_FRAME) || m_pLevelEditor.isTutorialActive() == false)
+                            if ((pBody != null && m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() >= dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_MOVE_FRAME) || m_pLevelEditor.isTutorialActive() == false)
                             {
                                 dcLeFrame pFrame = m_pLevelEditor.GetFrame(pBody);
                                 if (pFrame != null)
@@ -4720,7 +4721,7 @@ namespace Implode
 
         public void ShowEdges(Vector2 worldPos, Vector2 frameOffset)
         {
-            if (m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_SELECT_FRAME_EDGES)
+            if (m_pLevelEditor.isTutorialActive() == true && m_pLevelEditor.getTutorialState() < dcLevelEditor.eEditorTutorialState.TUTORIAL_STATE_CHANGE_ENDCAPS)
             {
                 return;
             }

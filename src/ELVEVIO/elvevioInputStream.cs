@@ -1,4 +1,3 @@
-using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;

@@ -171,6 +171,18 @@ namespace ELVEVIO
         /// <summary>
         /// Loads the file table of the archive unless the same path is already mounted. Each call
         /// replaces the previous table.
+        /// Archive layout (all integers big-endian):
+        ///   offset 0: 4 bytes magic 'E','P','A','K' (45 50 41 4B), checked by elvevio.isValidElvevioFile
+        ///   offset 4: u8 version, must be 4
+        ///   offset 5: u8 unused (0)
+        ///   offset 6: u16 entry count
+        ///   offset 8: u32 refresh value (read and ignored)
+        ///   offset 12: count x { u32 elvevioHash.hashValue of the file name, u32 info word }
+        ///   Info word: bit 31 = 1 compressed / 0 stored; bits 26-30 = part number (0 = this file,
+        ///   n = "&lt;name&gt;n.pak"); bits 0-25 = byte offset of the entry in that file.
+        ///   Stored entry at its offset: u32 length, then length bytes.
+        ///   Compressed entry: u32 packed length, u32 unpacked length, then packed bytes, a zlib
+        ///   stream unpacked by elvevioGZip.inflate; equal lengths mean the bytes are stored raw.
         /// </summary>
         bool mount(elvevioFileStream pArcFileStream, string pszArchive)
         {
