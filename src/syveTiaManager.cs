@@ -807,7 +807,7 @@ namespace Implode
             m_pChooseTemplateView = dcChooseTemplateView.createInstance();
             m_pExitGameView = dcExitGameView.createInstance();
             LoadHudView(m_pExitGameView, EngineManager.Instance.getUiConfigFilename(28));
-            LoadHudView(m_pNotificationPopup, EngineManager.Instance.getUiConfigFilename(9));
+            LoadHudView(m_pNotificationPopup, EngineManager.Instance.getUiConfigFilename(22));
             if (MainApp.getInstance.IsTrialMode() == true)
             {
                 m_pUpsellPopup = dcUpsellPopup.createInstance();
