@@ -1,0 +1,87 @@
+using System;
+using System.IO.IsolatedStorage;
+using ELVEVIO;
+using Implode;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Starts the game once for the tests of the "game" collection, as Program.Main does, on a new
+	/// isolated store, and runs its frames on demand. Taps go through PhysicsView's input handlers,
+	/// as the start hands them the mouse.
+	/// </summary>
+	public sealed class GameFixture : IDisposable
+	{
+		public MainPhoneApp App;
+		private int m_iTouchId;
+
+		public GameFixture()
+		{
+			IsolatedStorageFile.GetUserStoreForApplication().Remove();
+			App = new MainPhoneApp();
+			RunUntil(() => syveTiaManager.getInstance() != null && syveTiaManager.getInstance().commonExists() && PhysicsView.getInstance().isNormalState());
+		}
+
+		public itrBaseView Current
+		{
+			get { return ViewManager.getInstance().getCurrentView(); }
+		}
+
+		public void Frames(int iCount)
+		{
+			for (int i = 0; i < iCount; ++i)
+			{
+				App.RunOneFrame();
+			}
+		}
+
+		public void RunUntil(Func<bool> condition, int iMaxFrames = 300)
+		{
+			for (int i = 0; i < iMaxFrames && !condition(); ++i)
+			{
+				App.RunOneFrame();
+			}
+			Assert.True(condition(), "the game did not get there in " + iMaxFrames + " frames");
+		}
+
+		/// <summary>
+		/// Taps the named button of the current view at its centre, then runs a frame.
+		/// </summary>
+		public void Press(string pszButton)
+		{
+			itrUIObjectButton pButton = Current.getButtonByName(elvevioHash.hashValue(pszButton));
+			Assert.NotNull(pButton);
+			// The buttons turn a landscape touch (x, y) into the portrait point (480 - y, 800 - x).
+			Tap(800 - pButton.getPosition().Y, 480 - pButton.getPosition().X);
+		}
+
+		public void Tap(float x, float y)
+		{
+			++m_iTouchId;
+			Touch(new TouchLocation(m_iTouchId, TouchLocationState.Pressed, new Microsoft.Xna.Framework.Vector2(x, y)));
+			Touch(new TouchLocation(m_iTouchId, TouchLocationState.Released, new Microsoft.Xna.Framework.Vector2(x, y)));
+			Frames(1);
+		}
+
+		private void Touch(TouchLocation touch)
+		{
+			TouchCollection touches = new TouchCollection(new TouchLocation[] { touch });
+			bool bValid = false;
+			PhysicsView.getInstance().HandleInputBegan(touches, ref bValid);
+			PhysicsView.getInstance().HandleInputMove(touches);
+			PhysicsView.getInstance().HandleInputEnd(touches);
+		}
+
+		public void Dispose()
+		{
+			App.Dispose();
+		}
+	}
+
+	[CollectionDefinition("game")]
+	public class GameCollection : ICollectionFixture<GameFixture>
+	{
+	}
+}
