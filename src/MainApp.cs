@@ -122,13 +122,25 @@ namespace Implode
             }
             m_bBackWasDown = bBackDown;
 
+            // The mouse gives one touch; only the handler for its state gets it, since the views'
+            // End handlers (OptionsView's sliders, the HUD's gestures) take every call as a lift.
             TouchCollection touches = getMouseTouches();
             if (touches.Count > 0)
             {
                 bool bValid = false;
-                pPhysicsView.HandleInputBegan(touches, ref bValid);
-                pPhysicsView.HandleInputMove(touches);
-                pPhysicsView.HandleInputEnd(touches);
+                TouchLocationState eState = touches[0].State;
+                if (eState == TouchLocationState.Pressed)
+                {
+                    pPhysicsView.HandleInputBegan(touches, ref bValid);
+                }
+                else if (eState == TouchLocationState.Moved)
+                {
+                    pPhysicsView.HandleInputMove(touches);
+                }
+                else
+                {
+                    pPhysicsView.HandleInputEnd(touches);
+                }
             }
 
             pPhysicsView.update();

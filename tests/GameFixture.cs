@@ -69,9 +69,18 @@ namespace Tests
 		{
 			TouchCollection touches = new TouchCollection(new TouchLocation[] { touch });
 			bool bValid = false;
-			PhysicsView.getInstance().HandleInputBegan(touches, ref bValid);
-			PhysicsView.getInstance().HandleInputMove(touches);
-			PhysicsView.getInstance().HandleInputEnd(touches);
+			if (touch.State == TouchLocationState.Pressed)
+			{
+				PhysicsView.getInstance().HandleInputBegan(touches, ref bValid);
+			}
+			else if (touch.State == TouchLocationState.Moved)
+			{
+				PhysicsView.getInstance().HandleInputMove(touches);
+			}
+			else
+			{
+				PhysicsView.getInstance().HandleInputEnd(touches);
+			}
 		}
 
 		public void Dispose()

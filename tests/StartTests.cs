@@ -1,4 +1,5 @@
 using Implode;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Tests
@@ -22,6 +23,37 @@ namespace Tests
 			ViewManager.getInstance().onDeviceButtonBack();
 			m_game.Frames(1);
 			Assert.Same(syveTiaManager.getInstance().MainMenu, m_game.Current);
+		}
+
+		/// <summary>
+		/// MonoGame's Exit raises Exiting on the next frame, where MainApp.OnExiting has the game
+		/// save (Terminate) before the event; RunOneFrame then runs on, so the game stays usable.
+		/// </summary>
+		[Fact]
+		public void BackOnTheMainMenuSavesAndQuits()
+		{
+			Screens.ToMainMenu(m_game);
+			FileIO.remove("dc_savegame.dat");
+			bool bSavedWhenQuitting = false;
+			int iQuits = 0;
+			System.EventHandler<ExitingEventArgs> onExiting = (sender, args) =>
+			{
+				++iQuits;
+				bSavedWhenQuitting = FileIO.fileExists("dc_savegame.dat");
+			};
+			m_game.App.Exiting += onExiting;
+			try
+			{
+				ViewManager.getInstance().onDeviceButtonBack();
+				m_game.Frames(1);
+			}
+			finally
+			{
+				m_game.App.Exiting -= onExiting;
+			}
+			Assert.Equal(1, iQuits);
+			Assert.True(bSavedWhenQuitting);
+			Assert.True(syveTiaManager.getInstance().GetCommon().m_pSaveGame.Load("dc_savegame.dat"));
 		}
 	}
 }
