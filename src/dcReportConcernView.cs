@@ -182,6 +182,7 @@ namespace Implode
                 itrUIObjectText textByName = base.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
                 textByName.setText(EngineManager.Instance.GetString(0xa7).ToUpper());
                 textByName = base.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtEmailLabel"));
+                this.m_pWarningText = base.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtWarning"));
                 itrUIObjectImage imageByName = base.getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgCommentBorder"));
                 // The scroll view is inset 50 and 30 from the border image and shares its
                 // position, so typed text stays inside the frame.
