@@ -1,5 +1,6 @@
 using System;
 using System.IO.IsolatedStorage;
+using System.Reflection;
 using ELVEVIO;
 using Implode;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -29,11 +30,22 @@ namespace Tests
 			get { return ViewManager.getInstance().getCurrentView(); }
 		}
 
+		// MonoGame's own run loop, after each frame, runs what other threads queued for the game
+		// thread (a texture made on a download's thread waits there); RunOneFrame leaves that out.
+		private static readonly MethodInfo s_pRunQueuedForGameThread = typeof(Microsoft.Xna.Framework.Game).Assembly
+			.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+
+		private void RunFrame()
+		{
+			App.RunOneFrame();
+			s_pRunQueuedForGameThread.Invoke(null, null);
+		}
+
 		public void Frames(int iCount)
 		{
 			for (int i = 0; i < iCount; ++i)
 			{
-				App.RunOneFrame();
+				RunFrame();
 			}
 		}
 
@@ -41,7 +53,7 @@ namespace Tests
 		{
 			for (int i = 0; i < iMaxFrames && !condition(); ++i)
 			{
-				App.RunOneFrame();
+				RunFrame();
 			}
 			Assert.True(condition(), "the game did not get there in " + iMaxFrames + " frames");
 		}
