@@ -54,16 +54,6 @@ namespace Tests
 			return File.Exists(pszFile) ? File.ReadAllLines(pszFile) : new string[0];
 		}
 
-		private void ToMainMenu()
-		{
-			for (int i = 0; i < 8 && m_game.Current != syveTiaManager.getInstance().MainMenu; ++i)
-			{
-				ViewManager.getInstance().onDeviceButtonBack();
-				m_game.Frames(1);
-			}
-			Assert.Same(syveTiaManager.getInstance().MainMenu, m_game.Current);
-		}
-
 		[Fact]
 		public void TestLevelShareClassListsTheZonesAndDownloadsTheFirstIntoDownloadLevels()
 		{
@@ -91,16 +81,16 @@ namespace Tests
 		public void ReportConcernSendsTheCommentAndRefusesAnEmptyOne()
 		{
 			int iReportsBefore = Reports().Length;
-			ToMainMenu();
+			Screens.ToMainMenu(m_game);
 			dcBrowseZoneView pBrowse = syveTiaManager.getInstance().DownloadListView;
 			ViewManager.getInstance().pushView(pBrowse);
 			m_game.RunUntil(() => pBrowse.getZoneCount() > 0);
 			Assert.Equal("Small Towers", pBrowse.ZoneInfoArray[0].m_sName);
 			Assert.Equal("Demo", pBrowse.ZoneInfoArray[0].m_sCreator);
 
-			// The row's tap hands its index to the browse view; the project select then fetches
-			// the level's preview, which is waited for so no download outlives the test.
-			pBrowse.zonePressed(0, 0);
+			// A tap on the first row; the project select then fetches the level's preview, which
+			// is waited for so no download outlives the test.
+			m_game.Tap(400, 50);
 			Assert.Same(syveTiaManager.getInstance().ProjectSelect, m_game.Current);
 			itrUIObjectImage pPreview = m_game.Current.getImageByName(elvevioHash.hashValue("m_imgPreview"));
 			m_game.RunUntil(() => pPreview.HasTexture && !pPreview.getHidden());
