@@ -122,13 +122,25 @@ namespace Implode
             }
             m_bBackWasDown = bBackDown;
 
+            // The touch goes to the handler of its phase only, as the phone's touch events come:
+            // dcHudView turns the in-game buttons off on a Began call that no button takes, so a
+            // release passed to Began would keep them from taking the tap.
             TouchCollection touches = getMouseTouches();
             if (touches.Count > 0)
             {
                 bool bValid = false;
-                pPhysicsView.HandleInputBegan(touches, ref bValid);
-                pPhysicsView.HandleInputMove(touches);
-                pPhysicsView.HandleInputEnd(touches);
+                if (touches[0].State == TouchLocationState.Pressed)
+                {
+                    pPhysicsView.HandleInputBegan(touches, ref bValid);
+                }
+                else if (touches[0].State == TouchLocationState.Moved)
+                {
+                    pPhysicsView.HandleInputMove(touches);
+                }
+                else
+                {
+                    pPhysicsView.HandleInputEnd(touches);
+                }
             }
 
             pPhysicsView.update();

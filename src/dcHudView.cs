@@ -3178,8 +3178,8 @@ namespace Implode
                 {
                     EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NORMAL);
                 }
-                else if ((pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_NONE && pCommon.BombCount1 < pCommon.InitialBomb1Count) ||
-                    (pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_NONE && pCommon.BombCount2 < pCommon.InitialBomb2Count))
+                else if ((pCommon.BombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_NORMAL && pCommon.BombCount1 < pCommon.InitialBomb1Count) ||
+                    (pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_NORMAL && pCommon.BombCount2 < pCommon.InitialBomb2Count))
                 {
                     EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NORMAL);
                 }
