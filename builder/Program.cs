@@ -6,7 +6,8 @@ namespace ContentBuilder
 {
     /// <summary>
     /// Builds the game's content into the folder given as the first argument (the game's output
-    /// folder): Content/windowsphone.pak, Content/sounds/*.xnb and about.txt.
+    /// folder): Content/windowsphone.pak (with the level files), Content/sounds/*.xnb and
+    /// about.txt.
     /// </summary>
     public static class Program
     {
@@ -51,7 +52,7 @@ namespace ContentBuilder
 
             List<Audio.Sound> sounds = Audio.getSounds();
             pak.add("gameaudio.dat", Audio.buildList(sounds));
-            pak.add("gamephysics.dat", Physics.build());
+            pak.add("gamephysics.dat", Physics.build(Levels.addAll(pak)));
 
             Directory.CreateDirectory(Path.Combine(output, "Content"));
             writeIfChanged(Path.Combine(output, ARCHIVE), pak.getBytes());
