@@ -65,13 +65,42 @@ namespace Tests
 			Frames(1);
 		}
 
+		/// <summary>
+		/// Presses at (x, y), moves the touch in iSteps frames to (toX, toY) and lets go there
+		/// (landscape screen pixels), as a finger dragging.
+		/// </summary>
+		public void Drag(float x, float y, float toX, float toY, int iSteps = 5)
+		{
+			++m_iTouchId;
+			Touch(new TouchLocation(m_iTouchId, TouchLocationState.Pressed, new Microsoft.Xna.Framework.Vector2(x, y)));
+			Frames(1);
+			for (int i = 1; i <= iSteps; ++i)
+			{
+				Microsoft.Xna.Framework.Vector2 at = new Microsoft.Xna.Framework.Vector2(x + (toX - x) * i / iSteps, y + (toY - y) * i / iSteps);
+				Touch(new TouchLocation(m_iTouchId, TouchLocationState.Moved, at));
+				Frames(1);
+			}
+			Touch(new TouchLocation(m_iTouchId, TouchLocationState.Released, new Microsoft.Xna.Framework.Vector2(toX, toY)));
+			Frames(1);
+		}
+
 		private void Touch(TouchLocation touch)
 		{
+			// As the start does: each touch goes to the handler of its phase.
 			TouchCollection touches = new TouchCollection(new TouchLocation[] { touch });
 			bool bValid = false;
-			PhysicsView.getInstance().HandleInputBegan(touches, ref bValid);
-			PhysicsView.getInstance().HandleInputMove(touches);
-			PhysicsView.getInstance().HandleInputEnd(touches);
+			if (touch.State == TouchLocationState.Pressed)
+			{
+				PhysicsView.getInstance().HandleInputBegan(touches, ref bValid);
+			}
+			else if (touch.State == TouchLocationState.Moved)
+			{
+				PhysicsView.getInstance().HandleInputMove(touches);
+			}
+			else
+			{
+				PhysicsView.getInstance().HandleInputEnd(touches);
+			}
 		}
 
 		public void Dispose()
