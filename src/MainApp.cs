@@ -122,8 +122,10 @@ namespace Implode
             }
             m_bBackWasDown = bBackDown;
 
-            // The mouse gives one touch; only the handler for its state gets it, since the views'
-            // End handlers (OptionsView's sliders, the HUD's gestures) take every call as a lift.
+            // The mouse gives one touch; only the handler for its state gets it, as the phone's
+            // touch events come: the views' End handlers (OptionsView's sliders, the HUD's
+            // gestures) take every call as a lift, and dcHudView turns the in-game buttons off on
+            // a Began call that no button takes.
             TouchCollection touches = getMouseTouches();
             if (touches.Count > 0)
             {

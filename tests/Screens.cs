@@ -53,14 +53,7 @@ namespace Tests
 		public static void Drag(GameFixture game, itrUIObjectButton pButton, float x)
 		{
 			Vector2 vFrom = new Vector2(800 - pButton.getPosition().Y, 480 - pButton.getPosition().X);
-			TouchCollection pressed = new TouchCollection(new[] { new TouchLocation(900, TouchLocationState.Pressed, vFrom) });
-			bool bValid = false;
-			PhysicsView.getInstance().HandleInputBegan(pressed, ref bValid);
-			game.Frames(1);
-			PhysicsView.getInstance().HandleInputMove(new TouchCollection(new[] { new TouchLocation(900, TouchLocationState.Moved, new Vector2(x, vFrom.Y)) }));
-			game.Frames(1);
-			PhysicsView.getInstance().HandleInputEnd(new TouchCollection(new[] { new TouchLocation(900, TouchLocationState.Released, new Vector2(x, vFrom.Y)) }));
-			game.Frames(1);
+			game.Drag(vFrom.X, vFrom.Y, x, vFrom.Y, 1);
 		}
 
 		public static T Field<T>(object o, string pszName)
