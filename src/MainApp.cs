@@ -78,6 +78,7 @@ namespace Implode
             graphics.IsFullScreen = false;
 
             Content = new FlexibleContentManager(Services, "Content");
+            Components.Add(new GamerServicesComponent(this));
             TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / FRAME_RATE);
             IsMouseVisible = true;
 

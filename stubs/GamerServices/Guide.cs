@@ -17,8 +17,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         /// <summary>
         /// Prints the title and description on the console and reads one line on a background
-        /// thread, so the game loop keeps running. The callback runs on that thread once the line
-        /// (or the end of input) arrives.
+        /// thread, so the game loop keeps running. Once the line (or the end of input) arrives,
+        /// GamerServicesComponent runs the callback on the game's thread.
         /// </summary>
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state)
         {
@@ -30,7 +30,7 @@ namespace Microsoft.Xna.Framework.GamerServices
                 Console.WriteLine(description);
                 // ReadLine gives null when the console input is closed; that is a cancelled entry.
                 string sText = Console.In.ReadLine();
-                pResult.complete(sText, false, callback);
+                GamerServicesComponent.enqueue(delegate() { pResult.complete(sText, false, callback); });
             });
             pThread.IsBackground = true;
             pThread.Start();
