@@ -1174,7 +1174,10 @@ namespace Implode
                                 m_bReplayImplosion = false;
                                 m_pHudView.toggleBlackBg(false);
                                 m_pHudView.toggleHudCover(true);
-                                m_pCheckRubbleView.close();
+                                if (ViewManager.getInstance().getCurrentView() == m_pCheckRubbleView)
+                                {
+                                    m_pCheckRubbleView.close();
+                                }
                             }
 
                             m_pCommon.Paused = true;
@@ -1270,7 +1273,10 @@ namespace Implode
                             m_bReplayImplosion = false;
                             m_pHudView.toggleBlackBg(false);
                             m_pHudView.toggleHudCover(true);
-                            m_pCheckRubbleView.close();
+                            if (ViewManager.getInstance().getCurrentView() == m_pCheckRubbleView)
+                            {
+                                m_pCheckRubbleView.close();
+                            }
                         }
 
                         m_pCommon.Paused = true;
@@ -1727,7 +1733,10 @@ namespace Implode
                                 m_bReplayImplosion = false;
                                 m_pHudView.toggleBlackBg(false);
                                 m_pHudView.toggleHudCover(true);
-                                m_pCheckRubbleView.close();
+                                if (ViewManager.getInstance().getCurrentView() == m_pCheckRubbleView)
+                                {
+                                    m_pCheckRubbleView.close();
+                                }
                             }
 
                             m_pCommon.Paused = true;
@@ -1758,7 +1767,10 @@ namespace Implode
                             m_bReplayImplosion = false;
                             m_pHudView.toggleBlackBg(false);
                             m_pHudView.toggleHudCover(true);
-                            m_pCheckRubbleView.close();
+                            if (ViewManager.getInstance().getCurrentView() == m_pCheckRubbleView)
+                            {
+                                m_pCheckRubbleView.close();
+                            }
                         }
 
                         m_pCommon.Paused = true;
