@@ -205,11 +205,12 @@ namespace Implode
             getTextByName(elvevioHash.hashValue("m_txtPayout")).setText(pCommon.convertToDollarString(pCommon.LevelScore));
             getTextByName(elvevioHash.hashValue("m_txtGrade")).setText(pCommon.getGradeString((dcCommon.eDemolitionGrade)pCommon.determineLevelGrade()));
 
-            // Next zone is offered after the last project of an official zone.
+            // Next zone is offered after the last project of an official zone when the next zone
+            // is unlocked (zones unlock in order, and the trial unlocks no more than two).
             itrUIObjectButton pNextZone = getButtonByName(elvevioHash.hashValue("m_btNextZone"));
             if (pNextZone != null)
             {
-                pNextZone.setHidden(pCommon.LevelType != dcCommon.eLevelType.LEVEL_TYPE_TELTEVEL || pCommon.CurrentOfficialLevelId != dcCommon.LEVELS_PER_ZONE || pCommon.CurrentOfficialZone >= dcCommon.ZONE_COUNT);
+                pNextZone.setHidden(pCommon.LevelType != dcCommon.eLevelType.LEVEL_TYPE_TELTEVEL || pCommon.CurrentOfficialLevelId != dcCommon.LEVELS_PER_ZONE || pCommon.CurrentOfficialZone >= pCommon.m_pSaveGame.getZoneUnlockCount());
             }
         }
 
