@@ -15,8 +15,8 @@ namespace Tests
 	[Collection("game")]
 	public class LevelTests
 	{
-		private static readonly Vector2 LEFT_COLUMN = new Vector2(-4.0f, 3.0f);
-		private static readonly Vector2 RIGHT_COLUMN = new Vector2(4.0f, 3.0f);
+		internal static readonly Vector2 LEFT_COLUMN = new Vector2(-4.0f, 3.0f);
+		internal static readonly Vector2 RIGHT_COLUMN = new Vector2(4.0f, 3.0f);
 
 		private readonly GameFixture m_game;
 
@@ -39,7 +39,7 @@ namespace Tests
 		/// From the main menu to zone 1 project 1 on expert; the difficulty is asked on the first
 		/// play only.
 		/// </summary>
-		private void startProjectOne()
+		internal void startProjectOne()
 		{
 			dcCommon common = syveTiaManager.getInstance().GetCommon();
 			bool bFirstPlay = syveTiaManager.getInstance().ShowChooseDifficulty;
@@ -71,7 +71,7 @@ namespace Tests
 			Assert.Equal(2, common.BombCount1);
 		}
 
-		private void tapHud(string pszButton)
+		internal void tapHud(string pszButton)
 		{
 			itrUIObjectButton pButton = syveTiaManager.getInstance().GetHudView().getButtonByName(elvevioHash.hashValue(pszButton));
 			Assert.NotNull(pButton);
@@ -82,7 +82,7 @@ namespace Tests
 		/// Drags a bomb from the bomb button onto the world point, on the landscape screen the
 		/// level's camera shows (48 x 28.8 units at zoom 1).
 		/// </summary>
-		private void placeBomb(Vector2 vWorld)
+		internal void placeBomb(Vector2 vWorld)
 		{
 			itlCamera camera = PhysicsView.getInstance().m_pCurrentLevel.GetCamera();
 			float fScale = 800.0f / 48.0f / camera.m_fCameraZoom;
@@ -94,7 +94,7 @@ namespace Tests
 		/// <summary>
 		/// Detonates and runs the level until its verdict popup is up.
 		/// </summary>
-		private void detonate()
+		internal void detonate()
 		{
 			tapHud("Detonate");
 			dcCommon common = syveTiaManager.getInstance().GetCommon();
