@@ -29,28 +29,14 @@ namespace Implode
             return ViewManager.getInstance().getCurrentView() == syveTiaManager.getInstance().ClearedView;
         }
 
-        /// <summary>
-        /// The view stays on top while the replay loads; onReplayLoaded closes it.
-        /// </summary>
         public static void replayPressed(object sender)
         {
-            if (!isCurrent())
-            {
-                return;
-            }
-            syveTiaManager.getInstance().soundMenuForward();
-            syveTiaManager.getInstance().replayImplosion();
+            replay(syveTiaManager.getInstance().ClearedView);
         }
 
         public static void retryPressed(object sender)
         {
-            if (!isCurrent())
-            {
-                return;
-            }
-            syveTiaManager.getInstance().soundMenuForward();
-            syveTiaManager.getInstance().ClearedView.close();
-            syveTiaManager.getInstance().retryLevel();
+            retry(syveTiaManager.getInstance().ClearedView);
         }
 
         public static void nextPressed(object sender)
@@ -77,15 +63,56 @@ namespace Implode
 
         public static void projectSelectPressed(object sender)
         {
-            leaveLevel(isCurrent());
+            leaveLevel(syveTiaManager.getInstance().ClearedView);
+        }
+
+        public static void editPressed(object sender)
+        {
+            edit(syveTiaManager.getInstance().ClearedView);
         }
 
         /// <summary>
-        /// Leaves the level for the list it was started from, when the calling view is on top.
+        /// Replays the implosion when pView is on top. The view stays on top while the replay
+        /// loads; onReplayLoaded closes it. The failed screen shares this and the three below.
         /// </summary>
-        public static void leaveLevel(bool bCurrent)
+        public static void replay(itrBaseView pView)
         {
-            if (!bCurrent)
+            if (ViewManager.getInstance().getCurrentView() != pView)
+            {
+                return;
+            }
+            syveTiaManager.getInstance().soundMenuForward();
+            syveTiaManager.getInstance().replayImplosion();
+        }
+
+        public static void retry(itrBaseView pView)
+        {
+            if (ViewManager.getInstance().getCurrentView() != pView)
+            {
+                return;
+            }
+            syveTiaManager.getInstance().soundMenuForward();
+            pView.close();
+            syveTiaManager.getInstance().retryLevel();
+        }
+
+        public static void edit(itrBaseView pView)
+        {
+            if (ViewManager.getInstance().getCurrentView() != pView)
+            {
+                return;
+            }
+            syveTiaManager.getInstance().soundMenuBack();
+            pView.close();
+            syveTiaManager.getInstance().returnToEditor();
+        }
+
+        /// <summary>
+        /// Leaves the level for the list it was started from, when pView is on top.
+        /// </summary>
+        public static void leaveLevel(itrBaseView pView)
+        {
+            if (ViewManager.getInstance().getCurrentView() != pView)
             {
                 return;
             }
@@ -102,17 +129,6 @@ namespace Implode
                     syveTiaManager.getInstance().setGameMode(syveTiaManager.eGameMode.GAME_MODE_RETURNING_TO_PROJSELECT);
                     break;
             }
-        }
-
-        public static void editPressed(object sender)
-        {
-            if (!isCurrent())
-            {
-                return;
-            }
-            syveTiaManager.getInstance().soundMenuBack();
-            syveTiaManager.getInstance().ClearedView.close();
-            syveTiaManager.getInstance().returnToEditor();
         }
 
         /// <summary>

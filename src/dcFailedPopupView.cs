@@ -21,51 +21,26 @@ namespace Implode
 
         #region callback methods
         /// <summary>
-        /// Every callback ignores presses unless this view is on top.
+        /// Each acts only while this view is on top, as the cleared screen's do.
         /// </summary>
-        private static bool isCurrent()
-        {
-            return ViewManager.getInstance().getCurrentView() == syveTiaManager.getInstance().FailedView;
-        }
-
         public static void retryPressed(object sender)
         {
-            if (!isCurrent())
-            {
-                return;
-            }
-            syveTiaManager.getInstance().soundMenuForward();
-            syveTiaManager.getInstance().FailedView.close();
-            syveTiaManager.getInstance().retryLevel();
+            dcClearedPopupView.retry(syveTiaManager.getInstance().FailedView);
         }
 
-        /// <summary>
-        /// The view stays on top while the replay loads; onReplayLoaded closes it.
-        /// </summary>
         public static void replayPressed(object sender)
         {
-            if (!isCurrent())
-            {
-                return;
-            }
-            syveTiaManager.getInstance().soundMenuForward();
-            syveTiaManager.getInstance().replayImplosion();
+            dcClearedPopupView.replay(syveTiaManager.getInstance().FailedView);
         }
 
         public static void projectSelectPressed(object sender)
         {
-            dcClearedPopupView.leaveLevel(isCurrent());
+            dcClearedPopupView.leaveLevel(syveTiaManager.getInstance().FailedView);
         }
 
         public static void editPressed(object sender)
         {
-            if (!isCurrent())
-            {
-                return;
-            }
-            syveTiaManager.getInstance().soundMenuBack();
-            syveTiaManager.getInstance().FailedView.close();
-            syveTiaManager.getInstance().returnToEditor();
+            dcClearedPopupView.edit(syveTiaManager.getInstance().FailedView);
         }
         #endregion
 
