@@ -61,7 +61,7 @@ namespace Tests
 		[Fact]
 		public void ArchiveEntriesReadBackStoredPackedAndFromAPartAndABadHeaderIsRefused()
 		{
-			byte[] text = System.Text.Encoding.ASCII.GetBytes(string.Concat(System.Linq.Enumerable.Repeat("implode ", 40)));
+			byte[] text = System.Text.Encoding.ASCII.GetBytes(string.Concat(System.Linq.Enumerable.Repeat("demolish ", 40)));
 			MemoryStream zlib = new MemoryStream();
 			using (ZLibStream zip = new ZLibStream(zlib, CompressionLevel.Optimal))
 			{
