@@ -184,28 +184,28 @@ namespace Implode
             base.LoadData(pFile);
 
             getTextByName(elvevioHash.hashValue("m_txtTitle")).setText(EngineManager.Instance.GetString(TextConstants.TEXT_CLEAR_TITLE).ToUpper());
-            itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btRetry"));
-            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RETRY));
+            getButtonByName(elvevioHash.hashValue("m_btRetry")).setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RETRY));
 
             // The test layout has no next or project select buttons; the replay and save titles
             // come from the layout data.
-            pButton = getButtonByName(elvevioHash.hashValue("m_btNext"));
-            if (pButton != null)
-            {
-                pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_NEXT_PROJECT));
-            }
-            pButton = getButtonByName(elvevioHash.hashValue("m_btProjectSelect"));
-            if (pButton != null)
-            {
-                pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PROJECT_SELECT));
-            }
-            pButton = getButtonByName(elvevioHash.hashValue("m_btEdit"));
-            if (pButton != null)
-            {
-                pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT));
-            }
+            setOptionalTitle(this, "m_btNext", TextConstants.TEXT_NEXT_PROJECT);
+            setOptionalTitle(this, "m_btProjectSelect", TextConstants.TEXT_BUTTON_PROJECT_SELECT);
+            setOptionalTitle(this, "m_btEdit", TextConstants.TEXT_BUTTON_EDIT);
 
             m_bLoaded = true;
+        }
+
+        /// <summary>
+        /// Titles the named button where the layout has it; the normal and test layouts of the
+        /// result screens hold different buttons. The failed screen shares this.
+        /// </summary>
+        public static void setOptionalTitle(itrHudView pView, string pszButton, int iText)
+        {
+            itrUIObjectButton pButton = pView.getButtonByName(elvevioHash.hashValue(pszButton));
+            if (pButton != null)
+            {
+                pButton.setTitle(EngineManager.Instance.GetString(iText));
+            }
         }
 
         /// <summary>

@@ -79,16 +79,8 @@ namespace Implode
             getTextByName(elvevioHash.hashValue("m_txtTitle")).setText(EngineManager.Instance.GetString(TextConstants.TEXT_FAILED_TITLE).ToUpper());
             getButtonByName(elvevioHash.hashValue("m_btRetry")).setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RETRY));
 
-            itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btProjectSelect"));
-            if (pButton != null)
-            {
-                pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PROJECT_SELECT));
-            }
-            pButton = getButtonByName(elvevioHash.hashValue("m_btEdit"));
-            if (pButton != null)
-            {
-                pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EDIT));
-            }
+            dcClearedPopupView.setOptionalTitle(this, "m_btProjectSelect", TextConstants.TEXT_BUTTON_PROJECT_SELECT);
+            dcClearedPopupView.setOptionalTitle(this, "m_btEdit", TextConstants.TEXT_BUTTON_EDIT);
 
             m_bLoaded = true;
         }
