@@ -7,33 +7,51 @@ namespace ContentBuilder
     /// Font.createInstance, integers big-endian): u8 font count; per font u8 sprite set, u8 line
     /// height, u8 glyph count, then per glyph u16 character, u8 sprite id (255 draws nothing),
     /// u8 advance. The glyphs are sprites of one set of gamesprite.dat whose texture, font.png, the
-    /// builder draws from the 5x8 table below at GLYPH_SCALE: white glyphs on transparent pixels,
-    /// tinted by each text's colour.
+    /// builder draws from the 5x8 table below twice: at 10x16 pixels (sprites 0 to 94) and at
+    /// 7x12 pixels (sprites 95 to 189), white glyphs on transparent pixels, tinted by each text's
+    /// colour.
     /// </summary>
     public static class BitmapFont
     {
         public const string TEXTURE = "font.png";
 
         /// <summary>
-        /// Identical fonts written to font.flb. The code selects fonts 0 to 3 by index
-        /// (setFont(2), Font.FONTID, the layouts' font fields); a text whose index is past the
-        /// list keeps no font and draws nothing.
+        /// Fonts written to font.flb. The code selects fonts 0 to 3 by index (setFont(2),
+        /// Font.FONTID, the layouts' font fields); a text whose index is past the list keeps no
+        /// font and draws nothing. All use the large glyphs but SMALL_FONT.
         /// </summary>
         public const int FONT_COUNT = 4;
 
-        private const int GLYPH_SCALE = 2;
+        /// <summary>
+        /// Font.FONTID.FONT_GENERIC_UI_12, the small UI font: the code sets list rows, tips and
+        /// text boxes in it; My Records puts its rows 20 pixels apart in frames 300 wide.
+        /// </summary>
+        private const int SMALL_FONT = 2;
+
         private const int COLUMNS = 5;
         private const int ROWS = 8;
-        private const int GLYPH_WIDTH = COLUMNS * GLYPH_SCALE;      // 10 pixels
-        private const int GLYPH_HEIGHT = ROWS * GLYPH_SCALE;        // 16 pixels
-        private const int ADVANCE = GLYPH_WIDTH + GLYPH_SCALE;      // one column of space
-        private const int LINE_HEIGHT = GLYPH_HEIGHT + 2 * GLYPH_SCALE;
-        private const int CELL_WIDTH = GLYPH_WIDTH + 2;             // 1 transparent pixel around
-        private const int CELL_HEIGHT = GLYPH_HEIGHT + 2;
         private const int TEXTURE_COLUMNS = 16;
         private const int TEXTURE_WIDTH = 256;
-        private const int TEXTURE_HEIGHT = 128;
+        private const int TEXTURE_HEIGHT = 256;
         private const char FIRST = ' ';
+
+        /// <summary>
+        /// A glyph size: its sprites, the space between letters and lines, and where its cells
+        /// (the glyph and 1 transparent pixel around it) start in the texture.
+        /// </summary>
+        private class GlyphSize
+        {
+            public int m_iWidth;
+            public int m_iHeight;
+            public int m_iAdvance;
+            public int m_iLineHeight;
+            public int m_iTop;
+            public int m_iFirstSprite;
+        }
+
+        // The small cells start below the large ones' six rows of 18 pixels.
+        private static readonly GlyphSize s_large = new GlyphSize { m_iWidth = 10, m_iHeight = 16, m_iAdvance = 12, m_iLineHeight = 20, m_iTop = 0, m_iFirstSprite = 0 };
+        private static readonly GlyphSize s_small = new GlyphSize { m_iWidth = 7, m_iHeight = 12, m_iAdvance = 8, m_iLineHeight = 14, m_iTop = 108, m_iFirstSprite = 95 };
 
         /// <summary>
         /// Characters ' ' to '~', five columns each, bit 0 the top row and bit 7 the bottom
@@ -144,7 +162,8 @@ namespace ContentBuilder
         }
 
         /// <summary>
-        /// The glyph sprite set: sprite i is character FIRST + i.
+        /// The glyph sprite set: sprite i is character FIRST + i in large glyphs, sprite
+        /// s_small.m_iFirstSprite + i the same character in small glyphs.
         /// </summary>
         public static SpriteSets.SpriteSet getSpriteSet()
         {
@@ -152,37 +171,71 @@ namespace ContentBuilder
             set.m_szTexture = TEXTURE;
             set.m_iTextureWidth = TEXTURE_WIDTH;
             set.m_iTextureHeight = TEXTURE_HEIGHT;
-            for (int i = 0; i < getGlyphCount(); ++i)
+            foreach (GlyphSize size in new GlyphSize[] { s_large, s_small })
             {
-                set.m_rects.Add(new int[] { (i % TEXTURE_COLUMNS) * CELL_WIDTH + 1, (i / TEXTURE_COLUMNS) * CELL_HEIGHT + 1, GLYPH_WIDTH, GLYPH_HEIGHT });
+                for (int i = 0; i < getGlyphCount(); ++i)
+                {
+                    set.m_rects.Add(new int[] { getCellLeft(size, i), getCellTop(size, i), size.m_iWidth, size.m_iHeight });
+                }
             }
             return set;
+        }
+
+        private static int getCellLeft(GlyphSize size, int i)
+        {
+            return (i % TEXTURE_COLUMNS) * (size.m_iWidth + 2) + 1;
+        }
+
+        private static int getCellTop(GlyphSize size, int i)
+        {
+            return size.m_iTop + (i / TEXTURE_COLUMNS) * (size.m_iHeight + 2) + 1;
         }
 
         public static byte[] buildTexture()
         {
             byte[] pRgba = new byte[TEXTURE_WIDTH * TEXTURE_HEIGHT * 4];
-            for (int i = 0; i < getGlyphCount(); ++i)
+            foreach (GlyphSize size in new GlyphSize[] { s_large, s_small })
             {
-                int iLeft = (i % TEXTURE_COLUMNS) * CELL_WIDTH + 1;
-                int iTop = (i / TEXTURE_COLUMNS) * CELL_HEIGHT + 1;
-                for (int x = 0; x < GLYPH_WIDTH; ++x)
+                for (int i = 0; i < getGlyphCount(); ++i)
                 {
-                    byte column = s_columns[i * COLUMNS + x / GLYPH_SCALE];
-                    for (int y = 0; y < GLYPH_HEIGHT; ++y)
-                    {
-                        // White in every channel: the colours are premultiplied, so a lit pixel
-                        // is (1, 1, 1, 1) and an empty one (0, 0, 0, 0).
-                        byte value = (byte)(((column >> (y / GLYPH_SCALE)) & 1) != 0 ? 255 : 0);
-                        int iAt = ((iTop + y) * TEXTURE_WIDTH + iLeft + x) * 4;
-                        pRgba[iAt] = value;
-                        pRgba[iAt + 1] = value;
-                        pRgba[iAt + 2] = value;
-                        pRgba[iAt + 3] = value;
-                    }
+                    drawGlyph(pRgba, i, size);
                 }
             }
             return PngWriter.encode(TEXTURE_WIDTH, TEXTURE_HEIGHT, pRgba);
+        }
+
+        /// <summary>
+        /// Each pixel is lit by the share of it that the table's dots cover, sampled 4x4 times, so
+        /// the large size (two pixels a dot) is drawn sharp and the small one smoothed.
+        /// </summary>
+        private static void drawGlyph(byte[] pRgba, int i, GlyphSize size)
+        {
+            const int SAMPLES = 4;
+            int iLeft = getCellLeft(size, i);
+            int iTop = getCellTop(size, i);
+            for (int x = 0; x < size.m_iWidth; ++x)
+            {
+                for (int y = 0; y < size.m_iHeight; ++y)
+                {
+                    int iLit = 0;
+                    for (int sx = 0; sx < SAMPLES; ++sx)
+                    {
+                        byte column = s_columns[i * COLUMNS + (int)((x + (sx + 0.5f) / SAMPLES) * COLUMNS / size.m_iWidth)];
+                        for (int sy = 0; sy < SAMPLES; ++sy)
+                        {
+                            iLit += (column >> (int)((y + (sy + 0.5f) / SAMPLES) * ROWS / size.m_iHeight)) & 1;
+                        }
+                    }
+                    // White in every channel: the colours are premultiplied, so a lit pixel
+                    // is (1, 1, 1, 1) and an empty one (0, 0, 0, 0).
+                    byte value = (byte)(iLit * 255 / (SAMPLES * SAMPLES));
+                    int iAt = ((iTop + y) * TEXTURE_WIDTH + iLeft + x) * 4;
+                    pRgba[iAt] = value;
+                    pRgba[iAt + 1] = value;
+                    pRgba[iAt + 2] = value;
+                    pRgba[iAt + 3] = value;
+                }
+            }
         }
 
         public static byte[] build(int iSpriteSet)
@@ -191,15 +244,16 @@ namespace ContentBuilder
             pFile.writeByte(FONT_COUNT);
             for (int iFont = 0; iFont < FONT_COUNT; ++iFont)
             {
+                GlyphSize size = iFont == SMALL_FONT ? s_small : s_large;
                 pFile.writeByte((byte)iSpriteSet);
-                pFile.writeByte(LINE_HEIGHT);
+                pFile.writeByte((byte)size.m_iLineHeight);
                 pFile.writeByte((byte)getGlyphCount());
                 for (int i = 0; i < getGlyphCount(); ++i)
                 {
                     char c = (char)(FIRST + i);
                     pFile.writeShort(c);
-                    pFile.writeByte((byte)(c == ' ' ? 255 : i));
-                    pFile.writeByte(ADVANCE);
+                    pFile.writeByte((byte)(c == ' ' ? 255 : size.m_iFirstSprite + i));
+                    pFile.writeByte((byte)size.m_iAdvance);
                 }
             }
             return pFile.getBytes();

@@ -54,6 +54,10 @@ namespace Tests
 			Assert.Same(myRecords, m_game.Current);
 			Assert.True(Hidden(myRecords, "m_txtNoHighscores"));
 			Assert.Equal("Payout: $3,000", Field<itrUIObjectText>(myRecords, "m_pTxtPayoutLabel").getString());
+			// Rows are 20 pixels apart, so each project's row keeps to one line.
+			itrUIObjectText row = Field<System.Collections.Generic.List<itrUIObjectText>>(myRecords, "m_pProjectLabels")[0];
+			Assert.Equal("Project 1-1: $1,000, Grade A+", row.getString());
+			Assert.InRange(row.getRenderHeight(), 1, 20);
 
 			m_game.Press("m_btClearData");
 			Assert.Same(Manager.GenericPopupView, m_game.Current);
