@@ -163,6 +163,25 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// No two of the buttons overlap on the landscape screen, where a button's width runs
+		/// along the portrait Y axis and its height along X.
+		/// </summary>
+		private static void assertApart(itrHudView view, params string[] buttons)
+		{
+			for (int i = 0; i < buttons.Length; ++i)
+			{
+				for (int j = i + 1; j < buttons.Length; ++j)
+				{
+					itrUIObjectButton a = view.getButtonByName(elvevioHash.hashValue(buttons[i]));
+					itrUIObjectButton b = view.getButtonByName(elvevioHash.hashValue(buttons[j]));
+					Assert.False(a.getHidden() || b.getHidden());
+					Vector2 gap = a.getPosition() - b.getPosition();
+					Assert.True(Math.Abs(gap.X) >= (a.getDimensions().Y + b.getDimensions().Y) / 2 || Math.Abs(gap.Y) >= (a.getDimensions().X + b.getDimensions().X) / 2, buttons[i] + " overlaps " + buttons[j]);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Test and Keep Changes (editor menu) each refuse with their popup and stay in the
 		/// editor, without a level file.
 		/// </summary>
@@ -230,6 +249,11 @@ namespace Tests
 				assertRefused(ePopupType.POPUP_EDITOR_TEST_NOT_ENOUGH_CONCRETE, ePopupType.POPUP_EDITOR_SAVE_NOT_ENOUGH_CONCRETE);
 				Assert.False(FileIO.fileExists(LevelFile(ZONE, 0)));
 
+				// The menu's three buttons lie apart; Back closes it and stays in the editor.
+				TapHud(m_game, "m_btMenu");
+				assertApart(Manager.GenericPopupView, "m_btKeepChanges", "m_btDiscardChanges", "m_btCancel");
+				m_game.Press("m_btCancel");
+				Assert.Same(PhysicsView.getInstance(), m_game.Current);
 				TapHud(m_game, "m_btMenu");
 				m_game.Press("m_btDiscardChanges");
 				m_game.Press("m_btOk");
