@@ -36,8 +36,7 @@ namespace ContentBuilder
         private const char FIRST = ' ';
 
         /// <summary>
-        /// A glyph size: its sprites, the space between letters and lines, and where its cells
-        /// (the glyph and 1 transparent pixel around it) start in the texture.
+        /// A glyph size: its sprites and the space between letters and lines.
         /// </summary>
         private class GlyphSize
         {
@@ -45,13 +44,19 @@ namespace ContentBuilder
             public int m_iHeight;
             public int m_iAdvance;
             public int m_iLineHeight;
-            public int m_iTop;
-            public int m_iFirstSprite;
         }
 
-        // The small cells start below the large ones' six rows of 18 pixels.
-        private static readonly GlyphSize s_large = new GlyphSize { m_iWidth = 10, m_iHeight = 16, m_iAdvance = 12, m_iLineHeight = 20, m_iTop = 0, m_iFirstSprite = 0 };
-        private static readonly GlyphSize s_small = new GlyphSize { m_iWidth = 7, m_iHeight = 12, m_iAdvance = 8, m_iLineHeight = 14, m_iTop = 108, m_iFirstSprite = 95 };
+        /// <summary>
+        /// The large size, then the small one. Each size's sprites and cells (the glyph and 1
+        /// transparent pixel around it) follow those of the size before.
+        /// </summary>
+        private static readonly GlyphSize[] s_sizes =
+        {
+            new GlyphSize { m_iWidth = 10, m_iHeight = 16, m_iAdvance = 12, m_iLineHeight = 20 },
+            new GlyphSize { m_iWidth = 7, m_iHeight = 12, m_iAdvance = 8, m_iLineHeight = 14 },
+        };
+        private const int LARGE = 0;
+        private const int SMALL = 1;
 
         /// <summary>
         /// Characters ' ' to '~', five columns each, bit 0 the top row and bit 7 the bottom
@@ -162,8 +167,7 @@ namespace ContentBuilder
         }
 
         /// <summary>
-        /// The glyph sprite set: sprite i is character FIRST + i in large glyphs, sprite
-        /// s_small.m_iFirstSprite + i the same character in small glyphs.
+        /// The glyph sprite set: sprite getFirstSprite(size) + i is character FIRST + i.
         /// </summary>
         public static SpriteSets.SpriteSet getSpriteSet()
         {
@@ -171,34 +175,45 @@ namespace ContentBuilder
             set.m_szTexture = TEXTURE;
             set.m_iTextureWidth = TEXTURE_WIDTH;
             set.m_iTextureHeight = TEXTURE_HEIGHT;
-            foreach (GlyphSize size in new GlyphSize[] { s_large, s_small })
+            for (int iSize = 0; iSize < s_sizes.Length; ++iSize)
             {
                 for (int i = 0; i < getGlyphCount(); ++i)
                 {
-                    set.m_rects.Add(new int[] { getCellLeft(size, i), getCellTop(size, i), size.m_iWidth, size.m_iHeight });
+                    set.m_rects.Add(new int[] { getCellLeft(iSize, i), getCellTop(iSize, i), s_sizes[iSize].m_iWidth, s_sizes[iSize].m_iHeight });
                 }
             }
             return set;
         }
 
-        private static int getCellLeft(GlyphSize size, int i)
+        private static int getFirstSprite(int iSize)
         {
-            return (i % TEXTURE_COLUMNS) * (size.m_iWidth + 2) + 1;
+            return iSize * getGlyphCount();
         }
 
-        private static int getCellTop(GlyphSize size, int i)
+        private static int getCellLeft(int iSize, int i)
         {
-            return size.m_iTop + (i / TEXTURE_COLUMNS) * (size.m_iHeight + 2) + 1;
+            return (i % TEXTURE_COLUMNS) * (s_sizes[iSize].m_iWidth + 2) + 1;
+        }
+
+        private static int getCellTop(int iSize, int i)
+        {
+            int iRows = (getGlyphCount() + TEXTURE_COLUMNS - 1) / TEXTURE_COLUMNS;
+            int iTop = 0;
+            for (int iBefore = 0; iBefore < iSize; ++iBefore)
+            {
+                iTop += iRows * (s_sizes[iBefore].m_iHeight + 2);
+            }
+            return iTop + (i / TEXTURE_COLUMNS) * (s_sizes[iSize].m_iHeight + 2) + 1;
         }
 
         public static byte[] buildTexture()
         {
             byte[] pRgba = new byte[TEXTURE_WIDTH * TEXTURE_HEIGHT * 4];
-            foreach (GlyphSize size in new GlyphSize[] { s_large, s_small })
+            for (int iSize = 0; iSize < s_sizes.Length; ++iSize)
             {
                 for (int i = 0; i < getGlyphCount(); ++i)
                 {
-                    drawGlyph(pRgba, i, size);
+                    drawGlyph(pRgba, iSize, i);
                 }
             }
             return PngWriter.encode(TEXTURE_WIDTH, TEXTURE_HEIGHT, pRgba);
@@ -208,11 +223,12 @@ namespace ContentBuilder
         /// Each pixel is lit by the share of it that the table's dots cover, sampled 4x4 times, so
         /// the large size (two pixels a dot) is drawn sharp and the small one smoothed.
         /// </summary>
-        private static void drawGlyph(byte[] pRgba, int i, GlyphSize size)
+        private static void drawGlyph(byte[] pRgba, int iSize, int i)
         {
             const int SAMPLES = 4;
-            int iLeft = getCellLeft(size, i);
-            int iTop = getCellTop(size, i);
+            GlyphSize size = s_sizes[iSize];
+            int iLeft = getCellLeft(iSize, i);
+            int iTop = getCellTop(iSize, i);
             for (int x = 0; x < size.m_iWidth; ++x)
             {
                 for (int y = 0; y < size.m_iHeight; ++y)
@@ -244,7 +260,8 @@ namespace ContentBuilder
             pFile.writeByte(FONT_COUNT);
             for (int iFont = 0; iFont < FONT_COUNT; ++iFont)
             {
-                GlyphSize size = iFont == SMALL_FONT ? s_small : s_large;
+                int iSize = iFont == SMALL_FONT ? SMALL : LARGE;
+                GlyphSize size = s_sizes[iSize];
                 pFile.writeByte((byte)iSpriteSet);
                 pFile.writeByte((byte)size.m_iLineHeight);
                 pFile.writeByte((byte)getGlyphCount());
@@ -252,7 +269,7 @@ namespace ContentBuilder
                 {
                     char c = (char)(FIRST + i);
                     pFile.writeShort(c);
-                    pFile.writeByte((byte)(c == ' ' ? 255 : size.m_iFirstSprite + i));
+                    pFile.writeByte((byte)(c == ' ' ? 255 : getFirstSprite(iSize) + i));
                     pFile.writeByte((byte)size.m_iAdvance);
                 }
             }
