@@ -219,7 +219,15 @@ namespace Implode
 		public void cancelDownload(uint downLoadId)
 		{
             if (m_pActiveDownloads.ContainsKey(downLoadId))
+            {
+                AsyncDownload pDownload = m_pActiveDownloads[downLoadId];
+                if (pDownload != null && pDownload.m_pConnection != null)
+                {
+                    pDownload.m_pConnection.cancel();
+                    pDownload.m_pConnection = null;
+                }
                 notifyComplete(downLoadId);
+            }
 			else
 				m_pQueuedDownloads.Remove(downLoadId);
 		}
