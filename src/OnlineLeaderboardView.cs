@@ -792,6 +792,7 @@ namespace Implode
 				        LeaderboardReader pLeaderboard = LeaderboardReader.EndRead(pResult);
 				        pView.m_pWorldwideLeaderboard = pLeaderboard;
 				        pView.m_pLeaderboardEntries = pLeaderboard.Entries;
+				        pView.m_iScoreOffset = pLeaderboard.PageStart;
 			        }
 		        }
 

@@ -30,6 +30,11 @@ namespace Microsoft.Xna.Framework.GamerServices
             get { return m_pEntries; }
         }
 
+        public int PageStart
+        {
+            get { return m_iPageStart; }
+        }
+
         public bool CanPageUp
         {
             get { return m_iPageStart > 0; }
