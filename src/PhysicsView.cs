@@ -73,11 +73,10 @@ namespace Implode
         //Touch Vars
         float m_fAccelRotation = 0.0f;
         /// <summary>
-        /// Difference in DateTime ticks (100 ns units) between the last press or move and the
-        /// release, held as a float.
+        /// Seconds between the last press or move and the release.
         /// </summary>
         float m_fTouchTimeStampDiff = 0.0f;
-        float m_fTouchPrevTimeStamp = 0.0f;
+        long m_lTouchPrevTicks = 0;
 
         public PhysicsView()
         {
@@ -251,7 +250,7 @@ namespace Implode
 
                         // Stored as ticks, and the release handler subtracts this from its own
                         // tick count.
-                        m_fTouchPrevTimeStamp = DateTime.Now.Ticks;
+                        m_lTouchPrevTicks = DateTime.Now.Ticks;
 
                         // The game manager always gets the press, with a flag telling whether the
                         // HUD or the level already handled it.
@@ -300,7 +299,7 @@ namespace Implode
                     {
                         Vector2 pos = touch.Position;
                         
-                        m_fTouchPrevTimeStamp = DateTime.Now.Ticks;
+                        m_lTouchPrevTicks = DateTime.Now.Ticks;
 
                         Vector2 viewPos = ConvertScreenToView((MainApp.getInstance.getActualScreenWidth() - pos.Y), (pos.X));
                         m_pCurrentLevel.MouseMove(viewPos, touch);
@@ -350,7 +349,7 @@ namespace Implode
                     {
                         Vector2 pos = touch.Position;
 
-                        m_fTouchTimeStampDiff = DateTime.Now.Ticks - m_fTouchPrevTimeStamp;
+                        m_fTouchTimeStampDiff = (float)TimeSpan.FromTicks(DateTime.Now.Ticks - m_lTouchPrevTicks).TotalSeconds;
 
                         Vector2 viewPos = ConvertScreenToView((MainApp.getInstance.getActualScreenWidth() - pos.Y), Convert.ToSingle((pos.X)));
                         m_pCurrentLevel.MouseUp(viewPos, touch);
