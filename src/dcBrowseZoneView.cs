@@ -310,6 +310,7 @@ namespace Implode
             view.m_pImageDownloadManager = AsyncDownloadMgr.createInstance(3, 10);
             view.m_pZoneDownloadIds = new List<ZoneInfo>(5);
             view.m_pImageDownloadInfo = new List<ImageDownloadInfo>(10);
+            view.loadDownloadCount();
             // The list spinner starts centred on screen. LoadData moves it onto the download
             // background.
             view.m_pActivity = itrUIObjectActivityIndicator.createInstance(new Vector2(40f, 40f), new Vector2(MainApp.getInstance.getActualScreenWidthHalf(), MainApp.getInstance.getActualScreenHeightHalf()), view);
@@ -348,10 +349,10 @@ namespace Implode
                             FileIO.createDirectory("img_cache");
                         }
                         string str2 = path;
-                        // The cache file name uses only the level id, not the zone. That is why
-                        // requestDownloadList and close wipe img_cache, so images from another
-                        // list are not reused.
-                        object obj2 = str2 + "\\iphone" + info.m_iLevelId + ".png";
+                        // The cache file name uses the zone index and the level id. Zone indexes
+                        // belong to one list, which is why requestDownloadList and close wipe
+                        // img_cache, so images from another list are not reused.
+                        object obj2 = str2 + "\\iphone" + info.m_iZoneIndex + "_" + info.m_iLevelId + ".png";
                         if (data != null)
                         {
                             FileIO mio = FileIO.createInstance((uint) data.Length, (string) obj2);
@@ -819,7 +820,7 @@ namespace Implode
                 {
                     string path = "img_cache\\";
                     string str2 = path;
-                    object obj2 = str2 + "iphone" + levelDisplayed + ".png";
+                    object obj2 = str2 + "iphone" + zoneDisplayed + "_" + levelDisplayed + ".png";
                     pPreviewImgView.setImage(itlTexture.createInstance((string) obj2), 0xff, 0xff);
                     // HasTexture is the test for a cache hit. A missing file is expected to leave
                     // the image without a texture.
@@ -1286,7 +1287,7 @@ namespace Implode
                         // example by a category change. The pending entry is therefore matched to
                         // a row by creator and name rather than by index. num stays -1 when the
                         // zone is no longer listed.
-                        for (int j = 0; j < this.m_pZoneInfoList.Count; j++)
+                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
                             info2 = this.m_pZoneInfoList[j];
                             if ((info.m_sName == info2.m_sName) && (info.m_sCreator == info2.m_sCreator))
@@ -1383,16 +1384,16 @@ namespace Implode
                             request = null;
                             this.m_pZoneDownloadIds.Remove(info);
                             this.onDownloadComplete(num);
+                            // The counter stops at 5 and is written to disk only while it is still rising,
+                            // so it is never saved past 5.
+                            if (this.m_iAchvDownloadsCount < 5)
+                            {
+                                this.m_iAchvDownloadsCount++;
+                                this.saveDownloadCount();
+                            }
                         }
                     }
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
-                    // The counter stops at 5 and is written to disk only while it is still rising,
-                    // so it is never saved past 5.
-                    if (this.m_iAchvDownloadsCount < 5)
-                    {
-                        this.m_iAchvDownloadsCount++;
-                        this.saveDownloadCount();
-                    }
                     return;
                 }
                 // For these codes, a failure, a retry with no attempts left (-402, -401) and
@@ -1417,7 +1418,7 @@ namespace Implode
                     if (info11 != null)
                     {
                         ZoneInfo info12 = null;
-                        for (int num12 = 0; num12 < this.m_pZoneInfoList.Count; num12++)
+                        for (int num12 = 0; (this.m_pZoneInfoList != null) && (num12 < this.m_pZoneInfoList.Count); num12++)
                         {
                             info12 = this.m_pZoneInfoList[num12];
                             if ((info11.m_sName == info12.m_sName) && (info11.m_sCreator == info12.m_sCreator))
@@ -1489,7 +1490,7 @@ namespace Implode
                     if (info13 != null)
                     {
                         ZoneInfo info14 = null;
-                        for (int num17 = 0; num17 < this.m_pZoneInfoList.Count; num17++)
+                        for (int num17 = 0; (this.m_pZoneInfoList != null) && (num17 < this.m_pZoneInfoList.Count); num17++)
                         {
                             info14 = this.m_pZoneInfoList[num17];
                             if ((info13.m_sName == info14.m_sName) && (info13.m_sCreator == info14.m_sCreator))
@@ -1529,7 +1530,7 @@ namespace Implode
                     if (info2 != null)
                     {
                         ZoneInfo info3 = null;
-                        for (int num8 = 0; num8 < this.m_pZoneInfoList.Count; num8++)
+                        for (int num8 = 0; (this.m_pZoneInfoList != null) && (num8 < this.m_pZoneInfoList.Count); num8++)
                         {
                             info3 = this.m_pZoneInfoList[num8];
                             if ((info2.m_sName == info3.m_sName) && (info2.m_sCreator == info3.m_sCreator))
@@ -1575,7 +1576,7 @@ namespace Implode
                         if (info4 != null)
                         {
                             ZoneInfo info5 = null;
-                            for (int num13 = 0; num13 < this.m_pZoneInfoList.Count; num13++)
+                            for (int num13 = 0; (this.m_pZoneInfoList != null) && (num13 < this.m_pZoneInfoList.Count); num13++)
                             {
                                 info5 = this.m_pZoneInfoList[num13];
                                 if ((info4.m_sName == info5.m_sName) && (info4.m_sCreator == info5.m_sCreator))
@@ -1621,7 +1622,7 @@ namespace Implode
                         if (info15 != null)
                         {
                             ZoneInfo info16 = null;
-                            for (int num20 = 0; num20 < this.m_pZoneInfoList.Count; num20++)
+                            for (int num20 = 0; (this.m_pZoneInfoList != null) && (num20 < this.m_pZoneInfoList.Count); num20++)
                             {
                                 info16 = this.m_pZoneInfoList[num20];
                                 if ((info15.m_sName == info16.m_sName) && (info15.m_sCreator == info16.m_sCreator))
@@ -1676,7 +1677,7 @@ namespace Implode
                     if (info9 != null)
                     {
                         ZoneInfo info10 = null;
-                        for (int num14 = 0; num14 < this.m_pZoneInfoList.Count; num14++)
+                        for (int num14 = 0; (this.m_pZoneInfoList != null) && (num14 < this.m_pZoneInfoList.Count); num14++)
                         {
                             info10 = this.m_pZoneInfoList[num14];
                             if ((info9.m_sName == info10.m_sName) && (info9.m_sCreator == info10.m_sCreator))

@@ -499,11 +499,12 @@ namespace Implode
 		}
 
         /// <summary>
-        /// Only the browse list shows download state. Other modes ignore it.
+        /// Only the browse list shows download state. Other modes ignore it, and so does an index
+        /// of -1, a zone no longer listed.
         /// </summary>
         public void downloadComplete(int iIndex)
 		{
-			if (m_iTableViewType != eZoneTableViewType.ZONE_TABLEVIEW_TYPE_BROWSE)
+			if (m_iTableViewType != eZoneTableViewType.ZONE_TABLEVIEW_TYPE_BROWSE || iIndex < 0)
 			{
 				return;
 			}
