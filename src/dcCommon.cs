@@ -3581,7 +3581,8 @@ namespace Implode
 
             // Every other polygon fixture of the original body, such as an existing end cap, moves
             // to the nearer new piece along the frame's long axis. The first such fixture goes to
-            // the first piece, and the rest go to the second.
+            // the first piece, and the rest go to the second. After a single cut, one that is nearer
+            // the cut than the new piece stays on the original body.
             for (; pCompareFixture != null; pCompareFixture = pCompareFixture.GetNext())
             {
                 // Inits.
@@ -3604,10 +3605,11 @@ namespace Implode
                     //first, find the shape that's being compared: we need to know the extents of the current base body against extents of the detached body(ies)
                     //if it's one of the two that was created by the split, then block the end-caps in that direction
                     dist = otherBody.GetWorldPoint(((PolygonShape)deciderShape)._centroid).X - newBody.GetWorldPoint(((PolygonShape)pNewFixture.GetShape())._centroid).X;
-                    // This reads newBody2 and pNewFixture2, which exist only after a double cut.
-                    dist2 = otherBody.GetWorldPoint(((PolygonShape)deciderShape)._centroid).X - newBody2.GetWorldPoint(((PolygonShape)pNewFixture2.GetShape())._centroid).X;
+                    // newBody2 and pNewFixture2 exist only after a double cut; after a single cut dist2 is
+                    // measured to the centre of the cut.
+                    dist2 = otherBody.GetWorldPoint(((PolygonShape)deciderShape)._centroid).X - (newBody2 != null ? newBody2.GetWorldPoint(((PolygonShape)pNewFixture2.GetShape())._centroid).X : otherBody.GetWorldPoint(poly._centroid + vCutOffset).X);
 
-                    if (!bAddedEndPiece && Math.Abs(dist) < Math.Abs(dist2))
+                    if ((!bAddedEndPiece || newBody2 == null) && Math.Abs(dist) < Math.Abs(dist2))
                     {
                         iBodyCount = 1;
                         pAttachBody = newBody;
@@ -3623,9 +3625,9 @@ namespace Implode
                 else
                 {
                     dist = otherBody.GetWorldPoint(((PolygonShape)deciderShape)._centroid).Y - newBody.GetWorldPoint(((PolygonShape)pNewFixture.GetShape())._centroid).Y;
-                    dist2 = otherBody.GetWorldPoint(((PolygonShape)deciderShape)._centroid).Y - newBody2.GetWorldPoint(((PolygonShape)pNewFixture2.GetShape())._centroid).Y;
+                    dist2 = otherBody.GetWorldPoint(((PolygonShape)deciderShape)._centroid).Y - (newBody2 != null ? newBody2.GetWorldPoint(((PolygonShape)pNewFixture2.GetShape())._centroid).Y : otherBody.GetWorldPoint(poly._centroid + vCutOffset).Y);
 
-                    if (!bAddedEndPiece && Math.Abs(dist) < Math.Abs(dist2))
+                    if ((!bAddedEndPiece || newBody2 == null) && Math.Abs(dist) < Math.Abs(dist2))
                     {
                         iBodyCount = 1;
                         pAttachBody = newBody;
@@ -3637,6 +3639,11 @@ namespace Implode
                         pAttachBody = newBody2;
                         vCompareVertex = vNewPolyCorner;
                     }
+                }
+
+                if (pAttachBody == null)
+                {
+                    continue;
                 }
 
                 //cap left of this body, there will always be two independent caps in most cases (the only exception, I believe, is if the two bodies are the same width
@@ -4505,6 +4512,7 @@ namespace Implode
                     if (material != null && material.Density != 0.0f)
                     {
                         //move up to the current body
+                        otherBody = prevBody;
                         while (otherBody != null && otherBody != currBody)
                         {
                             otherBody = otherBody.GetNext();
