@@ -11,6 +11,7 @@ namespace Implode
 		private int m_iWidth, m_iHeight;
 		private float m_fScale = 1.0f;
 		private itrUIObjectImage m_pOverlay;
+		private Microsoft.Xna.Framework.Graphics.Texture2D m_pSubTexture;
 		protected Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture[] m_renderVertexData = new Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture[6];
 		protected Microsoft.Xna.Framework.Vector2[] m_localVertices = new Microsoft.Xna.Framework.Vector2[6];
 
@@ -151,8 +152,14 @@ namespace Implode
 			int width = m_iWidth;
 			int height = m_iHeight;
 
-            // A new texture is made on every frame, sized to the crop.
-            Microsoft.Xna.Framework.Graphics.Texture2D subTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(device, width, height);
+            // The crop texture is kept and only made again when the crop size changes.
+            if (m_pSubTexture == null || m_pSubTexture.Width != width || m_pSubTexture.Height != height)
+            {
+                if (m_pSubTexture != null)
+                    m_pSubTexture.Dispose();
+                m_pSubTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(device, width, height);
+            }
+            Microsoft.Xna.Framework.Graphics.Texture2D subTexture = m_pSubTexture;
             renderTarget.GetData(0, new Microsoft.Xna.Framework.Rectangle(m_iPosX, m_iPosY, width, height), data, 0, width * height);
 			subTexture.SetData(data, 0, width * height);
 
