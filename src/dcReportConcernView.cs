@@ -74,8 +74,8 @@ namespace Implode
                     genericPopupView = syveTiaManager.getInstance().GenericPopupView;
                     if (genericPopupView != null)
                     {
-                        genericPopupView.setPopupType(ePopupType.POPUP_SUCCESS);
-                        genericPopupView.m_pCallback = this;
+                        genericPopupView.setPopupType(ePopupType.POPUP_FAILED);
+                        genericPopupView.m_pCallback = null;
                         ViewManager.getInstance().pushView(genericPopupView, false);
                     }
                     break;
