@@ -336,7 +336,7 @@ namespace Implode
 						}
 						break;
 					case dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD:
-						if (pView.m_iZoneDisplayed > syveTiaManager.getInstance().ZoneManager.getNumZones(dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED))
+						if (pView.m_iZoneDisplayed >= syveTiaManager.getInstance().ZoneManager.getNumZones(dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED))
 						{
 							pView.m_iZoneDisplayed = 1;
 							syveTiaManager.getInstance().GetCommon().CustomLevelType = dcCommon.eLevelType.LEVEL_TYPE_CUSTOM;
