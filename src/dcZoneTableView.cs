@@ -726,8 +726,7 @@ namespace Implode
 					// Built-in zones are passed 1-based, with -1 as the section.
 					m_pZoneDelegate.zonePressed(iRow+1, -1);
 
-                    dcZoneTableViewCell pCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iRow, iSection);
-					pCell.setShouldHighlight(true);
+                    dcZoneTableViewCell pCell = null;
 
                     if ((iCurrentDisplayed - 1) != -1)
                     {
@@ -737,6 +736,9 @@ namespace Implode
                     {
                         pCell.setShouldHighlight(false);
                     }
+
+                    pCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iRow, iSection);
+					pCell.setShouldHighlight(true);
 					
 					break;
                 case (eZoneTableViewType.ZONE_TABLEVIEW_TYPE_CUSTOM):
