@@ -240,7 +240,7 @@ namespace Implode
 
         /// <summary>
         /// Loads any set, global or level-specific, or returns the cached texture. A null result
-        /// from createInstance is not checked before bind.
+        /// from createInstance is returned as null without binding.
         /// </summary>
         public itlTexture loadTexture(int iSpriteSet)
         {
@@ -251,6 +251,10 @@ namespace Implode
                     return m_pTextureList[iSpriteSet];
                 }
                 m_pTextureList[iSpriteSet] = itlTexture.createInstance(m_aSpriteSets[iSpriteSet].m_iFileHash, m_pArchiveFilename, m_aSpriteSets[iSpriteSet].m_bCompressed);
+                if (m_pTextureList[iSpriteSet] == null)
+                {
+                    return null;
+                }
                 m_pTextureList[iSpriteSet].bind();
 
                 if (!m_bClampU[iSpriteSet])
@@ -289,6 +293,10 @@ namespace Implode
 				if( !m_aSpriteSets[iIndex].isLevelSpecific() && m_pTextureList[iIndex] == null)
 				{
 					m_pTextureList[iIndex] = itlTexture.createInstance(m_aSpriteSets[iIndex].m_iFileHash, m_pArchiveFilename, m_aSpriteSets[iIndex].m_bCompressed);
+					if (m_pTextureList[iIndex] == null)
+					{
+						continue;
+					}
 					m_pTextureList[iIndex].bind();
 
 					if (!m_bClampU[iIndex])
