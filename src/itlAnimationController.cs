@@ -139,10 +139,9 @@ namespace Implode
 
         public void SetActiveAnimation(int iActiveAnimation)
         {
-            // The test passes unless both values are -1, so a repeated request for the same
-            // animation still restarts it from frame 0 and overwrites the remembered previous
-            // animation.
-            if (iActiveAnimation != -1 || m_iActiveAnimation != iActiveAnimation)
+            // Requests for -1 or for the animation already active are ignored, so the active
+            // animation keeps its frame and the remembered previous animation is kept.
+            if (iActiveAnimation != -1 && m_iActiveAnimation != iActiveAnimation)
             {
                 m_iLastActiveAnimation = m_iActiveAnimation;
                 m_iActiveAnimation = iActiveAnimation;
@@ -405,7 +404,7 @@ namespace Implode
             elvevioAnimationLibrary pAnimationLibrary = EngineManager.Instance.GetAnimationLibrary();
             elvevioAnimationData pAnimationData = pAnimationLibrary.getAnimation(m_iAnimationSetId, (byte)activeAnimation.ActiveAnimation());
             activeAnimation.setFrameDuration(activeAnimation.FrameDuration() + iElapsedTime);
-            while (activeAnimation.FrameDuration() > pAnimationData.getDuration(activeAnimation.Frame()))
+            while (!activeAnimation.ChangedAnimation() && activeAnimation.FrameDuration() > pAnimationData.getDuration(activeAnimation.Frame()))
             {
                 if (bReverse)
                 {
