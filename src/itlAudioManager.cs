@@ -274,7 +274,7 @@ namespace Implode
         }
 
         /// <summary>
-        /// No active or null check here, so stopping a sound that never loaded throws.
+        /// Stopping a sound that never loaded does nothing.
         /// </summary>
         public void StopSound(int iSound)
         {
@@ -282,7 +282,8 @@ namespace Implode
                 return;
 
             AudioObject pSoundObject = m_lAudioObjects[iSound];
-            pSoundObject.m_pSoundEffectInstance.Stop();
+            if (pSoundObject.m_pSoundEffectInstance != null)
+                pSoundObject.m_pSoundEffectInstance.Stop();
         }
 
         public void StopAllSounds()
@@ -358,8 +359,8 @@ namespace Implode
 
                 //Load the new music
                 AudioObject pSoundObject = m_lAudioObjects[iSound];
-                loadMusic(pSoundObject.getFilename());
                 m_iCurrentMusicId = iSound;
+                loadMusic(pSoundObject.getFilename());
                 // The track is played again here after loadMusic already started it; Play on a
                 // playing instance has no further effect.
                 if (m_iCurrentMusicId > 0 && m_iCurrentMusicId < m_lAudioObjects.Count)
@@ -632,7 +633,7 @@ namespace Implode
                             pObject = m_lAudioObjects[i];
                             if (pObject.m_bActive)
                             {
-                                bIsPlaying = IsSoundPlaying(i);
+                                bIsPlaying = pObject.m_pSoundEffectInstance != null && pObject.m_pSoundEffectInstance.State == SoundState.Playing;
                                 if (bIsPlaying)
                                     StopSound(i);
                             }
