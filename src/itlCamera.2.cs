@@ -727,7 +727,7 @@ namespace Implode
 
                 // When the time left is no more than one step, the move would reach or overshoot,
                 // so the result snaps to the target instead.
-                if (fDifScalar >= fMoveScalar)
+                if (iTimeLeft > 0 && fDifScalar >= fMoveScalar)
                 {
                     vDirection.Normalize();
                     vDirection.X = vDirection.X * fMoveScalar;
