@@ -82,10 +82,11 @@ namespace Implode
             //create each of the graphic types in the list
             itlRenderObject.eRenderObjType myRenderObjType;
 
-            // An unknown render type reaches no case and leaves pCurGraph unchanged, so the
-            // previous object (or null for the first) is added again.
+            // An unknown render type reaches no case and leaves pCurGraph null, so nothing
+            // is added for that entry.
             for( int iGraphIndex = 0; iGraphIndex < iNumGraphics; iGraphIndex++ )
             {
+                pCurGraph = null;
                 //<GIN_TEXTURETYPE>
                 myRenderObjType = (itlRenderObject.eRenderObjType)pFile.readInt();
                 switch( myRenderObjType )
@@ -98,7 +99,10 @@ namespace Implode
                         break;
                 }
                 //append it to the list
-                AddRenderObject( pCurGraph, pLevel );
+                if( pCurGraph != null )
+                {
+                    AddRenderObject( pCurGraph, pLevel );
+                }
             }
 
             // Buckets are built by scanning objects in file order. A new bucket starts only when
