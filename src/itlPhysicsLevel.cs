@@ -1994,15 +1994,11 @@ namespace Implode
 			float fDistDiff						= Vector2.Distance( p, m_vLastMousePos );
 
             #region Check to fill in gap between mouse positions.  Implemented more accuracy
-            // Moves longer than 13.5 units also sample one extra point. It is offset by half the
-            // distance on both axes from the smaller corner, e.g. from (0,0) to (20,0) it samples
-            // (10,10).
+            // Moves longer than 13.5 units also sample one extra point. It is the midpoint between
+            // the two positions, e.g. from (0,0) to (20,0) it samples (10,0).
             if ( fDistDiff > m_fMaxDragDistDiff )
 			{
-                float fHalfDistDiff                 = fDistDiff / 2.0f;
-                float fMinX                         = Math.Min( p.X, m_vLastMousePos.X );
-                float fMinY                         = Math.Min( p.Y, m_vLastMousePos.Y );
-                Vector2 halfPos                     = new Vector2( fMinX + fHalfDistDiff, fMinY + fHalfDistDiff );
+                Vector2 halfPos                     = ( p + m_vLastMousePos ) / 2.0f;
 
                 GetShapes( halfPos, ref m_pListOfPressDownShapes );
 
