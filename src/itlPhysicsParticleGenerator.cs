@@ -230,8 +230,12 @@ namespace Implode
 				}
 
 				// The shape index is read for every entry, including basic types that add no
-				// object, to stay in step with the file.
-				pGenerator.m_lRenderObjShapeIndex.Add((int)pFile.readInt());
+				// object, to stay in step with the file; it is kept only for entries that add one.
+				int iShapeIndex = (int)pFile.readInt();
+				if (eType == itlRenderObject.eRenderObjType.eRenderObjType_QUAD)
+				{
+					pGenerator.m_lRenderObjShapeIndex.Add(iShapeIndex);
+				}
 			}
 
 			int iActorCount = pFile.readShort();
@@ -411,6 +415,11 @@ namespace Implode
 			for (int iCounter2 = 0; iCounter2 < iActorCount; iCounter2++)
 			{
 				itlAiActor pActor = m_pListOfActors[iCounter2];
+				if (pActor == null)
+				{
+					iRenderObjectIndex++;
+					continue;
+				}
 				itlAiActor pNewActor = (itlAiActor)pActor.Copy();
 
 				m_pLevel.GetActorManager().RegisterActor(pNewActor, true);
