@@ -155,6 +155,12 @@ namespace Implode
           if (pBody != null)
           {
             shapes[iShapeIndex].GetShape().ComputeAABB(out shapeBounds, ref pBody._xf);
+            if (shapeBounds.lowerBound.X <= aabb.upperBound.X && shapeBounds.upperBound.X >= aabb.lowerBound.X &&
+                shapeBounds.lowerBound.Y <= aabb.upperBound.Y && shapeBounds.upperBound.Y >= aabb.lowerBound.Y &&
+                !m_pListOfBodies.Contains(pBody))
+            {
+              m_pListOfBodies.Add(pBody);
+            }
           }
         }
       }
