@@ -1020,7 +1020,13 @@ namespace Implode
 			        // The contact normal points from fixture A to fixture B. When the sensor is
 			        // not A the normal is flipped so the push keeps the same direction relative to
 			        // the sensor.
-			        Vector2 vDir = pPoint != null ? pPoint._manifold._localNormal : Vector2.Zero;
+			        Vector2 vDir = Vector2.Zero;
+			        if ( pPoint != null )
+			        {
+				        WorldManifold worldManifold;
+				        pPoint.GetWorldManifold(out worldManifold);
+				        vDir = worldManifold._normal;
+			        }
 			        vDir *= fForce;
 			        if ( sensorBody != null && pOtherBodies != null && pPoint != null )
 			        {
@@ -1606,19 +1612,23 @@ namespace Implode
 				    // where the scan wraps.
 				    if ( i+1 ==itlSensorContactListener.k_maxSensorContacts )
 				    {
-					    i = 0;
-				    }
-				    else
-				    {
-					    if ( i+1 == iTimedSensorActionLastIndex)
+					    if ( iTimedSensorActionLastIndex == 0 )
 					    {
 						    return;
 					    }
+					    i = -1;
+				    }
+				    else
+				    {
 					    pTAction = pLevel.ListOfTimedSensorActions[i];
 					    if ( !pTAction.Active )
 					    {
 						    iTimedSensorActionLastIndex = i;
 						    break;
+					    }
+					    if ( i+1 == iTimedSensorActionLastIndex)
+					    {
+						    return;
 					    }
 				    }
 			    }
