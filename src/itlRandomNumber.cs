@@ -16,8 +16,8 @@ namespace Implode
 		    // Linear congruential step; the int arithmetic wraps on overflow without error in the
 		    // default unchecked context.
 		    this.m_iSeed = (int)this.m_iSeed * 1103515245 + 12345;
-		    // Math.Abs throws OverflowException if the seed ever becomes int.MinValue.
-		    return Math.Abs(this.m_iSeed);
+		    // Math.Abs throws OverflowException for int.MinValue, so that seed maps to int.MaxValue.
+		    return this.m_iSeed == int.MinValue ? int.MaxValue : Math.Abs(this.m_iSeed);
 	    }
 
         // random float at high speed!
