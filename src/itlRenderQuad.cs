@@ -82,6 +82,8 @@ namespace Implode
             m_fV1 = copy.m_fV1;
             m_fV2 = copy.m_fV2;
 
+            m_renderType = copy.m_renderType;
+
             m_rMaterial = new itlRenderMaterial(copy.m_rMaterial);
             m_rMesh = new itlRenderMesh(copy.m_rMesh);
 
@@ -216,6 +218,7 @@ namespace Implode
 
         public override void CommandModifyTexture(byte iSetId, byte iId, bool bAnimated, bool bUpdateBucket)
         {
+            bool bWasAnimated = m_rMaterial.m_bAnimated;
             m_rMaterial.m_bAnimated = bAnimated;
             if (bAnimated == true)
             {
@@ -223,7 +226,7 @@ namespace Implode
                 {
                     m_rMaterial.m_pAnimationInfo = itlAnimationInfo.createInstance(EngineManager.Instance.GetAnimationLibrary());
                 }
-                else if (m_rMaterial.m_bAnimated == true && m_rMaterial.m_pAnimationInfo.m_iAnimationSetId == iSetId && m_rMaterial.m_pAnimationInfo.m_iAnimationId == iId)
+                else if (bWasAnimated == true && m_rMaterial.m_pAnimationInfo.m_iAnimationSetId == iSetId && m_rMaterial.m_pAnimationInfo.m_iAnimationId == iId)
                 {
                     return;
                 }
@@ -233,7 +236,7 @@ namespace Implode
             }
             else
             {
-                if (m_rMaterial.m_bAnimated == false && m_rMaterial.m_iSpriteSet == iSetId && m_rMaterial.m_iSpriteId == iId)
+                if (bWasAnimated == false && m_rMaterial.m_iSpriteSet == iSetId && m_rMaterial.m_iSpriteId == iId)
                 {
                     return;
                 }
