@@ -152,9 +152,9 @@ namespace Implode
             Fixture shape1 = point._fixtureA;
             Fixture shape2 = point._fixtureB;
 
-            // Only a pair stored in the order (A, B) is updated; a pair that was stored swapped
-            // because B was the sensor is not found.
-            itlSensorContact rContact = GetSensorContact(shape1, shape2);
+            // A pair stored in the order (A, B) is looked up first; otherwise a pair that was stored
+            // swapped because B was the sensor is used.
+            itlSensorContact rContact = GetSensorContact(shape1, shape2) ?? GetSensorContact(shape2, shape1);
 
             if (rContact != null)
             {
@@ -234,25 +234,29 @@ namespace Implode
                 //If end of array, go to top
                 if (i + 1 == k_maxSensorContacts)
                 {
-                    // The loop's i++ moves straight on to index 1, so slot 0 and the last slot are
-                    // never checked on the way round.
-                    i = 0;
+                    // The last slot is never handed out. The scan goes on at slot 0, unless it
+                    // started there and so has seen every slot.
+                    if (iLastIndex == 0)
+                    {
+                        return null;
+                    }
+                    i = -1;
                 }
                 else
                 {
-                    //Ensure that array is looped fully, so stop at last position change
-                    if (i + 1 == iLastIndex)
-                    {
-                        //Exit
-                        return null;
-                    }
-
                     itlSensorContact rCur = ((itlPhysicsLevel)test).ListOfSensorContacts[i];
 
                     if (rCur.Active == false)
                     {
                         iLastIndex = i;
                         return rCur;
+                    }
+
+                    //Ensure that array is looped fully, so stop at last position change
+                    if (i + 1 == iLastIndex)
+                    {
+                        //Exit
+                        return null;
                     }
                 }
             }
