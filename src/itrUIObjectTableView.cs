@@ -305,8 +305,8 @@ namespace Implode
                     fHeight += m_pDelegate.heightForRowAtIndexPath(j, i);
 
                     // Accumulation stops early when the remaining content past this offset is
-                    // shorter than m_vDimensions.X, so the list does not scroll past its end.
-                    if (m_vContentSize.X - fHeight < m_vDimensions.X)
+                    // shorter than m_vDimensions.Y, the visible length along the list.
+                    if (m_vContentSize.X - fHeight < m_vDimensions.Y)
                     {
                         bExit = true;
                         break;
