@@ -108,5 +108,51 @@ namespace Tests
 				Console.SetIn(console);
 			}
 		}
+
+		/// <summary>
+		/// Next on the last downloaded zone goes round to the first custom zone.
+		/// </summary>
+		[Fact]
+		public void NextOnTheLastDownloadedZoneGoesBackToTheCustomZones()
+		{
+			Screens.ToMainMenu(m_game);
+			Guide.IsTrialMode = false;
+			dcZoneManager zones = Manager.ZoneManager;
+			bool bAddedCustom = zones.getNumZones(dcCustomZone.eZoneType.ZONE_TYPE_CUSTOM) == 0;
+			if (bAddedCustom)
+			{
+				zones.addZone("Zone Wrap", "Player");
+			}
+			dcCustomZone pDownloaded = dcCustomZone.createInstance("Wrap", "Demo", dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
+			pDownloaded.addNewLevel(0);
+			zones.addDownloadedZone(pDownloaded);
+			dcCommon common = Manager.GetCommon();
+			try
+			{
+				m_game.Press("m_btPlayCustom");
+				for (int i = 0; i < 20 && common.CustomLevelType != dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD; ++i)
+				{
+					m_game.Press("m_btNextZone");
+				}
+				Assert.Equal(0, Manager.ProjectSelect.getZoneDisplayed());
+				for (int i = 0; i < zones.getNumZones(dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED); ++i)
+				{
+					m_game.Press("m_btNextZone");
+				}
+				Assert.Equal(dcCommon.eLevelType.LEVEL_TYPE_CUSTOM, common.CustomLevelType);
+				Assert.Equal(1, Manager.ProjectSelect.getZoneDisplayed());
+				Assert.Same(Manager.ProjectSelect, m_game.Current);
+				Screens.ToMainMenu(m_game);
+			}
+			finally
+			{
+				Guide.IsTrialMode = true;
+				zones.deleteZone(zones.getZoneIndex("Demo", "Wrap", dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED), dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
+				if (bAddedCustom)
+				{
+					zones.deleteZone(zones.getZoneIndex("Player", "Zone Wrap"));
+				}
+			}
+		}
 	}
 }

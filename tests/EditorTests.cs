@@ -163,6 +163,54 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A bomb's cut flush with one end of a 16 frame spiked at both ends (a single cut) leaves
+		/// one new piece, which keeps the far spike and not the one that lay beyond the cut.
+		/// </summary>
+		[Fact]
+		public void ACutAtASpikedEndOfAFrameLeavesOnePiece()
+		{
+			const string ZONE = "Zone Spike";
+			Screens.ToMainMenu(m_game);
+			TextReader console = Console.In;
+			Guide.IsTrialMode = false;
+			try
+			{
+				OpenOnNewZone(m_game, ZONE);
+				Editor.Drag(m_game, new Vector2(-8, 10), new Vector2(8, 10));
+				dcLeFrame frame = LE.GetFrameList()[0];
+				frame.ChangeLeftEdge(dcLeFrame.eEdges.EDGE_SPIKE);
+				frame.ChangeRightEdge(dcLeFrame.eEdges.EDGE_SPIKE);
+				Box2D.XNA.Body body = frame.GetBody();
+				Box2D.XNA.Body first = body._world.GetBodyList();
+
+				Assert.True(Manager.GetCommon().bombSubtraction(PhysicsView.getInstance().m_pCurrentLevel, body, 2.5f, 2.0f, new Vector2(1.25f - 8, 0), Manager.ListOfRenderObjects));
+				Box2D.XNA.Body piece = body._world.GetBodyList();
+				Assert.NotSame(first, piece);
+				Assert.Same(first, piece.GetNext());
+				List<float> centres = new List<float>();
+				for (Box2D.XNA.Fixture f = piece._fixtureList; f != null; f = f.GetNext())
+				{
+					centres.Add(piece.GetWorldPoint(((Box2D.XNA.PolygonShape)f.GetShape())._centroid).X);
+				}
+				centres.Sort();
+				Assert.Equal(2, centres.Count);
+				Assert.Equal(1.25f, centres[0], 3);
+				Assert.Equal(8.667f, centres[1], 2);
+
+				TapHud(m_game, "m_btMenu");
+				m_game.Press("m_btDiscardChanges");
+				m_game.Press("m_btOk");
+				m_game.RunUntil(() => m_game.Current == Manager.ProjectSelect);
+				Screens.ToMainMenu(m_game);
+			}
+			finally
+			{
+				Guide.IsTrialMode = true;
+				Console.SetIn(console);
+			}
+		}
+
+		/// <summary>
 		/// No two of the buttons overlap on the landscape screen, where a button's width runs
 		/// along the portrait Y axis and its height along X.
 		/// </summary>

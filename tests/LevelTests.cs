@@ -3,6 +3,8 @@ using ELVEVIO;
 using Implode;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
 namespace Tests
@@ -153,6 +155,21 @@ namespace Tests
 			dcCommon common = syveTiaManager.getInstance().GetCommon();
 			Assert.Equal(6.5f, common.m_fPassHeight);
 			int iSavedScore = savedProjectOne().highestScoreAchieved;
+
+			// A touch held 100 ms on the sky is timed in seconds.
+			bool bValid = false;
+			PhysicsView.getInstance().HandleInputBegan(new TouchCollection(new[] { new TouchLocation(900, TouchLocationState.Pressed, new Vector2(400, 40)) }), ref bValid);
+			System.Threading.Thread.Sleep(100);
+			PhysicsView.getInstance().HandleInputEnd(new TouchCollection(new[] { new TouchLocation(900, TouchLocationState.Released, new Vector2(400, 40)) }));
+			Assert.InRange(PhysicsView.getInstance().TouchTimeStampDiff, 0.09f, 1.0f);
+
+			// The magnifier draws each frame's crop into the one texture it keeps.
+			dcMagnifyingGlassView pGlass = syveTiaManager.getInstance().MagnifyingGlassView;
+			pGlass.setScaledViewInfo(175, 175, 100, 100);
+			pGlass.GenerateScaledViewAndRender();
+			Texture pCrop = MainApp.getInstance.getHudEffect.Texture;
+			pGlass.GenerateScaledViewAndRender();
+			Assert.Same(pCrop, MainApp.getInstance.getHudEffect.Texture);
 
 			placeBomb(LEFT_COLUMN);
 			detonate();

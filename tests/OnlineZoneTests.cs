@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ELVEVIO;
 using Implode;
@@ -109,6 +110,13 @@ namespace Tests
 			Assert.Same(pReport, m_game.Current);
 			Assert.Equal(iReportsBefore, Reports().Length);
 
+			// A server's error code (LS_RET_UNKNOWN_ERROR) fails too, and keeps the report screen.
+			ViewManager.getInstance().pushView(pPopup, false);
+			pReport.requestComplete(-1, new byte[] { 0xFF }, 5u);
+			Assert.Equal(ePopupType.POPUP_FAILED, pPopup.getPopupType());
+			m_game.Press("m_btOk");
+			Assert.Same(pReport, m_game.Current);
+
 			// The phone keyboard of the stand-in reads the comment as one typed line.
 			TextReader pConsoleIn = Console.In;
 			Console.SetIn(new StringReader("Offensive words on level 2\n"));
@@ -133,6 +141,55 @@ namespace Tests
 
 			m_game.Press("m_btOk");
 			Assert.Same(syveTiaManager.getInstance().ProjectSelect, m_game.Current);
+		}
+
+		/// <summary>
+		/// A pack of one level, registered with the downloader as a pack with no files, whose
+		/// download the browse view waits for.
+		/// </summary>
+		private static ZoneInfo pendingPack(dcBrowseZoneView pBrowse, string pszName)
+		{
+			bool bMax = false;
+			ZoneInfo pPack = new ZoneInfo { m_sName = pszName, m_sCreator = "Nobody" };
+			pPack.m_iDownloadId = (int)Screens.Field<AsyncLevelDownloader>(pBrowse, "m_pLevelDownloader").downloadZone(pPack, ref bMax, pBrowse);
+			pPack.m_iNumLevels = 1;
+			Screens.Field<List<ZoneInfo>>(pBrowse, "m_pZoneDownloadIds").Add(pPack);
+			return pPack;
+		}
+
+		/// <summary>
+		/// A pack that ends, its files missing, while the list is fetched anew after a category
+		/// change, or after the new list no longer holds it, is refused and no longer pending.
+		/// </summary>
+		[Fact]
+		public void APackThatEndsAfterTheListChangedIsRefused()
+		{
+			StateFolder();
+			Screens.ToMainMenu(m_game);
+			dcBrowseZoneView pBrowse = syveTiaManager.getInstance().DownloadListView;
+			ViewManager.getInstance().pushView(pBrowse);
+			m_game.RunUntil(() => pBrowse.getZoneCount() > 0);
+			dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+			List<ZoneInfo> pending = Screens.Field<List<ZoneInfo>>(pBrowse, "m_pZoneDownloadIds");
+
+			pBrowse.categoryPressed(dcBrowseZoneView.eCategory.CATEGORY_NEW);
+			ZoneInfo pGone = pendingPack(pBrowse, "Gone");
+			ZoneInfo pLost = pendingPack(pBrowse, "Lost");
+			pBrowse.zoneDownloadComplete(0, (uint)pGone.m_iDownloadId);
+			Assert.Same(pPopup, m_game.Current);
+			Assert.Equal(ePopupType.POPUP_FAILED, pPopup.getPopupType());
+			m_game.Press("m_btOk");
+			pBrowse.zoneDownloadComplete(-404, (uint)pLost.m_iDownloadId);
+			Assert.Empty(pending);
+			m_game.Press("m_btOk");
+
+			m_game.RunUntil(() => pBrowse.getZoneCount() > 0);
+			pGone = pendingPack(pBrowse, "Gone");
+			pBrowse.zoneDownloadComplete(0, (uint)pGone.m_iDownloadId);
+			Assert.Empty(pending);
+			m_game.Press("m_btOk");
+			Assert.Same(pBrowse, m_game.Current);
+			Screens.ToMainMenu(m_game);
 		}
 	}
 }
