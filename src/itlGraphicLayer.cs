@@ -134,7 +134,7 @@ namespace Implode
             // it in the file, so this read order must match the file layout.
             base.LoadData( pFile, pLevel );
 
-            //[step 5] type (byte)
+            // type (byte)
             m_iType = (eGraphicLayerType)pFile.readByte();
             float fVecX = pFile.readFloat();
             float fVecY = pFile.readFloat();

@@ -10,7 +10,7 @@ using static Tests.Editor;
 namespace Tests
 {
 	/// <summary>
-	/// Job 11, custom zones, in the full game (the test sets it; the trial shows the upsell).
+	/// Custom zones, in the full game (the test sets it; the trial shows the upsell).
 	/// </summary>
 	[Collection("game")]
 	public class CustomZoneTests

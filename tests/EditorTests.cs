@@ -11,7 +11,7 @@ using static Tests.Editor;
 namespace Tests
 {
 	/// <summary>
-	/// Job 12, the level editor, in the full game (the test sets it), and the checks it makes
+	/// The level editor, in the full game (the test sets it), and the checks it makes
 	/// before a level is tested or saved.
 	/// </summary>
 	[Collection("game")]

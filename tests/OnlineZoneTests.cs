@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Job 13, online zones, against the level-share stand-in that the README's test command
+	/// Online zones, against the level-share stand-in that the README's test command
 	/// starts: HTTP_PROXY leads the game's requests to it, LEVELSHARE_STATE is its state folder.
 	/// The store ships one zone, "Small Towers" by Demo, of two levels.
 	/// </summary>
