@@ -546,12 +546,11 @@ namespace Implode
 
         public void saveSoundOptions()
         {
-            // Fixed hash handed to FileIO together with the file name; it must stay the same for
-            // saved options to be found again.
-            uint iHash = 18;
+            // Length in bytes of the write buffer FileIO makes for the options below.
+            uint iLength = 18;
 
             //Create temporary file object
-            FileIO pFile = FileIO.createInstance(iHash, "itl_audio.dat");
+            FileIO pFile = FileIO.createInstance(iLength, "itl_audio.dat");
 
             //Write out our cookie which contains version information
             pFile.writeShort(saveAudioVersion);

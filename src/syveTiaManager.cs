@@ -99,8 +99,8 @@ namespace Implode
         /// </summary>
         public const float INPUT_WAIT_TIME = 500f;
         private const float MIN_SOUND_CONTACT_FORCE = 70.0f;
-        private const float MED_SOUND_CONTACT_FORCE = 100.0f;
-        private const float HARD_SOUND_CONTACT_FORCE = 200.0f;
+        private const float DUPLICATE_FLASH_TIME = 100.0f;
+        private const float SWAP_MATERIAL_TIME = 200.0f;
         private const int SOFT_SOUND_COUNT = 15;
         /// <summary>
         /// Screen-space threshold, 500 * 0.15 = 75. The magnifier also shows while the touch X is
@@ -119,7 +119,7 @@ namespace Implode
             m_vCurMagnifierPos = Vector2.Zero;
 
             // Colors used when flashing a duplicated frame. FlashFrame blends between the old and
-            // new triple over MED_SOUND_CONTACT_FORCE (100) units of elapsed time.
+            // new triple over DUPLICATE_FLASH_TIME (100) units of elapsed time.
             m_fDuplicateOldColor[0] = 255;
             m_fDuplicateOldColor[1] = 255;
             m_fDuplicateOldColor[2] = 255;
@@ -1342,8 +1342,7 @@ namespace Implode
 
             if (m_bSwapMaterial == true)
             {
-                // HARD_SOUND_CONTACT_FORCE (200) is used here as a time limit, not as a force.
-                if (m_fSwapMaterialTime < HARD_SOUND_CONTACT_FORCE)
+                if (m_fSwapMaterialTime < SWAP_MATERIAL_TIME)
                 {
                     m_fSwapMaterialTime += fElapsedTime;
                 }
@@ -4434,8 +4433,8 @@ namespace Implode
 
         public void saveGameOptions()
         {
-            uint uiMode = 5;
-            FileIO io = FileIO.createInstance(uiMode, "dc_options.dat");
+            uint uiLength = 5;
+            FileIO io = FileIO.createInstance(uiLength, "dc_options.dat");
 
             io.writeShort(saveOptionsVersion);
             io.writeBool(m_bFlipButtons);
@@ -4827,7 +4826,7 @@ namespace Implode
         /// </summary>
         public bool FlashFrame(dcLeFrame pFrame, float fElapsedTime, bool bReverse)
         {
-            if (m_fDuplicateStateTimer < MED_SOUND_CONTACT_FORCE)
+            if (m_fDuplicateStateTimer < DUPLICATE_FLASH_TIME)
             {
                 m_fDuplicateStateTimer += fElapsedTime;
                 if (m_bDuplicateFlash == true)
@@ -4835,22 +4834,22 @@ namespace Implode
                     if (bReverse == false)
                     {
                         // from old color to red
-                        pFrame.ChangeSelected(m_fDuplicateOldColor, m_fDuplicateNewColor, m_fDuplicateStateTimer, MED_SOUND_CONTACT_FORCE);
+                        pFrame.ChangeSelected(m_fDuplicateOldColor, m_fDuplicateNewColor, m_fDuplicateStateTimer, DUPLICATE_FLASH_TIME);
                     }
                     else
                     {
-                        pFrame.ChangeSelected(m_fDuplicateNewColor, m_fDuplicateOldColor, m_fDuplicateStateTimer, MED_SOUND_CONTACT_FORCE);
+                        pFrame.ChangeSelected(m_fDuplicateNewColor, m_fDuplicateOldColor, m_fDuplicateStateTimer, DUPLICATE_FLASH_TIME);
                     }
                 }
                 else
                 {
                     if (bReverse == false)
                     {
-                        pFrame.ChangeSelected(m_fDuplicateNewColor, m_fDuplicateOldColor, m_fDuplicateStateTimer, MED_SOUND_CONTACT_FORCE);
+                        pFrame.ChangeSelected(m_fDuplicateNewColor, m_fDuplicateOldColor, m_fDuplicateStateTimer, DUPLICATE_FLASH_TIME);
                     }
                     else
                     {
-                        pFrame.ChangeSelected(m_fDuplicateOldColor, m_fDuplicateNewColor, m_fDuplicateStateTimer, MED_SOUND_CONTACT_FORCE);
+                        pFrame.ChangeSelected(m_fDuplicateOldColor, m_fDuplicateNewColor, m_fDuplicateStateTimer, DUPLICATE_FLASH_TIME);
                     }
                 }
 
