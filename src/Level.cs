@@ -54,10 +54,10 @@ namespace Implode
             Level.SensorContactListener = new itlSensorContactListener();
             Level.SoundContactListener = new itlSoundContactListener();
 
-            m_destructionListener.test = this;
-            m_contactListener.test = this;
-            Level.SensorContactListener.test = this;
-            Level.SoundContactListener.test = this;
+            m_destructionListener.m_pLevel = this;
+            m_contactListener.m_pLevel = this;
+            Level.SensorContactListener.m_pLevel = this;
+            Level.SoundContactListener.m_pLevel = this;
 
             m_world.DestructionListener = m_destructionListener;
             m_world.ContactListener = m_contactListener;

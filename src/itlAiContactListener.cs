@@ -97,7 +97,7 @@ namespace Implode
 
         public void Add(Contact point)
         {
-            itlPhysicsLevel l_level = (itlPhysicsLevel)test;
+            itlPhysicsLevel l_level = (itlPhysicsLevel)m_pLevel;
 
 			//  set actors
 			Fixture pActorOne = point._fixtureA;
@@ -166,7 +166,7 @@ namespace Implode
 
         public void Persist(Contact point)
         {
-            itlPhysicsLevel l_level = (itlPhysicsLevel)test;
+            itlPhysicsLevel l_level = (itlPhysicsLevel)m_pLevel;
             List<AiContact> listActiveContacts = l_level.AiContactsActive;
 
 			//  update the first collision shape (inverts if needed)
@@ -188,7 +188,7 @@ namespace Implode
 
         public void Remove(Contact point)
         {
-            itlPhysicsLevel l_level = (itlPhysicsLevel)test;
+            itlPhysicsLevel l_level = (itlPhysicsLevel)m_pLevel;
             // set actors
             Fixture pActorOne = point._fixtureA;
             Fixture pActorTwo = point._fixtureB;
@@ -213,7 +213,7 @@ namespace Implode
 
         private int GetContact(Fixture actor, Fixture other)
         {
-            itlPhysicsLevel l_level = (itlPhysicsLevel)test;
+            itlPhysicsLevel l_level = (itlPhysicsLevel)m_pLevel;
 			AiContact contact;
 
 			//  this is getting ***updating*** the active contacts
@@ -236,29 +236,29 @@ namespace Implode
 
         private int GetEmptyContact()
         {
-			itlPhysicsLevel l_level = (itlPhysicsLevel)test;
+			itlPhysicsLevel l_level = (itlPhysicsLevel)m_pLevel;
 			
             // The search starts at the last slot handed out and wraps to zero at the last index,
             // which is never handed out.
-            for (int k_maxContactedPointIndex=iLastIndex; k_maxContactedPointIndex < Level.k_maxContactPoints; k_maxContactedPointIndex++)
+            for (int i=iLastIndex; i < Level.k_maxContactPoints; i++)
             {
-                if (k_maxContactedPointIndex + 1 == Level.k_maxContactPoints)
+                if (i + 1 == Level.k_maxContactPoints)
                 {
-                    k_maxContactedPointIndex = 0;
+                    i = 0;
                 }
                 else
                 {
                     // Reaching the slot before the starting one ends the search, returning -1 when
                     // no slot is free.
-                    if (k_maxContactedPointIndex + 1 == iLastIndex)
+                    if (i + 1 == iLastIndex)
                     {
                         return -1;
                     }
-                    AiContact contact = l_level.ListOfAiContacts[k_maxContactedPointIndex];
+                    AiContact contact = l_level.ListOfAiContacts[i];
                     if (!contact.Active)
                     {
-                        iLastIndex = k_maxContactedPointIndex;
-                        return k_maxContactedPointIndex;
+                        iLastIndex = i;
+                        return i;
                     }
                 }
             }

@@ -6,7 +6,7 @@ namespace Implode
 {
     public class itlDestructionListener : IDestructionListener
     {
-        public Level test;
+        public Level m_pLevel;
 
         public void SayGoodbye(Fixture shape)
         {
@@ -16,18 +16,18 @@ namespace Implode
         {
             // The four MouseJoint slots are cleared here so the level holds no destroyed joint; a
             // matched mouse joint returns early and is not passed to JointDestroyed.
-            for (int i = 0; i < 4; i++) if (test.MouseJoint[i] == joint)
+            for (int i = 0; i < 4; i++) if (m_pLevel.MouseJoint[i] == joint)
             {
-                test.MouseJoint[i] = null;
+                m_pLevel.MouseJoint[i] = null;
                 return;
             }
-            test.JointDestroyed(joint);
+            m_pLevel.JointDestroyed(joint);
         }
     }
 
     public class itlContactListener : IContactListener
     {
-        public Level test;
+        public Level m_pLevel;
         public void BeginContact(Contact contact)
         {
             // Both static listeners see every contact, so they must each ignore ones they do not

@@ -60,7 +60,7 @@ namespace Implode
                 {
                     rContact.Init(TriggerShape1, otherShape, point);
 
-                    ((itlPhysicsLevel)test).ListOfSensorContactsActive.Add(rContact);
+                    ((itlPhysicsLevel)m_pLevel).ListOfSensorContactsActive.Add(rContact);
                 }
             }
             else
@@ -85,7 +85,7 @@ namespace Implode
                     {
                         rContact.Init(otherShape, TriggerShape1, point);
 
-                        ((itlPhysicsLevel)test).ListOfSensorContactsActive.Add(rContact);
+                        ((itlPhysicsLevel)m_pLevel).ListOfSensorContactsActive.Add(rContact);
                     }
                 }
                 else
@@ -203,11 +203,11 @@ namespace Implode
         {
             itlSensorContact rCur;
 
-            int iMax = ((itlPhysicsLevel)test).ListOfSensorContactsActive.Count;
+            int iMax = ((itlPhysicsLevel)m_pLevel).ListOfSensorContactsActive.Count;
 
             for (int i = 0; i < iMax; i++)
             {
-                rCur = ((itlPhysicsLevel)test).ListOfSensorContactsActive[i];
+                rCur = ((itlPhysicsLevel)m_pLevel).ListOfSensorContactsActive[i];
 
                 // Inactive slots are skipped even if their fixtures still match.
                 if (rCur.Active == true)
@@ -244,7 +244,7 @@ namespace Implode
                 }
                 else
                 {
-                    itlSensorContact rCur = ((itlPhysicsLevel)test).ListOfSensorContacts[i];
+                    itlSensorContact rCur = ((itlPhysicsLevel)m_pLevel).ListOfSensorContacts[i];
 
                     if (rCur.Active == false)
                     {

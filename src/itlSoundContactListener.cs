@@ -36,7 +36,7 @@ namespace Implode
                 {
                     rContact.Init(point);
 
-                    ((itlPhysicsLevel)test).ListOfSoundContactsActive.Add(rContact);
+                    ((itlPhysicsLevel)m_pLevel).ListOfSoundContactsActive.Add(rContact);
                 }
             }
             else
@@ -99,11 +99,11 @@ namespace Implode
         {
             itlSoundContact rCur;
 
-            int iMax = ((itlPhysicsLevel)test).ListOfSoundContactsActive.Count;
+            int iMax = ((itlPhysicsLevel)m_pLevel).ListOfSoundContactsActive.Count;
 
             for (int i = 0; i < iMax; i++)
             {
-                rCur = ((itlPhysicsLevel)test).ListOfSoundContactsActive[i];
+                rCur = ((itlPhysicsLevel)m_pLevel).ListOfSoundContactsActive[i];
 
                 if (rCur.Active == true)
                 {
@@ -129,7 +129,7 @@ namespace Implode
             {
                 int iIndex = (iLastIndex + i) % iCount;
 
-                itlSoundContact rCur = ((itlPhysicsLevel)test).ListOfSoundContacts[iIndex];
+                itlSoundContact rCur = ((itlPhysicsLevel)m_pLevel).ListOfSoundContacts[iIndex];
 
                 if (rCur.Active == false)
                 {
