@@ -238,7 +238,7 @@ namespace Implode
     /// <summary>
     /// Notification of completion for DownLoadManager, removes an associated ADM key with asyncLevel
     /// </summary>
-    /// <param name="downLoadId">ID for a file download</param>
+    /// <param name="downLoadId">ID of the zone download to release</param>
     public void notifyComplete(uint downLoadId)
     {
       // The ID passed in is treated as a zone ID here, so a completed notification drops the whole
@@ -292,11 +292,11 @@ namespace Implode
       }
 
       string url = LevelShare.getURL();
-      string cre = inf.m_pZoneInfo.m_sCreator.ToLower();
-      string nam = inf.m_pZoneInfo.m_sName.ToLower();
-      string encUf = DataSendReceive.urlEncodeValue(cre);
-      string encNf = DataSendReceive.urlEncodeValue(nam);
-      string urlappend = url + "/implode/" + encUf + "/" + encNf + "/";
+      string creator = inf.m_pZoneInfo.m_sCreator.ToLower();
+      string name = inf.m_pZoneInfo.m_sName.ToLower();
+      string creatorEnc = DataSendReceive.urlEncodeValue(creator);
+      string nameEnc = DataSendReceive.urlEncodeValue(name);
+      string urlappend = url + "/implode/" + creatorEnc + "/" + nameEnc + "/";
 
       string as_device = "iphone";
       // Local path prefix matching the one downloadComplete writes to; only files missing on disk

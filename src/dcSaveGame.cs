@@ -24,7 +24,7 @@ namespace Implode {
         }
 
         /// <summary>
-        /// Per-level record, keyed in m_hashLevels by the level hash. zoneId, levelId, pBuffer and
+        /// Per-level record, keyed in m_hashLevels by the level hash. zoneId, levelId, levelName and
         /// nextLevelHash come from GetLevelName when the record is first created.
         /// </summary>
         public class dcSaveLevel {
@@ -46,7 +46,7 @@ namespace Implode {
             /// Level file name from GetLevelName. It is null for a hash that the table does not
             /// list.
             /// </summary>
-            public string pBuffer;
+            public string levelName;
             /// <summary>
             /// Hash of the following level in play order. The tenth level of a zone points to the
             /// first level of the next zone.
@@ -73,7 +73,7 @@ namespace Implode {
                 iCount+=20;
                 // One length byte plus one byte per character. This holds only while the name is
                 // short and single-byte.
-                iCount+=1+(uint)(pBuffer.Length);
+                iCount+=1+(uint)(levelName.Length);
                 iCount+=4;
             }
             /// <summary>
@@ -88,7 +88,7 @@ namespace Implode {
                 pFile.writeInt((uint)levelState);
                 pFile.writeInt((uint)zoneId);
                 pFile.writeInt((uint)levelId);
-                pFile.writeString(pBuffer);
+                pFile.writeString(levelName);
                 pFile.writeInt(nextLevelHash);
             }
 
@@ -103,7 +103,7 @@ namespace Implode {
                 levelState = (int)pFile.readInt();
                 zoneId = (int)pFile.readInt();
                 levelId = (int)pFile.readInt();
-                pBuffer = pFile.readString(false);
+                levelName = pFile.readString(false);
                 nextLevelHash = pFile.readInt();
             }
             #endregion
@@ -350,9 +350,9 @@ namespace Implode {
             if (!m_hashLevels.ContainsKey(iLevelHash)) {
                 // it doesn't exist then add it to the hashTable
                 ret=new dcSaveLevel();
-                // For a hash not listed in the table, pBuffer stays null and zoneId, levelId and
+                // For a hash not listed in the table, levelName stays null and zoneId, levelId and
                 // nextLevelHash stay 0.
-                ret.pBuffer=GetLevelName(iLevelHash, ref ret.zoneId, ref ret.nextLevelHash, ref ret.levelId);
+                ret.levelName=GetLevelName(iLevelHash, ref ret.zoneId, ref ret.nextLevelHash, ref ret.levelId);
 			    m_hashLevels.Add(iLevelHash, ret);
             }
             else {
@@ -1763,7 +1763,7 @@ namespace Implode {
 			    // Cleared per level, so objects found for one level are never applied to the next.
 			    rGraphics.Clear();
 
-                string str=pLevel.pBuffer;
+                string str=pLevel.levelName;
 			    if ( pLevel.levelState != (int)dcSaveGame.eLevelStates.LEVEL_UNLOCKED ) { //// Additional unlock stuff ////
 
 				    // Unlocked
@@ -1778,7 +1778,7 @@ namespace Implode {
 				    }
 			    }
                 str=null;
-                str=pLevel.pBuffer;
+                str=pLevel.levelName;
                 if ( pLevel.levelState == (int)dcSaveGame.eLevelStates.LEVEL_COMPLETE )
                 {
                     //// Additional complete stuff ////

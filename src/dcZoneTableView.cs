@@ -711,7 +711,7 @@ namespace Implode
 		/// </summary>
 		public void didSelectRowAtIndexPath(int iRow, int iSection)
 		{
-            int iSelectedRow = 0;
+            int iSelectedSection = 0;
 
 			switch(m_iTableViewType)
 			{
@@ -745,7 +745,7 @@ namespace Implode
                     int iCurrentlySelected = syveTiaManager.getInstance().ProjectSelect.getZoneDisplayed() - 1;
                     // The level type, shifted by one, gives the section of the previously selected
                     // row.
-                    iSelectedRow = (int)syveTiaManager.getInstance().GetCommon().CustomLevelType - 1;
+                    iSelectedSection = (int)syveTiaManager.getInstance().GetCommon().CustomLevelType - 1;
 
                     switch (iSection)
                     {
@@ -757,7 +757,7 @@ namespace Implode
                             dcZoneTableViewCell pOldCell = null;
                             if (iCurrentlySelected != -1)
                             {
-                                pOldCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iCurrentlySelected, iSelectedRow);
+                                pOldCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iCurrentlySelected, iSelectedSection);
                             }
                             if (pOldCell != null)
                             {
@@ -774,7 +774,7 @@ namespace Implode
                             dcZoneTableViewCell pNewCell = null;
                             if (iCurrentlySelected != -1)
                             {
-                                pNewCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iCurrentlySelected, iSelectedRow);
+                                pNewCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iCurrentlySelected, iSelectedSection);
                             }
                             if (pNewCell != null)
                             {
@@ -795,7 +795,7 @@ namespace Implode
 					dcZoneTableViewCell pZoneCell = null;
 					if (iCurrentlyDisplayed != -1)
 					{
-						pZoneCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iCurrentlyDisplayed, iSelectedRow);
+						pZoneCell = (dcZoneTableViewCell)cellForRowAtIndexPath(iCurrentlyDisplayed, iSelectedSection);
 					}
 					if (pZoneCell != null)
 					{

@@ -57,11 +57,11 @@ namespace Implode
             // throw.
             m_iUniqueId = (int)pFile.readInt();
 
-            int iCoactorActor = (int)pFile.readInt();
+            int iActorCount = (int)pFile.readInt();
 
             itlAiActor pActor = null;
 
-			for (int iActor = 0;  iActor < iCoactorActor;  iActor++) 
+			for (int iActor = 0;  iActor < iActorCount;  iActor++) 
             {
                 int iActorType = pFile.readByte();
                 pActor = EngineManager.Instance.GetGameManager().AddAiActor(iActorType, pLevel);

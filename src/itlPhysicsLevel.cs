@@ -2092,7 +2092,7 @@ namespace Implode
                 return;
             }
 
-            itlPhysicsSensor iSensor 	    = m_pListOfSensors[ iActionIndex ];
+            itlPhysicsSensor pSensor 	    = m_pListOfSensors[ iActionIndex ];
             // Each behaviour on a contact gets its own bit, iID 0 gives 1 and iID 3 gives 8; a
             // shape with more than 32 sensor and statement actions wraps the shift, since C# masks
             // the count to five bits.
@@ -2100,20 +2100,20 @@ namespace Implode
 
 			// A behaviour bit is set on the contact only once the sensor's trigger filter finds a
 			// body; an already-set bit skips the filter query.
-			if( ( behaviourId != ( behaviourId & sc.TriggerBodyValid ) ) && iSensor.getTriggerFilterBody( sc.SensorLocked, sc.OtherLocked, this, sc.OtherName ) != null )
+			if( ( behaviourId != ( behaviourId & sc.TriggerBodyValid ) ) && pSensor.getTriggerFilterBody( sc.SensorLocked, sc.OtherLocked, this, sc.OtherName ) != null )
 			{
 				sc.TriggerBodyValid			|= behaviourId;
             }
 
             // setup the filters for trigger
 			if( ( behaviourId == ( behaviourId & sc.TriggerBodyValid ) ) || 
-                ( ( iSensor.Filter == itlPhysicsSensor.FilterType.TRIGGER_ON_ALL ) && ( sc.Other != null ) && ( sc.Other.GetUserData() == null ) ) )
+                ( ( pSensor.Filter == itlPhysicsSensor.FilterType.TRIGGER_ON_ALL ) && ( sc.Other != null ) && ( sc.Other.GetUserData() == null ) ) )
 			{
-                iSensor.performBehaviour( sc.Sensor, sc.Other, this );
+                pSensor.performBehaviour( sc.Sensor, sc.Other, this );
 			}
             
             // setup the actions - force input filter is now handled at contact listener level so that collision response is still accurate
-			iSensor.initAction( behaviourId, sc, this );
+			pSensor.initAction( behaviourId, sc, this );
             // TriggerBodyValid is cleared after every action, so each bit lasts only for the
             // current setupAction call and is rebuilt on the next.
             sc.TriggerBodyValid     = 0;

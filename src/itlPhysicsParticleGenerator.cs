@@ -242,9 +242,9 @@ namespace Implode
 
 			for (int iCounter = 0; iCounter < iActorCount; iCounter++)
 			{
-                byte sybType = pFile.readByte();
+                byte iActorType = pFile.readByte();
 
-				itlAiActor pActor = EngineManager.Instance.GetGameManager().AddAiActor(sybType, pLevel);
+				itlAiActor pActor = EngineManager.Instance.GetGameManager().AddAiActor(iActorType, pLevel);
 
 				if (pActor != null)
 				{
