@@ -424,12 +424,12 @@ namespace Implode
                     }
                     this.m_pImageDownloadInfo.Remove(item);
                     this.m_pImageDownloadManager.notifyComplete(downloadID);
-                    dcGenericPopupView view2 = syveTiaManager.getInstance().GenericPopupView;
-                    if (((ViewManager.getInstance().getCurrentView() != view2) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (view2 != null)))
+                    dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                    if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                     {
-                        view2.setPopupType(ePopupType.POPUP_FAILED);
-                        view2.setDescriptionText(EngineManager.Instance.GetString(0xcb));
-                        ViewManager.getInstance().pushView(view2, false);
+                        pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                        pPopup.setDescriptionText(EngineManager.Instance.GetString(0xcb));
+                        ViewManager.getInstance().pushView(pPopup, false);
                     }
                     break;
                 }
@@ -439,12 +439,12 @@ namespace Implode
                 case -402:
                     if (!DataSendReceive.checkReachability())
                     {
-                        dcGenericPopupView view3 = syveTiaManager.getInstance().GenericPopupView;
-                        if ((ViewManager.getInstance().getCurrentView() != view3) && (view3 != null))
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
-                            view3.setPopupType(ePopupType.POPUP_FAILED);
-                            view3.setDescriptionText(EngineManager.Instance.GetString(0xb9));
-                            ViewManager.getInstance().pushView(view3, false);
+                            pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            ViewManager.getInstance().pushView(pPopup, false);
                         }
                         this.m_pImageDownloadManager.cancelAllDownloads();
                     }
@@ -461,11 +461,11 @@ namespace Implode
                             info6 = null;
                         }
                         this.m_pImageDownloadInfo.Remove(info6);
-                        dcGenericPopupView view6 = syveTiaManager.getInstance().GenericPopupView;
-                        if ((ViewManager.getInstance().getCurrentView() != view6) && (view6 != null))
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
-                            view6.setPopupType(ePopupType.POPUP_FAILED);
-                            ViewManager.getInstance().pushView(view6, false);
+                            pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                            ViewManager.getInstance().pushView(pPopup, false);
                         }
                         this.m_pImageDownloadManager.notifyComplete(downloadID);
                     }
@@ -474,12 +474,12 @@ namespace Implode
                 case -401:
                     if (!DataSendReceive.checkReachability())
                     {
-                        dcGenericPopupView view4 = syveTiaManager.getInstance().GenericPopupView;
-                        if ((ViewManager.getInstance().getCurrentView() != view4) && (view4 != null))
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
-                            view4.setPopupType(ePopupType.POPUP_FAILED);
-                            view4.setDescriptionText(EngineManager.Instance.GetString(0xb9));
-                            ViewManager.getInstance().pushView(view4, false);
+                            pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            ViewManager.getInstance().pushView(pPopup, false);
                         }
                         if (this.m_pLevelDownloader != null)
                         {
@@ -515,12 +515,12 @@ namespace Implode
                             info4 = null;
                         }
                         this.m_pImageDownloadInfo.Remove(info4);
-                        dcGenericPopupView view5 = syveTiaManager.getInstance().GenericPopupView;
-                        if ((ViewManager.getInstance().getCurrentView() != view5) && (view5 != null))
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
-                            view5.setPopupType(ePopupType.POPUP_FAILED);
-                            view5.setDescriptionText(EngineManager.Instance.GetString(0xb9));
-                            ViewManager.getInstance().pushView(view5, false);
+                            pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            ViewManager.getInstance().pushView(pPopup, false);
                             this.updateScreen();
                         }
                         this.m_pImageDownloadManager.notifyComplete(downloadID);
@@ -652,11 +652,11 @@ namespace Implode
             flag = FileIO.createDirectory(path);
             if (!flag)
             {
-                dcGenericPopupView view2 = syveTiaManager.getInstance().GenericPopupView;
-                if (view2 != null)
+                dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                if (pPopup != null)
                 {
-                    view2.setPopupType(ePopupType.POPUP_FAILED);
-                    ViewManager.getInstance().pushView(view2, false);
+                    pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                    ViewManager.getInstance().pushView(pPopup, false);
                 }
                 FileIO.remove(path, true);
                 return;
@@ -667,11 +667,11 @@ namespace Implode
             uint id = this.m_pLevelDownloader.downloadZone(info, ref bError, this);
             if (bError)
             {
-                dcGenericPopupView view3 = syveTiaManager.getInstance().GenericPopupView;
-                if (view3 != null)
+                dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                if (pPopup != null)
                 {
-                    view3.setPopupType(ePopupType.POPUP_FAILED);
-                    ViewManager.getInstance().pushView(view3, false);
+                    pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                    ViewManager.getInstance().pushView(pPopup, false);
                 }
                 FileIO.remove(path, true);
                 return;
@@ -1152,12 +1152,12 @@ namespace Implode
                     this.updateScreen();
                     if (additionalInfo != 4)
                     {
-                        dcGenericPopupView view2 = syveTiaManager.getInstance().GenericPopupView;
-                        if (view2 != null)
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if (pPopup != null)
                         {
-                            view2.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                            view2.setDescriptionText(EngineManager.Instance.GetString(0xb9));
-                            ViewManager.getInstance().pushView(view2, false);
+                            pPopup.setPopupType(ePopupType.POPUP_CANT_CONNECT);
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            ViewManager.getInstance().pushView(pPopup, false);
                         }
                     }
                     break;
@@ -1437,11 +1437,11 @@ namespace Implode
                     this.m_pZoneDownloadIds.Remove(info11);
                     this.onDownloadComplete(index);
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
-                    dcGenericPopupView view2 = syveTiaManager.getInstance().GenericPopupView;
-                    if (((ViewManager.getInstance().getCurrentView() != view2) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && !syveTiaManager.getInstance().InGame)
+                    dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                    if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && !syveTiaManager.getInstance().InGame)
                     {
-                        view2.setPopupType(ePopupType.POPUP_FAILED);
-                        ViewManager.getInstance().pushView(view2, false);
+                        pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                        ViewManager.getInstance().pushView(pPopup, false);
                     }
                     break;
                 }
@@ -1449,12 +1449,12 @@ namespace Implode
                 // once. Partial pack folders are not deleted here.
                 case -408:
                 {
-                    dcGenericPopupView view3 = syveTiaManager.getInstance().GenericPopupView;
-                    if (view3 != null)
+                    dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                    if (pPopup != null)
                     {
-                        view3.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                        view3.setDescriptionText(EngineManager.Instance.GetString(0xb9));
-                        ViewManager.getInstance().pushView(view3, false);
+                        pPopup.setPopupType(ePopupType.POPUP_CANT_CONNECT);
+                        pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                        ViewManager.getInstance().pushView(pPopup, false);
                     }
                     if (this.m_pLevelDownloader != null)
                     {
@@ -1470,8 +1470,8 @@ namespace Implode
                 }
                 case -407:
                 {
-                    dcGenericPopupView view4 = syveTiaManager.getInstance().GenericPopupView;
-                    view4.setPopupType(ePopupType.POPUP_FAILED);
+                    dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                    pPopup.setPopupType(ePopupType.POPUP_FAILED);
                     return;
                 }
                 case -404:
@@ -1505,11 +1505,11 @@ namespace Implode
                         this.m_pZoneDownloadIds.Remove(info13);
                         this.onDownloadComplete(num15);
                     }
-                    dcGenericPopupView view7 = syveTiaManager.getInstance().GenericPopupView;
-                    if (((ViewManager.getInstance().getCurrentView() != view7) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (view7 != null)))
+                    dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                    if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                     {
-                        view7.setPopupType(ePopupType.POPUP_FAILED);
-                        ViewManager.getInstance().pushView(view7, false);
+                        pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                        ViewManager.getInstance().pushView(pPopup, false);
                     }
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     return;
@@ -1546,12 +1546,12 @@ namespace Implode
                         this.m_pZoneDownloadIds.Remove(info2);
                         this.onDownloadComplete(num2);
                     }
-                    dcGenericPopupView view5 = syveTiaManager.getInstance().GenericPopupView;
-                    if (((ViewManager.getInstance().getCurrentView() != view5) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (view5 != null)))
+                    dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                    if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                     {
-                        view5.setPopupType(ePopupType.POPUP_FAILED);
-                        view5.setDescriptionText(EngineManager.Instance.GetString(0xcb));
-                        ViewManager.getInstance().pushView(view5, false);
+                        pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                        pPopup.setDescriptionText(EngineManager.Instance.GetString(0xcb));
+                        ViewManager.getInstance().pushView(pPopup, false);
                     }
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     return;
@@ -1592,12 +1592,12 @@ namespace Implode
                             this.m_pZoneDownloadIds.Remove(info4);
                             this.onDownloadComplete(num3);
                         }
-                        dcGenericPopupView view6 = syveTiaManager.getInstance().GenericPopupView;
-                        if (((ViewManager.getInstance().getCurrentView() != view6) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (view6 != null)))
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                         {
-                            view6.setPopupType(ePopupType.POPUP_FAILED);
-                            view6.setDescriptionText(EngineManager.Instance.GetString(0xb9));
-                            ViewManager.getInstance().pushView(view6, false);
+                            pPopup.setPopupType(ePopupType.POPUP_FAILED);
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            ViewManager.getInstance().pushView(pPopup, false);
                         }
                         this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     }
@@ -1637,21 +1637,21 @@ namespace Implode
                             this.m_pZoneDownloadIds.Remove(info15);
                             this.onDownloadComplete(num18);
                         }
-                        dcGenericPopupView view8 = syveTiaManager.getInstance().GenericPopupView;
-                        if (((ViewManager.getInstance().getCurrentView() != view8) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (view8 != null)))
+                        dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
+                        if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                         {
                             // A retry result of -407 shows a plain failure popup instead of the
                             // cannot-connect message.
                             if (iRetry == -407)
                             {
-                                view8.setPopupType(ePopupType.POPUP_FAILED);
+                                pPopup.setPopupType(ePopupType.POPUP_FAILED);
                             }
                             else
                             {
-                                view8.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                                view8.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                                pPopup.setPopupType(ePopupType.POPUP_CANT_CONNECT);
+                                pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
                             }
-                            ViewManager.getInstance().pushView(view8, false);
+                            ViewManager.getInstance().pushView(pPopup, false);
                         }
                         this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     }
