@@ -329,19 +329,19 @@ namespace Implode
             {
                 case 0:
                 {
-                    ImageDownloadInfo info = null;
+                    ImageDownloadInfo pDownloadInfo = null;
                     for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                     {
-                        info = this.m_pImageDownloadInfo[i];
-                        if (info.m_uID == downloadID)
+                        pDownloadInfo = this.m_pImageDownloadInfo[i];
+                        if (pDownloadInfo.m_uID == downloadID)
                         {
                             break;
                         }
-                        info = null;
+                        pDownloadInfo = null;
                     }
                     // A finished image is saved only while a zone is being shown. Otherwise the
                     // result is dropped and its tracking entry stays in the list.
-                    if ((info != null) && (this.m_iZoneDisplayed != -1))
+                    if ((pDownloadInfo != null) && (this.m_iZoneDisplayed != -1))
                     {
                         string path = "img_cache";
                         if (!FileIO.directoryExists(path))
@@ -352,7 +352,7 @@ namespace Implode
                         // The cache file name uses the zone index and the level id. Zone indexes
                         // belong to one list, which is why requestDownloadList and close wipe
                         // img_cache, so images from another list are not reused.
-                        object obj2 = str2 + "\\iphone" + info.m_iZoneIndex + "_" + info.m_iLevelId + ".png";
+                        object obj2 = str2 + "\\iphone" + pDownloadInfo.m_iZoneIndex + "_" + pDownloadInfo.m_iLevelId + ".png";
                         if (data != null)
                         {
                             FileIO mio = FileIO.createInstance((uint) data.Length, (string) obj2);
@@ -365,7 +365,7 @@ namespace Implode
                         // The preview widget is updated only if this image is still the last one
                         // asked for. A slow reply for a level the player has already left is
                         // written to the cache but not shown.
-                        if (((this.m_pPreviewImage != null) && (this.m_iLastImageLevelReq == info.m_iLevelId)) && (this.m_iLastImageZoneReq == info.m_iZoneIndex))
+                        if (((this.m_pPreviewImage != null) && (this.m_iLastImageLevelReq == pDownloadInfo.m_iLevelId)) && (this.m_iLastImageZoneReq == pDownloadInfo.m_iZoneIndex))
                         {
                             if (FileIO.fileExists((string) obj2))
                             {
@@ -377,7 +377,7 @@ namespace Implode
                                 this.m_pPreviewImage.setHidden(true);
                             }
                         }
-                        this.m_pImageDownloadInfo.Remove(info);
+                        this.m_pImageDownloadInfo.Remove(pDownloadInfo);
                     }
                     // The image spinner stops only when no image requests remain outstanding.
                     if ((this.m_pImageDownloadInfo.Count == 0) && (this.m_pImageActivity != null))
@@ -412,17 +412,17 @@ namespace Implode
                 }
                 case -403:
                 {
-                    ImageDownloadInfo item = null;
+                    ImageDownloadInfo pDownloadInfo = null;
                     for (int k = 0; k < this.m_pImageDownloadInfo.Count; k++)
                     {
-                        item = this.m_pImageDownloadInfo[k];
-                        if (item.m_uID == downloadID)
+                        pDownloadInfo = this.m_pImageDownloadInfo[k];
+                        if (pDownloadInfo.m_uID == downloadID)
                         {
                             break;
                         }
-                        item = null;
+                        pDownloadInfo = null;
                     }
-                    this.m_pImageDownloadInfo.Remove(item);
+                    this.m_pImageDownloadInfo.Remove(pDownloadInfo);
                     this.m_pImageDownloadManager.notifyComplete(downloadID);
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                     if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
@@ -450,17 +450,17 @@ namespace Implode
                     }
                     else if (this.m_pImageDownloadManager.retryDownload(downloadID) < 0)
                     {
-                        ImageDownloadInfo info6 = null;
+                        ImageDownloadInfo pDownloadInfo = null;
                         for (int m = 0; m < this.m_pImageDownloadInfo.Count; m++)
                         {
-                            info6 = this.m_pImageDownloadInfo[m];
-                            if (info6.m_uID == downloadID)
+                            pDownloadInfo = this.m_pImageDownloadInfo[m];
+                            if (pDownloadInfo.m_uID == downloadID)
                             {
                                 break;
                             }
-                            info6 = null;
+                            pDownloadInfo = null;
                         }
-                        this.m_pImageDownloadInfo.Remove(info6);
+                        this.m_pImageDownloadInfo.Remove(pDownloadInfo);
                         dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                         if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
@@ -489,32 +489,32 @@ namespace Implode
                         {
                             this.m_pImageDownloadManager.cancelAllDownloads();
                         }
-                        ImageDownloadInfo info3 = null;
+                        ImageDownloadInfo pDownloadInfo = null;
                         for (int n = 0; n < this.m_pImageDownloadInfo.Count; n++)
                         {
-                            info3 = this.m_pImageDownloadInfo[n];
-                            if (info3.m_uID == downloadID)
+                            pDownloadInfo = this.m_pImageDownloadInfo[n];
+                            if (pDownloadInfo.m_uID == downloadID)
                             {
                                 break;
                             }
-                            info3 = null;
+                            pDownloadInfo = null;
                         }
-                        this.m_pImageDownloadInfo.Remove(info3);
+                        this.m_pImageDownloadInfo.Remove(pDownloadInfo);
                         this.updateScreen();
                     }
                     else if (this.m_pImageDownloadManager.retryDownload(downloadID) < 0)
                     {
-                        ImageDownloadInfo info4 = null;
+                        ImageDownloadInfo pDownloadInfo = null;
                         for (int num5 = 0; num5 < this.m_pImageDownloadInfo.Count; num5++)
                         {
-                            info4 = this.m_pImageDownloadInfo[num5];
-                            if (info4.m_uID == downloadID)
+                            pDownloadInfo = this.m_pImageDownloadInfo[num5];
+                            if (pDownloadInfo.m_uID == downloadID)
                             {
                                 break;
                             }
-                            info4 = null;
+                            pDownloadInfo = null;
                         }
-                        this.m_pImageDownloadInfo.Remove(info4);
+                        this.m_pImageDownloadInfo.Remove(pDownloadInfo);
                         dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                         if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
@@ -529,15 +529,15 @@ namespace Implode
 
                 default:
                 {
-                    ImageDownloadInfo info5 = null;
+                    ImageDownloadInfo pDownloadInfo = null;
                     for (int num6 = 0; num6 < this.m_pImageDownloadInfo.Count; num6++)
                     {
-                        info5 = this.m_pImageDownloadInfo[num6];
-                        if (info5.m_uID == downloadID)
+                        pDownloadInfo = this.m_pImageDownloadInfo[num6];
+                        if (pDownloadInfo.m_uID == downloadID)
                         {
                             break;
                         }
-                        info5 = null;
+                        pDownloadInfo = null;
                     }
                     if (this.m_pImageDownloadInfo.Count == 0)
                     {
@@ -546,7 +546,7 @@ namespace Implode
                             this.m_pImageActivity.stopAnimating();
                         }
                     }
-                    this.m_pImageDownloadInfo.Remove(info5);
+                    this.m_pImageDownloadInfo.Remove(pDownloadInfo);
                     this.m_pImageDownloadManager.notifyComplete(downloadID);
                     break;
                 }
@@ -837,19 +837,19 @@ namespace Implode
                     else
                     {
                         pPreviewImgView.setHidden(true);
-                        ImageDownloadInfo info2 = null;
+                        ImageDownloadInfo pPending = null;
                         // A request for the same level and zone already in flight is not repeated.
                         // The widget is only remembered so downloadComplete can fill it in.
                         for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                         {
-                            info2 = this.m_pImageDownloadInfo[i];
-                            if ((levelDisplayed == info2.m_iLevelId) && (zoneDisplayed == info2.m_iZoneIndex))
+                            pPending = this.m_pImageDownloadInfo[i];
+                            if ((levelDisplayed == pPending.m_iLevelId) && (zoneDisplayed == pPending.m_iZoneIndex))
                             {
                                 break;
                             }
-                            info2 = null;
+                            pPending = null;
                         }
-                        if (info2 != null)
+                        if (pPending != null)
                         {
                             if (this.m_pImageActivity != null)
                             {
@@ -887,12 +887,12 @@ namespace Implode
                                 // Remembers the request so downloadComplete can match the reply by
                                 // id and check it is still the latest one asked for.
                                 uint id = this.m_pImageDownloadManager.download(obj3, ref flag, this);
-                                ImageDownloadInfo item = new ImageDownloadInfo {
+                                ImageDownloadInfo pDownloadInfo = new ImageDownloadInfo {
                                     m_iLevelId = levelDisplayed,
                                     m_iZoneIndex = zoneDisplayed,
                                     m_uID = id
                                 };
-                                this.m_pImageDownloadInfo.Add(item);
+                                this.m_pImageDownloadInfo.Add(pDownloadInfo);
                                 this.m_iLastImageLevelReq = levelDisplayed;
                                 this.m_iLastImageZoneReq = zoneDisplayed;
                                 this.m_pPreviewImage = pPreviewImgView;
@@ -909,10 +909,10 @@ namespace Implode
                     this.m_pImageActivity.stopAnimating();
                 }
                 string str6 = "DownloadLevels";
-                dcCustomZone item = syveTiaManager.getInstance().ZoneManager.getCustomZone(zoneDisplayed, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
+                dcCustomZone pZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(zoneDisplayed, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
                 // Level numbers here start at 1, while getLevelName is indexed from 0.
-                string str7 = item.getLevelName(levelDisplayed - 1);
-                str6 = str6 + "\\" + item.getDirectoryName();
+                string str7 = pZone.getLevelName(levelDisplayed - 1);
+                str6 = str6 + "\\" + pZone.getDirectoryName();
                 // Drops the last 4 characters of the level file name and appends "png". For
                 // example, "x_project_2.phys" becomes "x_project_2." and then "x_project_2.png".
                 str6 = str6 + "\\" + str7.Substring(0, str7.Length - 4);
@@ -1266,45 +1266,45 @@ namespace Implode
             {
                 case 0:
                 {
-                    ZoneInfo info = null;
+                    ZoneInfo pPending = null;
                     int num = -1;
                     for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                     {
-                        info = this.m_pZoneDownloadIds[i];
-                        if (info.m_iDownloadId == zoneDownloadID)
+                        pPending = this.m_pZoneDownloadIds[i];
+                        if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
                         }
-                        info = null;
+                        pPending = null;
                     }
-                    if (info != null)
+                    if (pPending != null)
                     {
                         // Marks the entry as no longer in flight before its folder is checked and
                         // it is removed from the pending list.
-                        info.m_iDownloadId = -1;
-                        ZoneInfo info2 = null;
+                        pPending.m_iDownloadId = -1;
+                        ZoneInfo pZoneInfo = null;
                         // The browse list may have been replaced since the download started, for
                         // example by a category change. The pending entry is therefore matched to
                         // a row by creator and name rather than by index. num stays -1 when the
                         // zone is no longer listed.
                         for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
-                            info2 = this.m_pZoneInfoList[j];
-                            if ((info.m_sName == info2.m_sName) && (info.m_sCreator == info2.m_sCreator))
+                            pZoneInfo = this.m_pZoneInfoList[j];
+                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
                                 num = j;
                                 break;
                             }
                         }
-                        string path = "DownloadLevels\\" + info.m_sCreator + "_" + info.m_sName;
-                        object obj2 = path + "\\" + info.m_sName + "_project_";
+                        string path = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                        object obj2 = path + "\\" + pPending.m_sName + "_project_";
                         bool flag = false;
                         int num4 = 1;
                         // Integrity check: every level 1..m_iNumLevels must have its .png, .dat
                         // and .phys files in the pack folder. The first level missing any of the
                         // three sets flag and stops the scan. For example, with 3 levels the scan
                         // looks for _project_1.png/.dat/.phys through _project_3.png/.dat/.phys.
-                        while (num4 <= info.m_iNumLevels)
+                        while (num4 <= pPending.m_iNumLevels)
                         {
                             object obj3 = string.Concat(new object[] { obj2, num4, ".png" });
                             if (FileIO.fileExists((string) obj3))
@@ -1333,12 +1333,12 @@ namespace Implode
                             generic.setDescriptionText(str2);
                             ViewManager.getInstance().pushView(generic, false);
                             FileIO.remove(path, true);
-                            this.m_pZoneDownloadIds.Remove(info);
+                            this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(num);
                         }
                         else
                         {
-                            dcCustomZone zone = dcCustomZone.createInstance(info.m_sName, info.m_sCreator, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
+                            dcCustomZone zone = dcCustomZone.createInstance(pPending.m_sName, pPending.m_sCreator, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
                             if (zone != null)
                             {
                                 FileIO mio = null;
@@ -1347,11 +1347,11 @@ namespace Implode
                                 // Each level's .dat holds one int that becomes that level's value
                                 // in the new zone. The .dat is deleted once read, so only the .png
                                 // and .phys stay on disk. A .dat that cannot be opened gives 0.
-                                for (int k = 0; k < info.m_iNumLevels; k++)
+                                for (int k = 0; k < pPending.m_iNumLevels; k++)
                                 {
                                     // Level files are numbered from 1, so loop index k maps to
                                     // file k + 1.
-                                    str3 = "DownloadLevels\\" + info.m_sCreator + "_" + info.m_sName + "\\" + info.m_sName + "_project_" + (k + 1) + ".dat";
+                                    str3 = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName + "\\" + pPending.m_sName + "_project_" + (k + 1) + ".dat";
                                     mio = FileIO.createInstance(str3);
                                     if (mio != null)
                                     {
@@ -1378,11 +1378,11 @@ namespace Implode
                             this.m_pLevelDownloadNotifier = LevelShare.createInstance();
                             Request request = Request.createInstance();
                             request.eRequest = eLS_RequestType.LS_REQ_DOWNLOAD_NOTIFICATION;
-                            request.strZoneName = info.m_sName;
-                            request.strCreator = info.m_sCreator;
+                            request.strZoneName = pPending.m_sName;
+                            request.strCreator = pPending.m_sCreator;
                             this.m_pLevelDownloadNotifier.sendRequest(request, this);
                             request = null;
-                            this.m_pZoneDownloadIds.Remove(info);
+                            this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(num);
                             // The counter stops at 5 and is written to disk only while it is still rising,
                             // so it is never saved past 5.
@@ -1404,37 +1404,37 @@ namespace Implode
                 case -410:
                 case -409:
                 {
-                    ZoneInfo info11 = null;
+                    ZoneInfo pPending = null;
                     int index = -1;
                     for (int m = 0; m < this.m_pZoneDownloadIds.Count; m++)
                     {
-                        info11 = this.m_pZoneDownloadIds[m];
-                        if (info11.m_iDownloadId == zoneDownloadID)
+                        pPending = this.m_pZoneDownloadIds[m];
+                        if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
                         }
-                        info11 = null;
+                        pPending = null;
                     }
-                    if (info11 != null)
+                    if (pPending != null)
                     {
-                        ZoneInfo info12 = null;
+                        ZoneInfo pZoneInfo = null;
                         for (int num12 = 0; (this.m_pZoneInfoList != null) && (num12 < this.m_pZoneInfoList.Count); num12++)
                         {
-                            info12 = this.m_pZoneInfoList[num12];
-                            if ((info11.m_sName == info12.m_sName) && (info11.m_sCreator == info12.m_sCreator))
+                            pZoneInfo = this.m_pZoneInfoList[num12];
+                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
                                 index = num12;
                                 break;
                             }
                         }
                         string str5 = "DownloadLevels";
-                        object[] objArray2 = new object[] { str5, "\\", info11.m_sCreator, "_", info11.m_sName };
+                        object[] objArray2 = new object[] { str5, "\\", pPending.m_sCreator, "_", pPending.m_sName };
                         str5 = string.Concat(objArray2);
                         FileIO.remove(str5, true);
                     }
                     // This runs even if no pending entry matched; removing null from the list then
                     // changes nothing.
-                    this.m_pZoneDownloadIds.Remove(info11);
+                    this.m_pZoneDownloadIds.Remove(pPending);
                     this.onDownloadComplete(index);
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
@@ -1476,33 +1476,33 @@ namespace Implode
                 }
                 case -404:
                 {
-                    ZoneInfo info13 = null;
+                    ZoneInfo pPending = null;
                     int num15 = -1;
                     for (int num16 = 0; num16 < this.m_pZoneDownloadIds.Count; num16++)
                     {
-                        info13 = this.m_pZoneDownloadIds[num16];
-                        if (info13.m_iDownloadId == zoneDownloadID)
+                        pPending = this.m_pZoneDownloadIds[num16];
+                        if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
                         }
-                        info13 = null;
+                        pPending = null;
                     }
-                    if (info13 != null)
+                    if (pPending != null)
                     {
-                        ZoneInfo info14 = null;
+                        ZoneInfo pZoneInfo = null;
                         for (int num17 = 0; (this.m_pZoneInfoList != null) && (num17 < this.m_pZoneInfoList.Count); num17++)
                         {
-                            info14 = this.m_pZoneInfoList[num17];
-                            if ((info13.m_sName == info14.m_sName) && (info13.m_sCreator == info14.m_sCreator))
+                            pZoneInfo = this.m_pZoneInfoList[num17];
+                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
                                 num15 = num17;
                                 break;
                             }
                         }
                         string str7 = "DownloadLevels";
-                        str7 = str7 + "\\" + info13.m_sCreator + "_" + info13.m_sName;
+                        str7 = str7 + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         FileIO.remove(str7, true);
-                        this.m_pZoneDownloadIds.Remove(info13);
+                        this.m_pZoneDownloadIds.Remove(pPending);
                         this.onDownloadComplete(num15);
                     }
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
@@ -1516,34 +1516,34 @@ namespace Implode
                 }
                 case -403:
                 {
-                    ZoneInfo info2 = null;
+                    ZoneInfo pPending = null;
                     int num2 = -1;
                     for (int n = 0; n < this.m_pZoneDownloadIds.Count; n++)
                     {
-                        info2 = this.m_pZoneDownloadIds[n];
-                        if (info2.m_iDownloadId == zoneDownloadID)
+                        pPending = this.m_pZoneDownloadIds[n];
+                        if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
                         }
-                        info2 = null;
+                        pPending = null;
                     }
-                    if (info2 != null)
+                    if (pPending != null)
                     {
-                        ZoneInfo info3 = null;
+                        ZoneInfo pZoneInfo = null;
                         for (int num8 = 0; (this.m_pZoneInfoList != null) && (num8 < this.m_pZoneInfoList.Count); num8++)
                         {
-                            info3 = this.m_pZoneInfoList[num8];
-                            if ((info2.m_sName == info3.m_sName) && (info2.m_sCreator == info3.m_sCreator))
+                            pZoneInfo = this.m_pZoneInfoList[num8];
+                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
                                 num2 = num8;
                                 break;
                             }
                         }
                         string str4 = "DownloadLevels";
-                        object[] objArray1 = new object[] { str4, "\\", info2.m_sCreator, "_", info2.m_sName };
+                        object[] objArray1 = new object[] { str4, "\\", pPending.m_sCreator, "_", pPending.m_sName };
                         str4 = string.Concat(objArray1);
                         FileIO.remove(str4, true);
-                        this.m_pZoneDownloadIds.Remove(info2);
+                        this.m_pZoneDownloadIds.Remove(pPending);
                         this.onDownloadComplete(num2);
                     }
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
@@ -1562,34 +1562,34 @@ namespace Implode
                     // later.
                     if (this.m_pLevelDownloader.retryDownload(zoneDownloadID) < 0)
                     {
-                        ZoneInfo info4 = null;
+                        ZoneInfo pPending = null;
                         int num3 = -1;
                         for (int num9 = 0; num9 < this.m_pZoneDownloadIds.Count; num9++)
                         {
-                            info4 = this.m_pZoneDownloadIds[num9];
-                            if (info4.m_iDownloadId == zoneDownloadID)
+                            pPending = this.m_pZoneDownloadIds[num9];
+                            if (pPending.m_iDownloadId == zoneDownloadID)
                             {
                                 break;
                             }
-                            info4 = null;
+                            pPending = null;
                         }
-                        if (info4 != null)
+                        if (pPending != null)
                         {
-                            ZoneInfo info5 = null;
+                            ZoneInfo pZoneInfo = null;
                             for (int num13 = 0; (this.m_pZoneInfoList != null) && (num13 < this.m_pZoneInfoList.Count); num13++)
                             {
-                                info5 = this.m_pZoneInfoList[num13];
-                                if ((info4.m_sName == info5.m_sName) && (info4.m_sCreator == info5.m_sCreator))
+                                pZoneInfo = this.m_pZoneInfoList[num13];
+                                if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                                 {
                                     num3 = num13;
                                     break;
                                 }
                             }
                             string str6 = "DownloadLevels";
-                            object[] objArray3 = new object[] { str6, "\\", info4.m_sCreator, "_", info4.m_sName };
+                            object[] objArray3 = new object[] { str6, "\\", pPending.m_sCreator, "_", pPending.m_sName };
                             str6 = string.Concat(objArray3);
                             FileIO.remove(str6, true);
-                            this.m_pZoneDownloadIds.Remove(info4);
+                            this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(num3);
                         }
                         dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
@@ -1608,33 +1608,33 @@ namespace Implode
                     int iRetry = this.m_pLevelDownloader.retryDownload(zoneDownloadID);
                     if (iRetry < 0)
                     {
-                        ZoneInfo info15 = null;
+                        ZoneInfo pPending = null;
                         int num18 = -1;
                         for (int num19 = 0; num19 < this.m_pZoneDownloadIds.Count; num19++)
                         {
-                            info15 = this.m_pZoneDownloadIds[num19];
-                            if (info15.m_iDownloadId == zoneDownloadID)
+                            pPending = this.m_pZoneDownloadIds[num19];
+                            if (pPending.m_iDownloadId == zoneDownloadID)
                             {
                                 break;
                             }
-                            info15 = null;
+                            pPending = null;
                         }
-                        if (info15 != null)
+                        if (pPending != null)
                         {
-                            ZoneInfo info16 = null;
+                            ZoneInfo pZoneInfo = null;
                             for (int num20 = 0; (this.m_pZoneInfoList != null) && (num20 < this.m_pZoneInfoList.Count); num20++)
                             {
-                                info16 = this.m_pZoneInfoList[num20];
-                                if ((info15.m_sName == info16.m_sName) && (info15.m_sCreator == info16.m_sCreator))
+                                pZoneInfo = this.m_pZoneInfoList[num20];
+                                if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                                 {
                                     num18 = num20;
                                     break;
                                 }
                             }
                             string str8 = "DownloadLevels";
-                            str8 = str8 + "\\" + info15.m_sCreator + "_" + info15.m_sName;
+                            str8 = str8 + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                             FileIO.remove(str8, true);
-                            this.m_pZoneDownloadIds.Remove(info15);
+                            this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(num18);
                         }
                         dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
@@ -1663,30 +1663,30 @@ namespace Implode
                 case -405:
                 default:
                 {
-                    ZoneInfo info9 = null;
+                    ZoneInfo pPending = null;
                     int num4 = -1;
                     for (int num10 = 0; num10 < this.m_pZoneDownloadIds.Count; num10++)
                     {
-                        info9 = this.m_pZoneDownloadIds[num10];
-                        if (info9.m_iDownloadId == zoneDownloadID)
+                        pPending = this.m_pZoneDownloadIds[num10];
+                        if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
                         }
-                        info9 = null;
+                        pPending = null;
                     }
-                    if (info9 != null)
+                    if (pPending != null)
                     {
-                        ZoneInfo info10 = null;
+                        ZoneInfo pZoneInfo = null;
                         for (int num14 = 0; (this.m_pZoneInfoList != null) && (num14 < this.m_pZoneInfoList.Count); num14++)
                         {
-                            info10 = this.m_pZoneInfoList[num14];
-                            if ((info9.m_sName == info10.m_sName) && (info9.m_sCreator == info10.m_sCreator))
+                            pZoneInfo = this.m_pZoneInfoList[num14];
+                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
                                 num4 = num14;
                                 break;
                             }
                         }
-                        this.m_pZoneDownloadIds.Remove(info9);
+                        this.m_pZoneDownloadIds.Remove(pPending);
                         this.onDownloadComplete(num4);
                     }
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
