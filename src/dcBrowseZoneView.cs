@@ -413,9 +413,9 @@ namespace Implode
                 case -403:
                 {
                     ImageDownloadInfo pDownloadInfo = null;
-                    for (int k = 0; k < this.m_pImageDownloadInfo.Count; k++)
+                    for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                     {
-                        pDownloadInfo = this.m_pImageDownloadInfo[k];
+                        pDownloadInfo = this.m_pImageDownloadInfo[i];
                         if (pDownloadInfo.m_uID == downloadID)
                         {
                             break;
@@ -451,9 +451,9 @@ namespace Implode
                     else if (this.m_pImageDownloadManager.retryDownload(downloadID) < 0)
                     {
                         ImageDownloadInfo pDownloadInfo = null;
-                        for (int m = 0; m < this.m_pImageDownloadInfo.Count; m++)
+                        for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                         {
-                            pDownloadInfo = this.m_pImageDownloadInfo[m];
+                            pDownloadInfo = this.m_pImageDownloadInfo[i];
                             if (pDownloadInfo.m_uID == downloadID)
                             {
                                 break;
@@ -490,9 +490,9 @@ namespace Implode
                             this.m_pImageDownloadManager.cancelAllDownloads();
                         }
                         ImageDownloadInfo pDownloadInfo = null;
-                        for (int n = 0; n < this.m_pImageDownloadInfo.Count; n++)
+                        for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                         {
-                            pDownloadInfo = this.m_pImageDownloadInfo[n];
+                            pDownloadInfo = this.m_pImageDownloadInfo[i];
                             if (pDownloadInfo.m_uID == downloadID)
                             {
                                 break;
@@ -505,9 +505,9 @@ namespace Implode
                     else if (this.m_pImageDownloadManager.retryDownload(downloadID) < 0)
                     {
                         ImageDownloadInfo pDownloadInfo = null;
-                        for (int num5 = 0; num5 < this.m_pImageDownloadInfo.Count; num5++)
+                        for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                         {
-                            pDownloadInfo = this.m_pImageDownloadInfo[num5];
+                            pDownloadInfo = this.m_pImageDownloadInfo[i];
                             if (pDownloadInfo.m_uID == downloadID)
                             {
                                 break;
@@ -530,9 +530,9 @@ namespace Implode
                 default:
                 {
                     ImageDownloadInfo pDownloadInfo = null;
-                    for (int num6 = 0; num6 < this.m_pImageDownloadInfo.Count; num6++)
+                    for (int i = 0; i < this.m_pImageDownloadInfo.Count; i++)
                     {
-                        pDownloadInfo = this.m_pImageDownloadInfo[num6];
+                        pDownloadInfo = this.m_pImageDownloadInfo[i];
                         if (pDownloadInfo.m_uID == downloadID)
                         {
                             break;
@@ -580,21 +580,21 @@ namespace Implode
             // A quick button on a row downloads that row's zone. Otherwise the zone open in the
             // detail view is used. The quick flag is cleared either way, so it applies to one
             // press only.
-            int num = 0;
+            int iZone = 0;
             if (this.m_bQuickButtonPressed)
             {
-                num = this.m_iQuickZoneId;
+                iZone = this.m_iQuickZoneId;
             }
             else
             {
-                num = this.m_iZoneDisplayed;
+                iZone = this.m_iZoneDisplayed;
             }
             this.m_bQuickButtonPressed = false;
-            if ((num < 0) || (num >= this.m_pZoneInfoList.Count))
+            if ((iZone < 0) || (iZone >= this.m_pZoneInfoList.Count))
             {
                 return;
             }
-            ZoneInfo info = this.m_pZoneInfoList[num];
+            ZoneInfo info = this.m_pZoneInfoList[iZone];
             if (info == null)
             {
                 return;
@@ -680,7 +680,7 @@ namespace Implode
             // entry by comparing this id.
             info.m_iDownloadId = (int) id;
             this.m_pZoneDownloadIds.Add(info);
-            this.onDownloadStarted(num);
+            this.onDownloadStarted(iZone);
         }
 
         /// <summary>
@@ -1019,22 +1019,22 @@ namespace Implode
             EngineManager.Instance.GetAudioManager().PlaySound(8);
             syveTiaManager.getInstance().GetCommon().LevelType = dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD;
             syveTiaManager.getInstance().GetCommon().CustomLevelType = dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD;
-            int num = 0;
-            int num2 = 0;
+            int iZone = 0;
+            int iLevel = 0;
             if (this.m_bQuickButtonPressed)
             {
-                num = this.m_iQuickZoneId;
-                num2 = 1;
+                iZone = this.m_iQuickZoneId;
+                iLevel = 1;
             }
             else
             {
-                num = this.m_iZoneDisplayed;
-                num2 = this.m_iLevelDisplayed;
+                iZone = this.m_iZoneDisplayed;
+                iLevel = this.m_iLevelDisplayed;
             }
-            ZoneInfo info = this.m_pZoneInfoList[num];
+            ZoneInfo info = this.m_pZoneInfoList[iZone];
             int zoneIndex = syveTiaManager.getInstance().ZoneManager.getZoneIndex(info.m_sCreator, info.m_sName, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
             syveTiaManager.getInstance().GetCommon().setCurrentZone(zoneIndex);
-            syveTiaManager.getInstance().GetCommon().setCurrentLevelId(num2);
+            syveTiaManager.getInstance().GetCommon().setCurrentLevelId(iLevel);
             this.m_bQuickButtonPressed = false;
             syveTiaManager.getInstance().ReturnView = syveTiaManager.eReturnView.RETURN_VIEW_DOWNLOAD_LIST;
             this.loadSelectedLevel();
@@ -1267,7 +1267,7 @@ namespace Implode
                 case 0:
                 {
                     ZoneInfo pPending = null;
-                    int num = -1;
+                    int iZone = -1;
                     for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                     {
                         pPending = this.m_pZoneDownloadIds[i];
@@ -1285,37 +1285,37 @@ namespace Implode
                         ZoneInfo pZoneInfo = null;
                         // The browse list may have been replaced since the download started, for
                         // example by a category change. The pending entry is therefore matched to
-                        // a row by creator and name rather than by index. num stays -1 when the
+                        // a row by creator and name rather than by index. iZone stays -1 when the
                         // zone is no longer listed.
                         for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
                             pZoneInfo = this.m_pZoneInfoList[j];
                             if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
-                                num = j;
+                                iZone = j;
                                 break;
                             }
                         }
                         string path = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         object obj2 = path + "\\" + pPending.m_sName + "_project_";
                         bool flag = false;
-                        int num4 = 1;
+                        int iLevel = 1;
                         // Integrity check: every level 1..m_iNumLevels must have its .png, .dat
                         // and .phys files in the pack folder. The first level missing any of the
                         // three sets flag and stops the scan. For example, with 3 levels the scan
                         // looks for _project_1.png/.dat/.phys through _project_3.png/.dat/.phys.
-                        while (num4 <= pPending.m_iNumLevels)
+                        while (iLevel <= pPending.m_iNumLevels)
                         {
-                            object obj3 = string.Concat(new object[] { obj2, num4, ".png" });
+                            object obj3 = string.Concat(new object[] { obj2, iLevel, ".png" });
                             if (FileIO.fileExists((string) obj3))
                             {
-                                obj3 = string.Concat(new object[] { obj2, num4, ".dat" });
+                                obj3 = string.Concat(new object[] { obj2, iLevel, ".dat" });
                                 if (FileIO.fileExists((string) obj3))
                                 {
-                                    obj3 = string.Concat(new object[] { obj2, num4, ".phys" });
+                                    obj3 = string.Concat(new object[] { obj2, iLevel, ".phys" });
                                     if (FileIO.fileExists((string) obj3))
                                     {
-                                        num4++;
+                                        iLevel++;
                                         continue;
                                     }
                                 }
@@ -1334,7 +1334,7 @@ namespace Implode
                             ViewManager.getInstance().pushView(generic, false);
                             FileIO.remove(path, true);
                             this.m_pZoneDownloadIds.Remove(pPending);
-                            this.onDownloadComplete(num);
+                            this.onDownloadComplete(iZone);
                         }
                         else
                         {
@@ -1343,7 +1343,7 @@ namespace Implode
                             {
                                 FileIO mio = null;
                                 string str3 = null;
-                                int num5 = 0;
+                                int iAPlusScore = 0;
                                 // Each level's .dat holds one int that becomes that level's value
                                 // in the new zone. The .dat is deleted once read, so only the .png
                                 // and .phys stay on disk. A .dat that cannot be opened gives 0.
@@ -1355,15 +1355,15 @@ namespace Implode
                                     mio = FileIO.createInstance(str3);
                                     if (mio != null)
                                     {
-                                        num5 = (int) mio.readInt();
+                                        iAPlusScore = (int) mio.readInt();
                                         FileIO.close(mio);
                                         FileIO.remove(str3);
                                     }
                                     else
                                     {
-                                        num5 = 0;
+                                        iAPlusScore = 0;
                                     }
-                                    zone.addNewLevel(num5);
+                                    zone.addNewLevel(iAPlusScore);
                                 }
                                 syveTiaManager.getInstance().ZoneManager.addDownloadedZone(zone);
                             }
@@ -1383,7 +1383,7 @@ namespace Implode
                             this.m_pLevelDownloadNotifier.sendRequest(request, this);
                             request = null;
                             this.m_pZoneDownloadIds.Remove(pPending);
-                            this.onDownloadComplete(num);
+                            this.onDownloadComplete(iZone);
                             // The counter stops at 5 and is written to disk only while it is still rising,
                             // so it is never saved past 5.
                             if (this.m_iAchvDownloadsCount < 5)
@@ -1405,10 +1405,10 @@ namespace Implode
                 case -409:
                 {
                     ZoneInfo pPending = null;
-                    int index = -1;
-                    for (int m = 0; m < this.m_pZoneDownloadIds.Count; m++)
+                    int iZone = -1;
+                    for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                     {
-                        pPending = this.m_pZoneDownloadIds[m];
+                        pPending = this.m_pZoneDownloadIds[i];
                         if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
@@ -1418,12 +1418,12 @@ namespace Implode
                     if (pPending != null)
                     {
                         ZoneInfo pZoneInfo = null;
-                        for (int num12 = 0; (this.m_pZoneInfoList != null) && (num12 < this.m_pZoneInfoList.Count); num12++)
+                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
-                            pZoneInfo = this.m_pZoneInfoList[num12];
+                            pZoneInfo = this.m_pZoneInfoList[j];
                             if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
-                                index = num12;
+                                iZone = j;
                                 break;
                             }
                         }
@@ -1435,7 +1435,7 @@ namespace Implode
                     // This runs even if no pending entry matched; removing null from the list then
                     // changes nothing.
                     this.m_pZoneDownloadIds.Remove(pPending);
-                    this.onDownloadComplete(index);
+                    this.onDownloadComplete(iZone);
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                     if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && !syveTiaManager.getInstance().InGame)
@@ -1477,10 +1477,10 @@ namespace Implode
                 case -404:
                 {
                     ZoneInfo pPending = null;
-                    int num15 = -1;
-                    for (int num16 = 0; num16 < this.m_pZoneDownloadIds.Count; num16++)
+                    int iZone = -1;
+                    for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                     {
-                        pPending = this.m_pZoneDownloadIds[num16];
+                        pPending = this.m_pZoneDownloadIds[i];
                         if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
@@ -1490,12 +1490,12 @@ namespace Implode
                     if (pPending != null)
                     {
                         ZoneInfo pZoneInfo = null;
-                        for (int num17 = 0; (this.m_pZoneInfoList != null) && (num17 < this.m_pZoneInfoList.Count); num17++)
+                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
-                            pZoneInfo = this.m_pZoneInfoList[num17];
+                            pZoneInfo = this.m_pZoneInfoList[j];
                             if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
-                                num15 = num17;
+                                iZone = j;
                                 break;
                             }
                         }
@@ -1503,7 +1503,7 @@ namespace Implode
                         str7 = str7 + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         FileIO.remove(str7, true);
                         this.m_pZoneDownloadIds.Remove(pPending);
-                        this.onDownloadComplete(num15);
+                        this.onDownloadComplete(iZone);
                     }
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                     if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
@@ -1517,10 +1517,10 @@ namespace Implode
                 case -403:
                 {
                     ZoneInfo pPending = null;
-                    int num2 = -1;
-                    for (int n = 0; n < this.m_pZoneDownloadIds.Count; n++)
+                    int iZone = -1;
+                    for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                     {
-                        pPending = this.m_pZoneDownloadIds[n];
+                        pPending = this.m_pZoneDownloadIds[i];
                         if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
@@ -1530,12 +1530,12 @@ namespace Implode
                     if (pPending != null)
                     {
                         ZoneInfo pZoneInfo = null;
-                        for (int num8 = 0; (this.m_pZoneInfoList != null) && (num8 < this.m_pZoneInfoList.Count); num8++)
+                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
-                            pZoneInfo = this.m_pZoneInfoList[num8];
+                            pZoneInfo = this.m_pZoneInfoList[j];
                             if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
-                                num2 = num8;
+                                iZone = j;
                                 break;
                             }
                         }
@@ -1544,7 +1544,7 @@ namespace Implode
                         str4 = string.Concat(objArray1);
                         FileIO.remove(str4, true);
                         this.m_pZoneDownloadIds.Remove(pPending);
-                        this.onDownloadComplete(num2);
+                        this.onDownloadComplete(iZone);
                     }
                     dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                     if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
@@ -1563,10 +1563,10 @@ namespace Implode
                     if (this.m_pLevelDownloader.retryDownload(zoneDownloadID) < 0)
                     {
                         ZoneInfo pPending = null;
-                        int num3 = -1;
-                        for (int num9 = 0; num9 < this.m_pZoneDownloadIds.Count; num9++)
+                        int iZone = -1;
+                        for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                         {
-                            pPending = this.m_pZoneDownloadIds[num9];
+                            pPending = this.m_pZoneDownloadIds[i];
                             if (pPending.m_iDownloadId == zoneDownloadID)
                             {
                                 break;
@@ -1576,12 +1576,12 @@ namespace Implode
                         if (pPending != null)
                         {
                             ZoneInfo pZoneInfo = null;
-                            for (int num13 = 0; (this.m_pZoneInfoList != null) && (num13 < this.m_pZoneInfoList.Count); num13++)
+                            for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                             {
-                                pZoneInfo = this.m_pZoneInfoList[num13];
+                                pZoneInfo = this.m_pZoneInfoList[j];
                                 if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                                 {
-                                    num3 = num13;
+                                    iZone = j;
                                     break;
                                 }
                             }
@@ -1590,7 +1590,7 @@ namespace Implode
                             str6 = string.Concat(objArray3);
                             FileIO.remove(str6, true);
                             this.m_pZoneDownloadIds.Remove(pPending);
-                            this.onDownloadComplete(num3);
+                            this.onDownloadComplete(iZone);
                         }
                         dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                         if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
@@ -1609,10 +1609,10 @@ namespace Implode
                     if (iRetry < 0)
                     {
                         ZoneInfo pPending = null;
-                        int num18 = -1;
-                        for (int num19 = 0; num19 < this.m_pZoneDownloadIds.Count; num19++)
+                        int iZone = -1;
+                        for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                         {
-                            pPending = this.m_pZoneDownloadIds[num19];
+                            pPending = this.m_pZoneDownloadIds[i];
                             if (pPending.m_iDownloadId == zoneDownloadID)
                             {
                                 break;
@@ -1622,12 +1622,12 @@ namespace Implode
                         if (pPending != null)
                         {
                             ZoneInfo pZoneInfo = null;
-                            for (int num20 = 0; (this.m_pZoneInfoList != null) && (num20 < this.m_pZoneInfoList.Count); num20++)
+                            for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                             {
-                                pZoneInfo = this.m_pZoneInfoList[num20];
+                                pZoneInfo = this.m_pZoneInfoList[j];
                                 if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                                 {
-                                    num18 = num20;
+                                    iZone = j;
                                     break;
                                 }
                             }
@@ -1635,7 +1635,7 @@ namespace Implode
                             str8 = str8 + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                             FileIO.remove(str8, true);
                             this.m_pZoneDownloadIds.Remove(pPending);
-                            this.onDownloadComplete(num18);
+                            this.onDownloadComplete(iZone);
                         }
                         dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                         if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
@@ -1664,10 +1664,10 @@ namespace Implode
                 default:
                 {
                     ZoneInfo pPending = null;
-                    int num4 = -1;
-                    for (int num10 = 0; num10 < this.m_pZoneDownloadIds.Count; num10++)
+                    int iZone = -1;
+                    for (int i = 0; i < this.m_pZoneDownloadIds.Count; i++)
                     {
-                        pPending = this.m_pZoneDownloadIds[num10];
+                        pPending = this.m_pZoneDownloadIds[i];
                         if (pPending.m_iDownloadId == zoneDownloadID)
                         {
                             break;
@@ -1677,17 +1677,17 @@ namespace Implode
                     if (pPending != null)
                     {
                         ZoneInfo pZoneInfo = null;
-                        for (int num14 = 0; (this.m_pZoneInfoList != null) && (num14 < this.m_pZoneInfoList.Count); num14++)
+                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
                         {
-                            pZoneInfo = this.m_pZoneInfoList[num14];
+                            pZoneInfo = this.m_pZoneInfoList[j];
                             if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
                             {
-                                num4 = num14;
+                                iZone = j;
                                 break;
                             }
                         }
                         this.m_pZoneDownloadIds.Remove(pPending);
-                        this.onDownloadComplete(num4);
+                        this.onDownloadComplete(iZone);
                     }
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
                     return;
