@@ -343,19 +343,18 @@ namespace Implode
                     // result is dropped and its tracking entry stays in the list.
                     if ((pDownloadInfo != null) && (this.m_iZoneDisplayed != -1))
                     {
-                        string path = "img_cache";
-                        if (!FileIO.directoryExists(path))
+                        string sPath = "img_cache";
+                        if (!FileIO.directoryExists(sPath))
                         {
                             FileIO.createDirectory("img_cache");
                         }
-                        string str2 = path;
                         // The cache file name uses the zone index and the level id. Zone indexes
                         // belong to one list, which is why requestDownloadList and close wipe
                         // img_cache, so images from another list are not reused.
-                        object obj2 = str2 + "\\iphone" + pDownloadInfo.m_iZoneIndex + "_" + pDownloadInfo.m_iLevelId + ".png";
+                        string sFileName = sPath + "\\iphone" + pDownloadInfo.m_iZoneIndex + "_" + pDownloadInfo.m_iLevelId + ".png";
                         if (data != null)
                         {
-                            FileIO mio = FileIO.createInstance((uint) data.Length, (string) obj2);
+                            FileIO mio = FileIO.createInstance((uint) data.Length, sFileName);
                             if (mio != null)
                             {
                                 mio.writeStream(data, (uint) data.Length);
@@ -367,10 +366,10 @@ namespace Implode
                         // written to the cache but not shown.
                         if (((this.m_pPreviewImage != null) && (this.m_iLastImageLevelReq == pDownloadInfo.m_iLevelId)) && (this.m_iLastImageZoneReq == pDownloadInfo.m_iZoneIndex))
                         {
-                            if (FileIO.fileExists((string) obj2))
+                            if (FileIO.fileExists(sFileName))
                             {
                                 this.m_pPreviewImage.setHidden(false);
-                                this.m_pPreviewImage.setImage(itlTexture.createInstance((string) obj2), 0xff, 0xff);
+                                this.m_pPreviewImage.setImage(itlTexture.createInstance(sFileName), 0xff, 0xff);
                             }
                             else
                             {
@@ -626,9 +625,9 @@ namespace Implode
                     }
                 }
             }
-            string path = "DownloadLevels";
+            string sPath = "DownloadLevels";
             bool flag = false;
-            if (!FileIO.directoryExists(path))
+            if (!FileIO.directoryExists(sPath))
             {
                 flag = FileIO.createDirectory("DownloadLevels");
                 if (!flag)
@@ -642,14 +641,14 @@ namespace Implode
                     return;
                 }
             }
-            path = path + "\\" + info.m_sCreator + "_" + info.m_sName;
+            sPath = sPath + "\\" + info.m_sCreator + "_" + info.m_sName;
             // Any existing folder for this pack is removed first, so a re-download starts empty
             // and the integrity check in zoneDownloadComplete sees only new files.
-            if (FileIO.directoryExists(path))
+            if (FileIO.directoryExists(sPath))
             {
-                FileIO.remove(path, true);
+                FileIO.remove(sPath, true);
             }
-            flag = FileIO.createDirectory(path);
+            flag = FileIO.createDirectory(sPath);
             if (!flag)
             {
                 dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
@@ -658,7 +657,7 @@ namespace Implode
                     pPopup.setPopupType(ePopupType.POPUP_FAILED);
                     ViewManager.getInstance().pushView(pPopup, false);
                 }
-                FileIO.remove(path, true);
+                FileIO.remove(sPath, true);
                 return;
             }
             bool bError = false;
@@ -673,7 +672,7 @@ namespace Implode
                     pPopup.setPopupType(ePopupType.POPUP_FAILED);
                     ViewManager.getInstance().pushView(pPopup, false);
                 }
-                FileIO.remove(path, true);
+                FileIO.remove(sPath, true);
                 return;
             }
             // Keeps the downloader id on the ZoneInfo. zoneDownloadComplete finds the pending
@@ -818,10 +817,9 @@ namespace Implode
                 ZoneInfo info = this.m_pZoneInfoList[zoneDisplayed];
                 if (info != null)
                 {
-                    string path = "img_cache\\";
-                    string str2 = path;
-                    object obj2 = str2 + "iphone" + zoneDisplayed + "_" + levelDisplayed + ".png";
-                    pPreviewImgView.setImage(itlTexture.createInstance((string) obj2), 0xff, 0xff);
+                    string sPath = "img_cache\\";
+                    string sFileName = sPath + "iphone" + zoneDisplayed + "_" + levelDisplayed + ".png";
+                    pPreviewImgView.setImage(itlTexture.createInstance(sFileName), 0xff, 0xff);
                     // HasTexture is the test for a cache hit. A missing file is expected to leave
                     // the image without a texture.
                     if (pPreviewImgView.HasTexture)
@@ -863,7 +861,7 @@ namespace Implode
                         {
                             bool flag;
                             bool flag2 = DataSendReceive.checkReachability();
-                            string obj3 = null;
+                            string sImageUrl = null;
                             if (!flag2)
                             {
                                 if (this.m_pImageActivity != null)
@@ -875,10 +873,10 @@ namespace Implode
                             {
                                 // Creator and name are lower-cased and URL-encoded to build the
                                 // server path to the level image.
-                                string url = LevelShare.getURL();
-                                string str4 = DataSendReceive.urlEncodeValue(info.m_sCreator.ToLower());
-                                string str5 = DataSendReceive.urlEncodeValue(info.m_sName.ToLower());
-                                obj3 = url + "/implode/" + str4 + "/" + str5 + "/iphone" + levelDisplayed + ".png";
+                                string sServerUrl = LevelShare.getURL();
+                                string sCreator = DataSendReceive.urlEncodeValue(info.m_sCreator.ToLower());
+                                string sName = DataSendReceive.urlEncodeValue(info.m_sName.ToLower());
+                                sImageUrl = sServerUrl + "/implode/" + sCreator + "/" + sName + "/iphone" + levelDisplayed + ".png";
                                 if (this.m_pImageActivity != null)
                                 {
                                     this.m_pImageActivity.startAnimating();
@@ -886,7 +884,7 @@ namespace Implode
                                 flag = false;
                                 // Remembers the request so downloadComplete can match the reply by
                                 // id and check it is still the latest one asked for.
-                                uint id = this.m_pImageDownloadManager.download(obj3, ref flag, this);
+                                uint id = this.m_pImageDownloadManager.download(sImageUrl, ref flag, this);
                                 ImageDownloadInfo pDownloadInfo = new ImageDownloadInfo {
                                     m_iLevelId = levelDisplayed,
                                     m_iZoneIndex = zoneDisplayed,
@@ -908,16 +906,16 @@ namespace Implode
                 {
                     this.m_pImageActivity.stopAnimating();
                 }
-                string str6 = "DownloadLevels";
+                string sPath = "DownloadLevels";
                 dcCustomZone pZone = syveTiaManager.getInstance().ZoneManager.getCustomZone(zoneDisplayed, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
                 // Level numbers here start at 1, while getLevelName is indexed from 0.
-                string str7 = pZone.getLevelName(levelDisplayed - 1);
-                str6 = str6 + "\\" + pZone.getDirectoryName();
+                string sLevelName = pZone.getLevelName(levelDisplayed - 1);
+                sPath = sPath + "\\" + pZone.getDirectoryName();
                 // Drops the last 4 characters of the level file name and appends "png". For
                 // example, "x_project_2.phys" becomes "x_project_2." and then "x_project_2.png".
-                str6 = str6 + "\\" + str7.Substring(0, str7.Length - 4);
-                str6 = str6 + "png";
-                pPreviewImgView.setImage(itlTexture.createInstance(str6), 0xff, 0xff);
+                sPath = sPath + "\\" + sLevelName.Substring(0, sLevelName.Length - 4);
+                sPath = sPath + "png";
+                pPreviewImgView.setImage(itlTexture.createInstance(sPath), 0xff, 0xff);
                 pPreviewImgView.setHidden(false);
                 // Clearing m_pPreviewImage stops a late image download from overwriting this local
                 // preview.
@@ -1000,10 +998,9 @@ namespace Implode
                 info = this.m_pZoneDownloadIds[i];
                 if (info != null)
                 {
-                    string path = "DownloadLevels";
-                    string str2 = path;
-                    path = str2 + "\\" + info.m_sCreator + "_" + info.m_sName;
-                    FileIO.remove(path, true);
+                    string sPath = "DownloadLevels";
+                    sPath = sPath + "\\" + info.m_sCreator + "_" + info.m_sName;
+                    FileIO.remove(sPath, true);
                 }
             }
             this.m_pZoneDownloadIds.Clear();
@@ -1200,8 +1197,7 @@ namespace Implode
             itlTexture image = EngineManager.Instance.getImage(spriteId);
             if (bHighlight)
             {
-                eCategory category2 = category;
-                switch (category2)
+                switch (category)
                 {
                     case eCategory.CATEGORY_NEW:
                         this.m_pBtNew.setImage(image, itrUIObjectButton.EventType.NORMAL, spriteId, this.m_iNewHighlightSpriteId);
@@ -1222,8 +1218,7 @@ namespace Implode
             }
             else
             {
-                eCategory category3 = category;
-                switch (category3)
+                switch (category)
                 {
                     case eCategory.CATEGORY_NEW:
                         this.m_pBtNew.setImage(image, itrUIObjectButton.EventType.NORMAL, spriteId, this.m_iNewSpriteId);
@@ -1296,8 +1291,8 @@ namespace Implode
                                 break;
                             }
                         }
-                        string path = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName;
-                        object obj2 = path + "\\" + pPending.m_sName + "_project_";
+                        string sPath = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                        string sProjectPrefix = sPath + "\\" + pPending.m_sName + "_project_";
                         bool flag = false;
                         int iLevel = 1;
                         // Integrity check: every level 1..m_iNumLevels must have its .png, .dat
@@ -1306,14 +1301,14 @@ namespace Implode
                         // looks for _project_1.png/.dat/.phys through _project_3.png/.dat/.phys.
                         while (iLevel <= pPending.m_iNumLevels)
                         {
-                            object obj3 = string.Concat(new object[] { obj2, iLevel, ".png" });
-                            if (FileIO.fileExists((string) obj3))
+                            string sFileName = sProjectPrefix + iLevel + ".png";
+                            if (FileIO.fileExists(sFileName))
                             {
-                                obj3 = string.Concat(new object[] { obj2, iLevel, ".dat" });
-                                if (FileIO.fileExists((string) obj3))
+                                sFileName = sProjectPrefix + iLevel + ".dat";
+                                if (FileIO.fileExists(sFileName))
                                 {
-                                    obj3 = string.Concat(new object[] { obj2, iLevel, ".phys" });
-                                    if (FileIO.fileExists((string) obj3))
+                                    sFileName = sProjectPrefix + iLevel + ".phys";
+                                    if (FileIO.fileExists(sFileName))
                                     {
                                         iLevel++;
                                         continue;
@@ -1329,10 +1324,9 @@ namespace Implode
                         {
                             dcGenericPopupView generic = syveTiaManager.getInstance().GenericPopupView;
                             generic.setPopupType(ePopupType.POPUP_FAILED);
-                            string str2 = "";
-                            generic.setDescriptionText(str2);
+                            generic.setDescriptionText("");
                             ViewManager.getInstance().pushView(generic, false);
-                            FileIO.remove(path, true);
+                            FileIO.remove(sPath, true);
                             this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(iZone);
                         }
@@ -1342,7 +1336,7 @@ namespace Implode
                             if (zone != null)
                             {
                                 FileIO mio = null;
-                                string str3 = null;
+                                string sDatFileName = null;
                                 int iAPlusScore = 0;
                                 // Each level's .dat holds one int that becomes that level's value
                                 // in the new zone. The .dat is deleted once read, so only the .png
@@ -1351,13 +1345,13 @@ namespace Implode
                                 {
                                     // Level files are numbered from 1, so loop index k maps to
                                     // file k + 1.
-                                    str3 = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName + "\\" + pPending.m_sName + "_project_" + (k + 1) + ".dat";
-                                    mio = FileIO.createInstance(str3);
+                                    sDatFileName = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName + "\\" + pPending.m_sName + "_project_" + (k + 1) + ".dat";
+                                    mio = FileIO.createInstance(sDatFileName);
                                     if (mio != null)
                                     {
                                         iAPlusScore = (int) mio.readInt();
                                         FileIO.close(mio);
-                                        FileIO.remove(str3);
+                                        FileIO.remove(sDatFileName);
                                     }
                                     else
                                     {
@@ -1427,10 +1421,9 @@ namespace Implode
                                 break;
                             }
                         }
-                        string str5 = "DownloadLevels";
-                        object[] objArray2 = new object[] { str5, "\\", pPending.m_sCreator, "_", pPending.m_sName };
-                        str5 = string.Concat(objArray2);
-                        FileIO.remove(str5, true);
+                        string sPath = "DownloadLevels";
+                        sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                        FileIO.remove(sPath, true);
                     }
                     // This runs even if no pending entry matched; removing null from the list then
                     // changes nothing.
@@ -1499,9 +1492,9 @@ namespace Implode
                                 break;
                             }
                         }
-                        string str7 = "DownloadLevels";
-                        str7 = str7 + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
-                        FileIO.remove(str7, true);
+                        string sPath = "DownloadLevels";
+                        sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                        FileIO.remove(sPath, true);
                         this.m_pZoneDownloadIds.Remove(pPending);
                         this.onDownloadComplete(iZone);
                     }
@@ -1539,10 +1532,9 @@ namespace Implode
                                 break;
                             }
                         }
-                        string str4 = "DownloadLevels";
-                        object[] objArray1 = new object[] { str4, "\\", pPending.m_sCreator, "_", pPending.m_sName };
-                        str4 = string.Concat(objArray1);
-                        FileIO.remove(str4, true);
+                        string sPath = "DownloadLevels";
+                        sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                        FileIO.remove(sPath, true);
                         this.m_pZoneDownloadIds.Remove(pPending);
                         this.onDownloadComplete(iZone);
                     }
@@ -1585,10 +1577,9 @@ namespace Implode
                                     break;
                                 }
                             }
-                            string str6 = "DownloadLevels";
-                            object[] objArray3 = new object[] { str6, "\\", pPending.m_sCreator, "_", pPending.m_sName };
-                            str6 = string.Concat(objArray3);
-                            FileIO.remove(str6, true);
+                            string sPath = "DownloadLevels";
+                            sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                            FileIO.remove(sPath, true);
                             this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(iZone);
                         }
@@ -1631,9 +1622,9 @@ namespace Implode
                                     break;
                                 }
                             }
-                            string str8 = "DownloadLevels";
-                            str8 = str8 + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
-                            FileIO.remove(str8, true);
+                            string sPath = "DownloadLevels";
+                            sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
+                            FileIO.remove(sPath, true);
                             this.m_pZoneDownloadIds.Remove(pPending);
                             this.onDownloadComplete(iZone);
                         }
