@@ -354,11 +354,11 @@ namespace Implode
                         string sFileName = sPath + "\\iphone" + pDownloadInfo.m_iZoneIndex + "_" + pDownloadInfo.m_iLevelId + ".png";
                         if (data != null)
                         {
-                            FileIO mio = FileIO.createInstance((uint) data.Length, sFileName);
-                            if (mio != null)
+                            FileIO pFile = FileIO.createInstance((uint) data.Length, sFileName);
+                            if (pFile != null)
                             {
-                                mio.writeStream(data, (uint) data.Length);
-                                FileIO.close(mio);
+                                pFile.writeStream(data, (uint) data.Length);
+                                FileIO.close(pFile);
                             }
                         }
                         // The preview widget is updated only if this image is still the last one
@@ -626,11 +626,11 @@ namespace Implode
                 }
             }
             string sPath = "DownloadLevels";
-            bool flag = false;
+            bool bCreated = false;
             if (!FileIO.directoryExists(sPath))
             {
-                flag = FileIO.createDirectory("DownloadLevels");
-                if (!flag)
+                bCreated = FileIO.createDirectory("DownloadLevels");
+                if (!bCreated)
                 {
                     dcGenericPopupView generic = syveTiaManager.getInstance().GenericPopupView;
                     if (generic != null)
@@ -648,8 +648,8 @@ namespace Implode
             {
                 FileIO.remove(sPath, true);
             }
-            flag = FileIO.createDirectory(sPath);
-            if (!flag)
+            bCreated = FileIO.createDirectory(sPath);
+            if (!bCreated)
             {
                 dcGenericPopupView pPopup = syveTiaManager.getInstance().GenericPopupView;
                 if (pPopup != null)
@@ -859,10 +859,10 @@ namespace Implode
                         }
                         else
                         {
-                            bool flag;
-                            bool flag2 = DataSendReceive.checkReachability();
+                            bool bMaxDownload;
+                            bool bReachable = DataSendReceive.checkReachability();
                             string sImageUrl = null;
-                            if (!flag2)
+                            if (!bReachable)
                             {
                                 if (this.m_pImageActivity != null)
                                 {
@@ -881,10 +881,10 @@ namespace Implode
                                 {
                                     this.m_pImageActivity.startAnimating();
                                 }
-                                flag = false;
+                                bMaxDownload = false;
                                 // Remembers the request so downloadComplete can match the reply by
                                 // id and check it is still the latest one asked for.
-                                uint id = this.m_pImageDownloadManager.download(sImageUrl, ref flag, this);
+                                uint id = this.m_pImageDownloadManager.download(sImageUrl, ref bMaxDownload, this);
                                 ImageDownloadInfo pDownloadInfo = new ImageDownloadInfo {
                                     m_iLevelId = levelDisplayed,
                                     m_iZoneIndex = zoneDisplayed,
@@ -925,11 +925,11 @@ namespace Implode
 
         private void loadDownloadCount()
         {
-            FileIO mio = FileIO.createInstance("achvDownloadCount.dat");
-            if (mio != null)
+            FileIO pFile = FileIO.createInstance("achvDownloadCount.dat");
+            if (pFile != null)
             {
-                this.m_iAchvDownloadsCount = (int) mio.readInt();
-                FileIO.close(mio);
+                this.m_iAchvDownloadsCount = (int) pFile.readInt();
+                FileIO.close(pFile);
             }
         }
 
@@ -1178,11 +1178,11 @@ namespace Implode
         /// </summary>
         private void saveDownloadCount()
         {
-            FileIO mio = FileIO.createInstance(4, "achvDownloadCount.dat");
-            if (mio != null)
+            FileIO pFile = FileIO.createInstance(4, "achvDownloadCount.dat");
+            if (pFile != null)
             {
-                mio.writeInt((uint) this.m_iAchvDownloadsCount);
-                FileIO.close(mio);
+                pFile.writeInt((uint) this.m_iAchvDownloadsCount);
+                FileIO.close(pFile);
             }
         }
 
@@ -1293,11 +1293,11 @@ namespace Implode
                         }
                         string sPath = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         string sProjectPrefix = sPath + "\\" + pPending.m_sName + "_project_";
-                        bool flag = false;
+                        bool bMissingFile = false;
                         int iLevel = 1;
                         // Integrity check: every level 1..m_iNumLevels must have its .png, .dat
                         // and .phys files in the pack folder. The first level missing any of the
-                        // three sets flag and stops the scan. For example, with 3 levels the scan
+                        // three sets bMissingFile and stops the scan. For example, with 3 levels the scan
                         // looks for _project_1.png/.dat/.phys through _project_3.png/.dat/.phys.
                         while (iLevel <= pPending.m_iNumLevels)
                         {
@@ -1315,12 +1315,12 @@ namespace Implode
                                     }
                                 }
                             }
-                            flag = true;
+                            bMissingFile = true;
                             break;
                         }
                         // An incomplete pack is not registered at all. Its whole folder is deleted
                         // so a half-written pack never appears among downloaded zones.
-                        if (flag)
+                        if (bMissingFile)
                         {
                             dcGenericPopupView generic = syveTiaManager.getInstance().GenericPopupView;
                             generic.setPopupType(ePopupType.POPUP_FAILED);
@@ -1335,7 +1335,7 @@ namespace Implode
                             dcCustomZone zone = dcCustomZone.createInstance(pPending.m_sName, pPending.m_sCreator, dcCustomZone.eZoneType.ZONE_TYPE_DOWNLOADED);
                             if (zone != null)
                             {
-                                FileIO mio = null;
+                                FileIO pFile = null;
                                 string sDatFileName = null;
                                 int iAPlusScore = 0;
                                 // Each level's .dat holds one int that becomes that level's value
@@ -1346,11 +1346,11 @@ namespace Implode
                                     // Level files are numbered from 1, so loop index k maps to
                                     // file k + 1.
                                     sDatFileName = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName + "\\" + pPending.m_sName + "_project_" + (k + 1) + ".dat";
-                                    mio = FileIO.createInstance(sDatFileName);
-                                    if (mio != null)
+                                    pFile = FileIO.createInstance(sDatFileName);
+                                    if (pFile != null)
                                     {
-                                        iAPlusScore = (int) mio.readInt();
-                                        FileIO.close(mio);
+                                        iAPlusScore = (int) pFile.readInt();
+                                        FileIO.close(pFile);
                                         FileIO.remove(sDatFileName);
                                     }
                                     else
