@@ -110,17 +110,17 @@ namespace Implode
             }
             base.LoadData(pFile);
             itrUIObjectButton back = this.getButtonByName(elvevioHash.hashValue("m_btBack"));
-            back.setTitle(EngineManager.Instance.GetString(20));
+            back.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
             itrUIObjectText text = this.getTextByName(elvevioHash.hashValue("m_txtCategories"));
-            text.setText(EngineManager.Instance.GetString(165));
+            text.setText(EngineManager.Instance.GetString(TextConstants.TEXT_DL_ZONES_CATEGORIES));
             text = this.getTextByName(elvevioHash.hashValue("m_txtTopRated"));
-            text.setText(EngineManager.Instance.GetString(324));
+            text.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CATEGORY_TOPRATED));
             text = this.getTextByName(elvevioHash.hashValue("m_txtNew"));
-            text.setText(EngineManager.Instance.GetString(323));
+            text.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CATEGORY_NEW));
             text = this.getTextByName(elvevioHash.hashValue("m_txtPopular"));
-            text.setText(EngineManager.Instance.GetString(325));
+            text.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CATEGORY_POPULAR));
             text = this.getTextByName(elvevioHash.hashValue("m_txtRandom"));
-            text.setText(EngineManager.Instance.GetString(326));
+            text.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CATEGORY_RANDOM));
             itrUIObjectImage image = this.getImageByName(elvevioHash.hashValue("m_imgNewHighlight"));
             this.m_iNewHighlightSpriteId = image.getSpriteId();
             image = this.getImageByName(elvevioHash.hashValue("m_imgTopHighlight"));
@@ -394,7 +394,7 @@ namespace Implode
                     if ((ViewManager.getInstance().getCurrentView() != generic) && (generic != null))
                     {
                         generic.setPopupType(ePopupType.POPUP_FAILED);
-                        generic.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                        generic.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                         ViewManager.getInstance().pushView(generic, false);
                     }
                     if (this.m_pLevelDownloader != null)
@@ -427,7 +427,7 @@ namespace Implode
                     if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                     {
                         pPopup.setPopupType(ePopupType.POPUP_FAILED);
-                        pPopup.setDescriptionText(EngineManager.Instance.GetString(0xcb));
+                        pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_WRITE_ERROR_SPACE));
                         ViewManager.getInstance().pushView(pPopup, false);
                     }
                     break;
@@ -442,7 +442,7 @@ namespace Implode
                         if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
                             pPopup.setPopupType(ePopupType.POPUP_FAILED);
-                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             ViewManager.getInstance().pushView(pPopup, false);
                         }
                         this.m_pImageDownloadManager.cancelAllDownloads();
@@ -477,7 +477,7 @@ namespace Implode
                         if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
                             pPopup.setPopupType(ePopupType.POPUP_FAILED);
-                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             ViewManager.getInstance().pushView(pPopup, false);
                         }
                         if (this.m_pLevelDownloader != null)
@@ -518,7 +518,7 @@ namespace Implode
                         if ((ViewManager.getInstance().getCurrentView() != pPopup) && (pPopup != null))
                         {
                             pPopup.setPopupType(ePopupType.POPUP_FAILED);
-                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             ViewManager.getInstance().pushView(pPopup, false);
                             this.updateScreen();
                         }
@@ -1138,7 +1138,7 @@ namespace Implode
                         if (generic != null)
                         {
                             generic.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                            generic.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            generic.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             ViewManager.getInstance().pushView(generic, false);
                         }
                     }
@@ -1153,7 +1153,7 @@ namespace Implode
                         if (pPopup != null)
                         {
                             pPopup.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             ViewManager.getInstance().pushView(pPopup, false);
                         }
                     }
@@ -1446,7 +1446,7 @@ namespace Implode
                     if (pPopup != null)
                     {
                         pPopup.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                        pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                        pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                         ViewManager.getInstance().pushView(pPopup, false);
                     }
                     if (this.m_pLevelDownloader != null)
@@ -1542,7 +1542,7 @@ namespace Implode
                     if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                     {
                         pPopup.setPopupType(ePopupType.POPUP_FAILED);
-                        pPopup.setDescriptionText(EngineManager.Instance.GetString(0xcb));
+                        pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_WRITE_ERROR_SPACE));
                         ViewManager.getInstance().pushView(pPopup, false);
                     }
                     this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
@@ -1587,7 +1587,7 @@ namespace Implode
                         if (((ViewManager.getInstance().getCurrentView() != pPopup) && (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())) && (!syveTiaManager.getInstance().InGame && (pPopup != null)))
                         {
                             pPopup.setPopupType(ePopupType.POPUP_FAILED);
-                            pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                            pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             ViewManager.getInstance().pushView(pPopup, false);
                         }
                         this.m_pLevelDownloader.notifyComplete(zoneDownloadID);
@@ -1640,7 +1640,7 @@ namespace Implode
                             else
                             {
                                 pPopup.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                                pPopup.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                                pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                             }
                             ViewManager.getInstance().pushView(pPopup, false);
                         }
