@@ -244,7 +244,7 @@ namespace Implode
             this.reloadData();
             this.m_iZoneListOffset = 0;
             this.m_iCurrentCategory = category;
-            this.requestDownloadList(this.m_iZoneListOffset, 0x19);
+            this.requestDownloadList(this.m_iZoneListOffset, ZONE_REQ_AMT);
         }
 
         public static void topRatedPressed(object sender)
@@ -314,7 +314,7 @@ namespace Implode
             // The list spinner starts centred on screen. LoadData moves it onto the download
             // background.
             view.m_pActivity = itrUIObjectActivityIndicator.createInstance(new Vector2(40f, 40f), new Vector2(MainApp.getInstance.getActualScreenWidthHalf(), MainApp.getInstance.getActualScreenHeightHalf()), view);
-            view.m_pActivity.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(0x1400)), AnimationConstants.ANI_SETID(0xe00), AnimationConstants.ANI_ANIMID(0xe00), true);
+            view.m_pActivity.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(0x1400)), AnimationConstants.ANI_SETID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), true);
             return view;
         }
 
@@ -1013,7 +1013,7 @@ namespace Implode
         /// </summary>
         public void playPressed()
         {
-            EngineManager.Instance.GetAudioManager().PlaySound(8);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_MENU_LOAD);
             syveTiaManager.getInstance().GetCommon().LevelType = dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD;
             syveTiaManager.getInstance().GetCommon().CustomLevelType = dcCommon.eLevelType.LEVEL_TYPE_DOWNLOAD;
             int iZone = 0;
