@@ -200,22 +200,22 @@ namespace Implode
             }
 
             // Set the callback functions
-            view.setFunction(new FUNC_PTR(OptionsView.backPressed), (uint)ELVEVIO.elvevioHash.hashValue("backPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.casualPressed), (uint)ELVEVIO.elvevioHash.hashValue("casualPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.veteranPressed), (uint)ELVEVIO.elvevioHash.hashValue("veteranPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.expertPressed), (uint)ELVEVIO.elvevioHash.hashValue("expertPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.aboutPressed), (uint)ELVEVIO.elvevioHash.hashValue("aboutPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.tipsPressed), (uint)ELVEVIO.elvevioHash.hashValue("tipsPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.cheatPressed), (uint)ELVEVIO.elvevioHash.hashValue("cheatPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.magnifierPressed), (uint)ELVEVIO.elvevioHash.hashValue("magnifierPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.bombPressed), (uint)ELVEVIO.elvevioHash.hashValue("bombPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.failPopupPressed), (uint)ELVEVIO.elvevioHash.hashValue("failPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.audioGamePressed), (uint)ELVEVIO.elvevioHash.hashValue("audioGame"));
-            view.setFunction(new FUNC_PTR(OptionsView.audioOffPressed), (uint)ELVEVIO.elvevioHash.hashValue("audioOff"));
-            view.setFunction(new FUNC_PTR(OptionsView.aboutPressed), (uint)ELVEVIO.elvevioHash.hashValue("creditsPressed"));
-            view.setFunction(new FUNC_PTR(OptionsView.musicSliderBegan), (uint)ELVEVIO.elvevioHash.hashValue("musicSliderBegan"));
-            view.setFunction(new FUNC_PTR(OptionsView.effectsSliderBegan), (uint)ELVEVIO.elvevioHash.hashValue("effectsSliderBegan"));
-			view.setFunction( new FUNC_PTR(OptionsView.resetPressed),  (uint)ELVEVIO.elvevioHash.hashValue("resetPressed") );
+            view.setFunction(new FUNC_PTR(OptionsView.backPressed), ELVEVIO.elvevioHash.hashValue("backPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.casualPressed), ELVEVIO.elvevioHash.hashValue("casualPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.veteranPressed), ELVEVIO.elvevioHash.hashValue("veteranPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.expertPressed), ELVEVIO.elvevioHash.hashValue("expertPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.aboutPressed), ELVEVIO.elvevioHash.hashValue("aboutPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.tipsPressed), ELVEVIO.elvevioHash.hashValue("tipsPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.cheatPressed), ELVEVIO.elvevioHash.hashValue("cheatPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.magnifierPressed), ELVEVIO.elvevioHash.hashValue("magnifierPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.bombPressed), ELVEVIO.elvevioHash.hashValue("bombPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.failPopupPressed), ELVEVIO.elvevioHash.hashValue("failPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.audioGamePressed), ELVEVIO.elvevioHash.hashValue("audioGame"));
+            view.setFunction(new FUNC_PTR(OptionsView.audioOffPressed), ELVEVIO.elvevioHash.hashValue("audioOff"));
+            view.setFunction(new FUNC_PTR(OptionsView.aboutPressed), ELVEVIO.elvevioHash.hashValue("creditsPressed"));
+            view.setFunction(new FUNC_PTR(OptionsView.musicSliderBegan), ELVEVIO.elvevioHash.hashValue("musicSliderBegan"));
+            view.setFunction(new FUNC_PTR(OptionsView.effectsSliderBegan), ELVEVIO.elvevioHash.hashValue("effectsSliderBegan"));
+			view.setFunction( new FUNC_PTR(OptionsView.resetPressed),  ELVEVIO.elvevioHash.hashValue("resetPressed") );
 
 			// Initialize any variables
 			view.m_bOpaque = true;
@@ -371,41 +371,41 @@ namespace Implode
 			// lookup can find them.
 			base.LoadData( pFile );
 
-			itrUIObjectButton buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btBack") );
+			itrUIObjectButton buttonObject = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btBack") );
 			buttonObject.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_BACK ) );
 
-			buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btTips") );
+			buttonObject = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btTips") );
 			buttonObject.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_TIPS ) );
 
-			buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btCredits") );
+			buttonObject = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btCredits") );
 			buttonObject.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CREDITS ) );
 
-			m_pBtnAudioGame = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btAudioGame") );
+			m_pBtnAudioGame = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btAudioGame") );
             m_pBtnAudioGame.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_AUDIO_GAME));
 
-			m_pBtnAudioOff = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btAudioOff") );
+			m_pBtnAudioOff = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btAudioOff") );
             m_pBtnAudioOff.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_AUDIO_OFF));
 
-			m_pBtnCasual = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btCasual") );
-			m_pBtnVeteran = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btVeteran") );
-			m_pBtnExpert = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btExpert") );
+			m_pBtnCasual = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btCasual") );
+			m_pBtnVeteran = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btVeteran") );
+			m_pBtnExpert = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btExpert") );
 			
-			m_pBtnMagnifier = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btMagnifier") );
-			m_pBtnBombs = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btBomb") );
-			m_pBtnFailPopup = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btFailPopup") );
-			m_pBtnCheat = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btCheat") );
+			m_pBtnMagnifier = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btMagnifier") );
+			m_pBtnBombs = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btBomb") );
+			m_pBtnFailPopup = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btFailPopup") );
+			m_pBtnCheat = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btCheat") );
 
             m_pBtnCasual.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CASUAL));
             m_pBtnVeteran.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_VETERAN));
             m_pBtnExpert.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXPERT));
 
-			m_pBtnEffectsSlider = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btEffectsSlider") );
-			m_pBtnMusicSlider = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btMusicSlider") );
+			m_pBtnEffectsSlider = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btEffectsSlider") );
+			m_pBtnMusicSlider = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btMusicSlider") );
 			
-			m_pImgEffectsFull = getImageByName( (uint)ELVEVIO.elvevioHash.hashValue("m_imgEffectsFull") );
-			m_pImgEffectsEmpty = getImageByName( (uint)ELVEVIO.elvevioHash.hashValue("m_imgEffectsEmpty") );
-			m_pImgMusicFull = getImageByName( (uint)ELVEVIO.elvevioHash.hashValue("m_imgMusicFull") );
-			m_pImgMusicEmpty = getImageByName( (uint)ELVEVIO.elvevioHash.hashValue("m_imgMusicEmpty") );
+			m_pImgEffectsFull = getImageByName( ELVEVIO.elvevioHash.hashValue("m_imgEffectsFull") );
+			m_pImgEffectsEmpty = getImageByName( ELVEVIO.elvevioHash.hashValue("m_imgEffectsEmpty") );
+			m_pImgMusicFull = getImageByName( ELVEVIO.elvevioHash.hashValue("m_imgMusicFull") );
+			m_pImgMusicEmpty = getImageByName( ELVEVIO.elvevioHash.hashValue("m_imgMusicEmpty") );
 	
 			// Set up the slider track
 			m_vEffectsSliderMax = m_pBtnEffectsSlider.getPosition();
@@ -413,42 +413,42 @@ namespace Implode
 
 			// The hidden "Right" marker button only supplies the zero-volume end of the effects
 			// track.
-			buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btEffectsSliderRight") );
+			buttonObject = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btEffectsSliderRight") );
 			buttonObject.setHidden(true);
 			m_vEffectsSliderMin = buttonObject.getPosition();
 
-			buttonObject = getButtonByName( (uint)ELVEVIO.elvevioHash.hashValue("m_btMusicSliderRight") );
+			buttonObject = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btMusicSliderRight") );
 			buttonObject.setHidden(true);
 			m_vMusicSliderMin = buttonObject.getPosition();
 
-			itrUIObjectText textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtTitle") );
+			itrUIObjectText textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtTitle") );
 			textObject.setText( EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS).ToUpper() );
 
-			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtAudioHdr") );
+			textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtAudioHdr") );
 			textObject.setText( EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_AUDIO) );
 
-			m_pTxtMusicLabel = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtMusic") );
+			m_pTxtMusicLabel = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtMusic") );
             m_pTxtMusicLabel.setText( EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_MUSIC));
 
-			m_pTxtEffectsLabel = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtEffects") );
+			m_pTxtEffectsLabel = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtEffects") );
             m_pTxtEffectsLabel.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_EFFECTS));
 			
-			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtMagnifierHdr") );
+			textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtMagnifierHdr") );
             textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_MAGNIFIER));
 
-			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtBombHdr") );
+			textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtBombHdr") );
             textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_BOMB_PLACEMENT));
 
-			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtFailHdr") );
+			textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtFailHdr") );
             textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTION_FAILPOPUP));
 
-			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtDifficultyHdr") );
+			textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtDifficultyHdr") );
             textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CHOOSE_DIFFICULTY));
 
-			textObject = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtCheatHdr") );
+			textObject = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtCheatHdr") );
             textObject.setText(EngineManager.Instance.GetString(TextConstants.TEXT_OPTIONS_CHEAT_NAME));
 
-			m_pTxtCheatLabel = getTextByName( (uint)ELVEVIO.elvevioHash.hashValue("m_txtCheatLabel") );
+			m_pTxtCheatLabel = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtCheatLabel") );
 								
 			// set the button images to use what is in the atlas
 			m_iButtonSelectedSpriteId = m_pBtnAudioGame.getSpriteId();
@@ -511,7 +511,7 @@ namespace Implode
 		{
             // The device back key runs the same path as the on-screen back button, which is looked
             // up so that the sender cast in backPressed works.
-            backPressed(getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btBack")));
+            backPressed(getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btBack")));
 		}
 
 		public void updateScreen()

@@ -14,51 +14,51 @@ namespace Implode
         protected dcHudView()
             : base()
         {
-            m_iDetonateName = (uint)ELVEVIO.elvevioHash.hashValue("Detonate");
-            m_iBomb1Name = (uint)ELVEVIO.elvevioHash.hashValue("BombNormal");
-            m_iBomb2Name = (uint)ELVEVIO.elvevioHash.hashValue("BombBlast");
-            m_iBomb1TextName = (uint)ELVEVIO.elvevioHash.hashValue("BombNormalText");
-            m_iBomb2TextName = (uint)ELVEVIO.elvevioHash.hashValue("BombBlastText");
-            m_iProjectTextName = (uint)ELVEVIO.elvevioHash.hashValue("projectText");
-            m_iBestScoreTextName = (uint)ELVEVIO.elvevioHash.hashValue("bestScoreText");
-            m_iTimerTextName = (uint)ELVEVIO.elvevioHash.hashValue("timerText");
-            m_iPanTextName = (uint)ELVEVIO.elvevioHash.hashValue("Pan");
-            m_iPanHighlightName = (uint)ELVEVIO.elvevioHash.hashValue("PanHighlight");
-            m_iNormalHighlightName = (uint)ELVEVIO.elvevioHash.hashValue("NormalHighlight");
-            m_iBlastHighlightName = (uint)ELVEVIO.elvevioHash.hashValue("BlastHighlight");
-            m_iDifficultyTextName = (uint)ELVEVIO.elvevioHash.hashValue("difficultyText");
-            m_iTimerBgName = (uint)ELVEVIO.elvevioHash.hashValue("timerBg");
-            m_iBestDemoBgName = (uint)ELVEVIO.elvevioHash.hashValue("BestDemoBg");
-            m_iProjectBgName = (uint)ELVEVIO.elvevioHash.hashValue("projectBg");
-            m_iDelayCount1Name = (uint)ELVEVIO.elvevioHash.hashValue("delayCount");
-            m_iDelayCount2Name = (uint)ELVEVIO.elvevioHash.hashValue("delayCount2");
-            m_iAPlusScoreTextName = (uint)ELVEVIO.elvevioHash.hashValue("aplusScore");
-            m_iRemoveBombsName = (uint)ELVEVIO.elvevioHash.hashValue("RemoveBombs");
+            m_iDetonateName = ELVEVIO.elvevioHash.hashValue("Detonate");
+            m_iBomb1Name = ELVEVIO.elvevioHash.hashValue("BombNormal");
+            m_iBomb2Name = ELVEVIO.elvevioHash.hashValue("BombBlast");
+            m_iBomb1TextName = ELVEVIO.elvevioHash.hashValue("BombNormalText");
+            m_iBomb2TextName = ELVEVIO.elvevioHash.hashValue("BombBlastText");
+            m_iProjectTextName = ELVEVIO.elvevioHash.hashValue("projectText");
+            m_iBestScoreTextName = ELVEVIO.elvevioHash.hashValue("bestScoreText");
+            m_iTimerTextName = ELVEVIO.elvevioHash.hashValue("timerText");
+            m_iPanTextName = ELVEVIO.elvevioHash.hashValue("Pan");
+            m_iPanHighlightName = ELVEVIO.elvevioHash.hashValue("PanHighlight");
+            m_iNormalHighlightName = ELVEVIO.elvevioHash.hashValue("NormalHighlight");
+            m_iBlastHighlightName = ELVEVIO.elvevioHash.hashValue("BlastHighlight");
+            m_iDifficultyTextName = ELVEVIO.elvevioHash.hashValue("difficultyText");
+            m_iTimerBgName = ELVEVIO.elvevioHash.hashValue("timerBg");
+            m_iBestDemoBgName = ELVEVIO.elvevioHash.hashValue("BestDemoBg");
+            m_iProjectBgName = ELVEVIO.elvevioHash.hashValue("projectBg");
+            m_iDelayCount1Name = ELVEVIO.elvevioHash.hashValue("delayCount");
+            m_iDelayCount2Name = ELVEVIO.elvevioHash.hashValue("delayCount2");
+            m_iAPlusScoreTextName = ELVEVIO.elvevioHash.hashValue("aplusScore");
+            m_iRemoveBombsName = ELVEVIO.elvevioHash.hashValue("RemoveBombs");
 
             m_vZoomCentre = Vector2.Zero;
             m_vHelpText1Pos = Vector2.Zero;
             m_vHelpText2Pos = Vector2.Zero;
             m_vHelpText3Pos = Vector2.Zero;
 
-            m_iLeBtChangeBomb = (uint)ELVEVIO.elvevioHash.hashValue("m_btChangeBomb");
-            m_iLeBtTrashCan = (uint)ELVEVIO.elvevioHash.hashValue("m_btTrashCan");
-            m_iLeImgTrashCan = (uint)ELVEVIO.elvevioHash.hashValue("m_imgTrashCan");
-            m_iLeBtHeightLine = (uint)ELVEVIO.elvevioHash.hashValue("m_btHeightLine");
-            m_iLeTxtFramesUsed = (uint)ELVEVIO.elvevioHash.hashValue("m_txtFramesUsed");
-            m_iLeImgRotationCircle = (uint)ELVEVIO.elvevioHash.hashValue("m_imgRotationCircle");
-            m_iLeBtTogglePaintMode = (uint)ELVEVIO.elvevioHash.hashValue("m_btTogglePaintMode");
-            m_iLeBtDuplicate = (uint)ELVEVIO.elvevioHash.hashValue("m_btDuplicate");
-            m_iLeBtLeftEdge1 = (uint)ELVEVIO.elvevioHash.hashValue("m_btLeftEdge1");
-            m_iLeBtLeftEdge2 = (uint)ELVEVIO.elvevioHash.hashValue("m_btLeftEdge2");
-            m_iLeBtLeftEdge3 = (uint)ELVEVIO.elvevioHash.hashValue("m_btLeftEdge3");
-            m_iLeBtRightEdge1 = (uint)ELVEVIO.elvevioHash.hashValue("m_btRightEdge1");
-            m_iLeBtRightEdge2 = (uint)ELVEVIO.elvevioHash.hashValue("m_btRightEdge2");
-            m_iLeBtRightEdge3 = (uint)ELVEVIO.elvevioHash.hashValue("m_btRightEdge3");
-            m_iLeBtExit = (uint)ELVEVIO.elvevioHash.hashValue("m_btMenu");
-            m_iLeBtTemplates = (uint)ELVEVIO.elvevioHash.hashValue("m_btTemplates");
-            m_iLeBtSettings = (uint)ELVEVIO.elvevioHash.hashValue("m_btSettings");
-            m_iLeBtTest = (uint)ELVEVIO.elvevioHash.hashValue("m_btTestLevel");
-            m_iLeBtEndTutorial = (uint)ELVEVIO.elvevioHash.hashValue("m_btEndTutorial");
+            m_iLeBtChangeBomb = ELVEVIO.elvevioHash.hashValue("m_btChangeBomb");
+            m_iLeBtTrashCan = ELVEVIO.elvevioHash.hashValue("m_btTrashCan");
+            m_iLeImgTrashCan = ELVEVIO.elvevioHash.hashValue("m_imgTrashCan");
+            m_iLeBtHeightLine = ELVEVIO.elvevioHash.hashValue("m_btHeightLine");
+            m_iLeTxtFramesUsed = ELVEVIO.elvevioHash.hashValue("m_txtFramesUsed");
+            m_iLeImgRotationCircle = ELVEVIO.elvevioHash.hashValue("m_imgRotationCircle");
+            m_iLeBtTogglePaintMode = ELVEVIO.elvevioHash.hashValue("m_btTogglePaintMode");
+            m_iLeBtDuplicate = ELVEVIO.elvevioHash.hashValue("m_btDuplicate");
+            m_iLeBtLeftEdge1 = ELVEVIO.elvevioHash.hashValue("m_btLeftEdge1");
+            m_iLeBtLeftEdge2 = ELVEVIO.elvevioHash.hashValue("m_btLeftEdge2");
+            m_iLeBtLeftEdge3 = ELVEVIO.elvevioHash.hashValue("m_btLeftEdge3");
+            m_iLeBtRightEdge1 = ELVEVIO.elvevioHash.hashValue("m_btRightEdge1");
+            m_iLeBtRightEdge2 = ELVEVIO.elvevioHash.hashValue("m_btRightEdge2");
+            m_iLeBtRightEdge3 = ELVEVIO.elvevioHash.hashValue("m_btRightEdge3");
+            m_iLeBtExit = ELVEVIO.elvevioHash.hashValue("m_btMenu");
+            m_iLeBtTemplates = ELVEVIO.elvevioHash.hashValue("m_btTemplates");
+            m_iLeBtSettings = ELVEVIO.elvevioHash.hashValue("m_btSettings");
+            m_iLeBtTest = ELVEVIO.elvevioHash.hashValue("m_btTestLevel");
+            m_iLeBtEndTutorial = ELVEVIO.elvevioHash.hashValue("m_btEndTutorial");
         }
 
         public itrUIObjectImage ImgRotatedCircle
@@ -520,9 +520,9 @@ namespace Implode
             if (m_pBtnRemoveBombs != null) { m_pBtnRemoveBombs.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_REMOVE_BOMBS)); }
             
             // Get Buttons and Text from name
-            m_pBtnRetry = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("Retry"));
+            m_pBtnRetry = getButtonByName(ELVEVIO.elvevioHash.hashValue("Retry"));
             if (m_pBtnRetry != null) { m_pBtnRetry.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RETRY).ToUpper()); }
-            m_pPauseButton = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("Pause"));
+            m_pPauseButton = getButtonByName(ELVEVIO.elvevioHash.hashValue("Pause"));
             // In test mode the pause button serves as the way back to the editor, so it carries
             // the Edit title.
             if (syveTiaManager.getInstance().GameMode == syveTiaManager.eGameMode.GAME_MODE_TEST)
@@ -681,8 +681,8 @@ namespace Implode
                 syveTiaManager.getInstance().LoadHudView(syveTiaManager.getInstance().ChooseTemplateView, EngineManager.Instance.getUiConfigFilename(20));
                 syveTiaManager.getInstance().LoadHudView(syveTiaManager.getInstance().EditorSettingsPopup, EngineManager.Instance.getUiConfigFilename(21));
 
-                m_pBtSliderTop = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btSliderTop"));
-                m_pBtSliderBottom = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btSliderBottom"));
+                m_pBtSliderTop = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btSliderTop"));
+                m_pBtSliderBottom = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btSliderBottom"));
 
                 // The slider end buttons give the zoom slider its limits. The top button is only a
                 // marker and is hidden, while the bottom one stays visible.
@@ -696,8 +696,8 @@ namespace Implode
                     syveTiaManager.getInstance().ZoomBottomMax = m_pBtSliderBottom.getPosition();
                 }
 
-                m_pBtChangeConcrete = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btChangeConcrete"));
-                m_pBtChangeSteel = getButtonByName((uint)ELVEVIO.elvevioHash.hashValue("m_btChangeSteel"));
+                m_pBtChangeConcrete = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btChangeConcrete"));
+                m_pBtChangeSteel = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btChangeSteel"));
 
                 if (BtnChangeConcrete != null)
                 {
@@ -714,38 +714,38 @@ namespace Implode
 
         private void loadFunctions()
         {
-            setFunction(Button_Detonate, (uint)ELVEVIO.elvevioHash.hashValue("detonate"));
-            setFunction(Button_Bomb1, (uint)ELVEVIO.elvevioHash.hashValue("normalBomb"));
-            setFunction(Button_Bomb2, (uint)ELVEVIO.elvevioHash.hashValue("blastBomb"));
-            setFunction(Button_Bomb1_End, (uint)ELVEVIO.elvevioHash.hashValue("bomb1Up"));
-            setFunction(Button_Bomb2_End, (uint)ELVEVIO.elvevioHash.hashValue("bomb2Up"));
-            setFunction(Button_Pause, (uint)ELVEVIO.elvevioHash.hashValue("pause"));
-            setFunction(Button_Retry, (uint)ELVEVIO.elvevioHash.hashValue("retry"));
-            setFunction(Button_Pan, (uint)ELVEVIO.elvevioHash.hashValue("pan"));
-            setFunction(Button_RemoveBombs, (uint)ELVEVIO.elvevioHash.hashValue("removeBombs"));
-            setFunction(Button_LeDuplicate, (uint)ELVEVIO.elvevioHash.hashValue("leDuplicate"));
-            setFunction(Button_LeDuplicateEnd, (uint)ELVEVIO.elvevioHash.hashValue("leDuplicateEndInside"));
-            setFunction(Button_LeTemplates, (uint)ELVEVIO.elvevioHash.hashValue("leTemplates"));
-            setFunction(Button_LeTestLevel, (uint)ELVEVIO.elvevioHash.hashValue("leTestLevel"));
-            setFunction(Button_LeMenu, (uint)ELVEVIO.elvevioHash.hashValue("leMenu"));
-            setFunction(Button_LeEndTutorial, (uint)ELVEVIO.elvevioHash.hashValue("leEndTutorial"));
-            setFunction(Button_LeHeightLineBegan, (uint)ELVEVIO.elvevioHash.hashValue("leHeightLineBegan"));
-            setFunction(Button_LeHeightLineMove, (uint)ELVEVIO.elvevioHash.hashValue("leHeightLineMove"));
-            setFunction(Button_LeTrashCanBegin, (uint)ELVEVIO.elvevioHash.hashValue("leTrashCanBegin"));
-            setFunction(Button_LeTrashCanHover, (uint)ELVEVIO.elvevioHash.hashValue("leTrashCanHover"));
-            setFunction(Button_LeTrashCanEnd, (uint)ELVEVIO.elvevioHash.hashValue("leTrashCanEnd"));
-            setFunction(Button_LeAdvanced, (uint)ELVEVIO.elvevioHash.hashValue("leAdvanced"));
-            setFunction(Button_LeLeftEdge1, (uint)ELVEVIO.elvevioHash.hashValue("leLeftEdge1"));
-            setFunction(Button_LeLeftEdge2, (uint)ELVEVIO.elvevioHash.hashValue("leLeftEdge2"));
-            setFunction(Button_LeLeftEdge3, (uint)ELVEVIO.elvevioHash.hashValue("leLeftEdge3"));
-            setFunction(Button_LeRightEdge1, (uint)ELVEVIO.elvevioHash.hashValue("leRightEdge1"));
-            setFunction(Button_LeRightEdge2, (uint)ELVEVIO.elvevioHash.hashValue("leRightEdge2"));
-            setFunction(Button_LeRightEdge3, (uint)ELVEVIO.elvevioHash.hashValue("leRightEdge3"));
-            setFunction(Button_LeZoomSliderBegan, (uint)ELVEVIO.elvevioHash.hashValue("leZoomSliderBegan"));
-            setFunction(Button_LeChangeConcrete, (uint)ELVEVIO.elvevioHash.hashValue("leChangeConcrete"));
-            setFunction(Button_LeChangeSteel, (uint)ELVEVIO.elvevioHash.hashValue("leChangeSteel"));
-            setFunction(Button_LeTest_Edit, (uint)ELVEVIO.elvevioHash.hashValue("leEdit"));
-            setFunction(Button_LeChangeBombs, (uint)ELVEVIO.elvevioHash.hashValue("leChangeBombs"));
+            setFunction(Button_Detonate, ELVEVIO.elvevioHash.hashValue("detonate"));
+            setFunction(Button_Bomb1, ELVEVIO.elvevioHash.hashValue("normalBomb"));
+            setFunction(Button_Bomb2, ELVEVIO.elvevioHash.hashValue("blastBomb"));
+            setFunction(Button_Bomb1_End, ELVEVIO.elvevioHash.hashValue("bomb1Up"));
+            setFunction(Button_Bomb2_End, ELVEVIO.elvevioHash.hashValue("bomb2Up"));
+            setFunction(Button_Pause, ELVEVIO.elvevioHash.hashValue("pause"));
+            setFunction(Button_Retry, ELVEVIO.elvevioHash.hashValue("retry"));
+            setFunction(Button_Pan, ELVEVIO.elvevioHash.hashValue("pan"));
+            setFunction(Button_RemoveBombs, ELVEVIO.elvevioHash.hashValue("removeBombs"));
+            setFunction(Button_LeDuplicate, ELVEVIO.elvevioHash.hashValue("leDuplicate"));
+            setFunction(Button_LeDuplicateEnd, ELVEVIO.elvevioHash.hashValue("leDuplicateEndInside"));
+            setFunction(Button_LeTemplates, ELVEVIO.elvevioHash.hashValue("leTemplates"));
+            setFunction(Button_LeTestLevel, ELVEVIO.elvevioHash.hashValue("leTestLevel"));
+            setFunction(Button_LeMenu, ELVEVIO.elvevioHash.hashValue("leMenu"));
+            setFunction(Button_LeEndTutorial, ELVEVIO.elvevioHash.hashValue("leEndTutorial"));
+            setFunction(Button_LeHeightLineBegan, ELVEVIO.elvevioHash.hashValue("leHeightLineBegan"));
+            setFunction(Button_LeHeightLineMove, ELVEVIO.elvevioHash.hashValue("leHeightLineMove"));
+            setFunction(Button_LeTrashCanBegin, ELVEVIO.elvevioHash.hashValue("leTrashCanBegin"));
+            setFunction(Button_LeTrashCanHover, ELVEVIO.elvevioHash.hashValue("leTrashCanHover"));
+            setFunction(Button_LeTrashCanEnd, ELVEVIO.elvevioHash.hashValue("leTrashCanEnd"));
+            setFunction(Button_LeAdvanced, ELVEVIO.elvevioHash.hashValue("leAdvanced"));
+            setFunction(Button_LeLeftEdge1, ELVEVIO.elvevioHash.hashValue("leLeftEdge1"));
+            setFunction(Button_LeLeftEdge2, ELVEVIO.elvevioHash.hashValue("leLeftEdge2"));
+            setFunction(Button_LeLeftEdge3, ELVEVIO.elvevioHash.hashValue("leLeftEdge3"));
+            setFunction(Button_LeRightEdge1, ELVEVIO.elvevioHash.hashValue("leRightEdge1"));
+            setFunction(Button_LeRightEdge2, ELVEVIO.elvevioHash.hashValue("leRightEdge2"));
+            setFunction(Button_LeRightEdge3, ELVEVIO.elvevioHash.hashValue("leRightEdge3"));
+            setFunction(Button_LeZoomSliderBegan, ELVEVIO.elvevioHash.hashValue("leZoomSliderBegan"));
+            setFunction(Button_LeChangeConcrete, ELVEVIO.elvevioHash.hashValue("leChangeConcrete"));
+            setFunction(Button_LeChangeSteel, ELVEVIO.elvevioHash.hashValue("leChangeSteel"));
+            setFunction(Button_LeTest_Edit, ELVEVIO.elvevioHash.hashValue("leEdit"));
+            setFunction(Button_LeChangeBombs, ELVEVIO.elvevioHash.hashValue("leChangeBombs"));
         }
 
         /// <summary>
