@@ -133,9 +133,9 @@ namespace ELVEVIO
             {
                 //compressed file
                 
-                iDataLength = (uint)pArcFileStream.readInt();
+                iDataLength = pArcFileStream.readInt();
 
-                iUnpackedSize = (uint)pArcFileStream.readInt();
+                iUnpackedSize = pArcFileStream.readInt();
                 pData = new byte[iDataLength];
                 
                 pArcFileStream.readBuffer(pData, iDataLength);
@@ -154,7 +154,7 @@ namespace ELVEVIO
             else
             {
                 //uncompressed file
-                iDataLength = (uint)pArcFileStream.readInt();
+                iDataLength = pArcFileStream.readInt();
                 pData = new byte[iDataLength];
                 if (pData == null)
                 {
@@ -214,14 +214,14 @@ namespace ELVEVIO
             //get number of files in archive
             ushort iFileCount = pArcFileStream.readShort();
             //refresh value
-            uint refValue = (uint)pArcFileStream.readInt();
+            uint refValue = pArcFileStream.readInt();
 
             for (int i = 0; i < iFileCount; ++i)
             {
                 //get hash of the particular resource in the archive
-                uint fileName = (uint)pArcFileStream.readInt();
+                uint fileName = pArcFileStream.readInt();
                 //get file info ( data position, etc )
-                uint fileInfo = (uint)pArcFileStream.readInt();
+                uint fileInfo = pArcFileStream.readInt();
                 // Dictionary.Add throws on a duplicate hash. A duplicate clears the whole table
                 // and fails the mount rather than keeping a partial one.
                 try
