@@ -351,13 +351,13 @@ namespace Implode
 
                         m_fTouchTimeStampDiff = (float)TimeSpan.FromTicks(DateTime.Now.Ticks - m_lTouchPrevTicks).TotalSeconds;
 
-                        Vector2 viewPos = ConvertScreenToView((MainApp.getInstance.getActualScreenWidth() - pos.Y), Convert.ToSingle((pos.X)));
+                        Vector2 viewPos = ConvertScreenToView((MainApp.getInstance.getActualScreenWidth() - pos.Y), pos.X);
                         m_pCurrentLevel.MouseUp(viewPos, touch);
 
                         //	for swipes...
                         m_pCurrentLevel.swipeMouseUp(viewPos);
 
-                        EngineManager.Instance.GetGameManager().MouseUp(new Vector2(MainApp.getInstance.getActualScreenWidth() - pos.Y, Convert.ToSingle(pos.X)),
+                        EngineManager.Instance.GetGameManager().MouseUp(new Vector2(MainApp.getInstance.getActualScreenWidth() - pos.Y, pos.X),
                             viewPos, touch, iIndex);
                     }
                     iIndex++;
@@ -546,7 +546,7 @@ namespace Implode
 
                 // With no level loaded, a fixed orthographic view 24 units high is used. X and Y
                 // are passed swapped to match the rotated display.
-                float aspectRatio = (float)MainApp.getInstance.getActualScreenWidth() / (float)MainApp.getInstance.getActualScreenHeight();
+                float aspectRatio = MainApp.getInstance.getActualScreenWidth() / MainApp.getInstance.getActualScreenHeight();
                 Vector2 extents = new Vector2(aspectRatio * 24.0f, 24.0f);
 
                 Vector2 lower = -extents;
@@ -733,8 +733,8 @@ namespace Implode
         // -convert-  
         public Vector2 ConvertScreenToWorld(int x, int y)
         {
-            float w = Convert.ToSingle(MainApp.getInstance.getActualScreenWidth());
-            float h = Convert.ToSingle(MainApp.getInstance.getActualScreenHeight());
+            float w = MainApp.getInstance.getActualScreenWidth();
+            float h = MainApp.getInstance.getActualScreenHeight();
             float u = Convert.ToSingle(x) / w;
             float v = (h - Convert.ToSingle(y)) / h;
 

@@ -368,12 +368,12 @@ namespace Implode
             m_lBodies = new List<Body>();
             m_pTransitionTable = dcTransitionTable.createInstance();
 
-            m_fRadiusForce = (float)pFile.readFloat();
+            m_fRadiusForce = pFile.readFloat();
 
             m_iCountdownTimer = (int)pFile.readInt();
 
             m_eBombType = (eBombType)pFile.readInt();
-            m_fForceAmt = (float)pFile.readFloat();
+            m_fForceAmt = pFile.readFloat();
             m_iDelayTime = (int)pFile.readInt();
             // The force time is not stored in the file, so it is set again for black holes.
             if (m_eBombType == eBombType.BOMB_TYPE_BLACKHOLE)
@@ -1549,7 +1549,7 @@ namespace Implode
                                     }
 
                                     direction.Normalize();
-                                    direction *= (float)(o.m_fForceAmt * alpha);
+                                    direction *= o.m_fForceAmt * alpha;
                                     // Multiplying by mass gives every body the same acceleration
                                     // whatever its mass.
                                     direction *= body.GetMass();
@@ -1562,7 +1562,7 @@ namespace Implode
                                     // Delay bombs normalise, so every body in range gets the same
                                     // push (400 times mass) whatever its distance.
                                     direction.Normalize();
-                                    direction *= (float)o.m_fForceAmt;
+                                    direction *= o.m_fForceAmt;
                                     direction *= body.GetMass();
                                     body.SetLinearVelocity(Vector2.Zero);
                                     body.ApplyForce(direction, body.GetWorldCenter());

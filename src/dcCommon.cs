@@ -1639,8 +1639,8 @@ namespace Implode
 
                 for (int i = 0; i < iCount; i++)
                 {
-                    fX = (float)file.readFloat();
-                    fY = (float)file.readFloat();
+                    fX = file.readFloat();
+                    fY = file.readFloat();
                     m_pSavedBombPositionsList.Add(new Microsoft.Xna.Framework.Vector2(fX, fY));
                 }
 
@@ -1651,8 +1651,8 @@ namespace Implode
 
                     for (int i = 0; i < iCount; i++)
                     {
-                        fX = (float)file.readFloat();
-                        fY = (float)file.readFloat();
+                        fX = file.readFloat();
+                        fY = file.readFloat();
                         m_pSavedBombOffsetList.Add(new Microsoft.Xna.Framework.Vector2(fX, fY));
                     }
                 }

@@ -2220,7 +2220,7 @@ namespace Implode
             {
                 fCeilBuildingHeight += 0.1f;
             }
-            string pString = ((double)Math.Round(fCeilBuildingHeight, 1)).ToString();
+            string pString = Math.Round(fCeilBuildingHeight, 1).ToString();
             // Whole values format without a decimal, so ".0" is added to keep one decimal place.
             if (!pString.Contains("."))
             {

@@ -508,7 +508,7 @@ namespace Implode
 
             // Half the middle length, used by the edges to sit flush with each end; for MIDDLE_TEN
             // this is 5.
-            m_fMiddleQuadWidthHalf = (float)(iWidth / 2);
+            m_fMiddleQuadWidthHalf = iWidth / 2;
 
             itlPhysicsShapeData pEdgeShapeData = new itlPhysicsShapeData();
             pEdgeShapeData.MaterialIndex = (byte)mainMaterial;

@@ -660,34 +660,34 @@ namespace Implode
                         if (!bUseTravelLeft)
                         {
                             //Regular UV's(Not Flipped)
-                            m_tempTexCoords[0].X = (float)newU2;
-                            m_tempTexCoords[1].X = (float)newU2;
-                            m_tempTexCoords[2].X = (float)newU1;
-                            m_tempTexCoords[3].X = (float)newU1;
+                            m_tempTexCoords[0].X = newU2;
+                            m_tempTexCoords[1].X = newU2;
+                            m_tempTexCoords[2].X = newU1;
+                            m_tempTexCoords[3].X = newU1;
                         }
                         else
                         {
-                            m_tempTexCoords[0].X = (float)newU1;
-                            m_tempTexCoords[1].X = (float)newU1;
-                            m_tempTexCoords[2].X = (float)newU2;
-                            m_tempTexCoords[3].X = (float)newU2;
+                            m_tempTexCoords[0].X = newU1;
+                            m_tempTexCoords[1].X = newU1;
+                            m_tempTexCoords[2].X = newU2;
+                            m_tempTexCoords[3].X = newU2;
                         }
 
                         // Bit 1 of the flip byte swaps V to flip the sprite vertically.
                         int flippedY = pAnimationData.getFlipped(activeAnimation.Frame(), (sbyte)i) & 0x02;
                         if (flippedY != 2)
                         {
-                            m_tempTexCoords[0].Y = (float)newV2;
-                            m_tempTexCoords[1].Y = (float)newV1;
-                            m_tempTexCoords[2].Y = (float)newV1;
-                            m_tempTexCoords[3].Y = (float)newV2;
+                            m_tempTexCoords[0].Y = newV2;
+                            m_tempTexCoords[1].Y = newV1;
+                            m_tempTexCoords[2].Y = newV1;
+                            m_tempTexCoords[3].Y = newV2;
                         }
                         else
                         {
-                            m_tempTexCoords[0].Y = (float)newV1;
-                            m_tempTexCoords[1].Y = (float)newV2;
-                            m_tempTexCoords[2].Y = (float)newV2;
-                            m_tempTexCoords[3].Y = (float)newV1;
+                            m_tempTexCoords[0].Y = newV1;
+                            m_tempTexCoords[1].Y = newV2;
+                            m_tempTexCoords[2].Y = newV2;
+                            m_tempTexCoords[3].Y = newV1;
                         }
 
                         m_pRenderData[(0 + iRenderVert)].TextureCoordinate.X = m_tempTexCoords[0].X;

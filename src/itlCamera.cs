@@ -481,8 +481,8 @@ namespace Implode
                 if (m_bCameraShake)
                 {
                     //shake camera
-                    m_vCameraShakeOffsetTarget.X = (float)(m_vCameraShakeIntensity.X * (EngineManager.Instance.GetRandomNumber().fastRandFloat() - 0.5f) * 2);
-                    m_vCameraShakeOffsetTarget.Y = (float)(m_vCameraShakeIntensity.Y * (EngineManager.Instance.GetRandomNumber().fastRandFloat() - 0.5f) * 2);
+                    m_vCameraShakeOffsetTarget.X = m_vCameraShakeIntensity.X * (EngineManager.Instance.GetRandomNumber().fastRandFloat() - 0.5f) * 2;
+                    m_vCameraShakeOffsetTarget.Y = m_vCameraShakeIntensity.Y * (EngineManager.Instance.GetRandomNumber().fastRandFloat() - 0.5f) * 2;
                     m_vCameraShakeOffset = smoothPan(m_vCameraShakeOffsetTarget, m_vCameraShakeOffset, m_pTargetToFollow.CameraSpeed);
                     m_iShakeDuration -= (int)m_fTimeStepMS;
                     // The shake stops only once the duration is below zero, so a duration of

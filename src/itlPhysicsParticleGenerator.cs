@@ -295,7 +295,7 @@ namespace Implode
 			// The rate is in particles per millisecond; for example, 50 ms at a rate of 0.1 gives
 			// 5. Fractions are dropped, and the last emit time only moves when at least one
 			// particle is due, so slow rates still build up over time.
-			int iToCreate = (int)((float)(m_iTime - m_iLastAddTime) * (float)m_fRate);
+			int iToCreate = (int)((float)(m_iTime - m_iLastAddTime) * m_fRate);
 
 			if (iToCreate > 0)
 			{
@@ -522,8 +522,8 @@ namespace Implode
 			// The angle is in radians. For example, speed 10 at angle 0 gives (10, 0).
 			return new Vector2()
 			{
-				X = (float)((float)fVelocity * (float)System.Math.Cos(fAngle)),
-				Y = (float)((float)fVelocity * (float)System.Math.Sin(fAngle))
+				X = fVelocity * (float)System.Math.Cos(fAngle),
+				Y = fVelocity * (float)System.Math.Sin(fAngle)
 			};
 		}
 	}

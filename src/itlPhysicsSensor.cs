@@ -782,8 +782,8 @@ namespace Implode
 		        {
 			        int iLayerIndex = (int)m_pActionParams[0];
 			        int iLayerType = (int)m_pActionParams[1];
-			        float fLayerSpeedX = (float)m_pActionParams[2];
-			        float fLayerSpeedY = (float)m_pActionParams[3];
+			        float fLayerSpeedX = m_pActionParams[2];
+			        float fLayerSpeedY = m_pActionParams[3];
 			        // The physics layer is left out, because only graphic layers can be given a
 			        // type and scroll speed.
 			        if ( iLayerIndex > -1 && iLayerIndex < pLevel.m_pLayerList.Count && iLayerIndex != pLevel.getPhysicsLayerIndex() )
@@ -934,7 +934,7 @@ namespace Implode
                 return;
             case ActionType.ACTION_DISPLAY_TEXT:
                 float fIndex = m_pActionParams[0];
-                float fTextDuration = (float)m_pActionParams[1];
+                float fTextDuration = m_pActionParams[1];
                 float fStyle = m_pActionParams[2];
                 if (m_iNumActionParams >= 4)
                 {

@@ -96,7 +96,7 @@ public class itlRenderObject
             // its orientation.
             if (m_bUseAngleFromBody && m_pBody != null)
             {
-				m_fAngleFromObject = (float)m_pBody.GetAngle();
+				m_fAngleFromObject = m_pBody.GetAngle();
 			}
 		}
 		
@@ -149,7 +149,7 @@ public class itlRenderObject
 				{
 					// The offset is local to the body and is rotated by the body's angle before
 					// being added. At 90 degrees, an offset of (1,0) becomes about (0,1).
-					Mat22 tempRotMat = new Mat22((float)m_pBody.GetAngle());
+					Mat22 tempRotMat = new Mat22(m_pBody.GetAngle());
 					Vector2 worldOff = (Vector2)MathUtils.Multiply(ref tempRotMat,m_vOffset);
 					m_vCenter.X += worldOff.X;
 					m_vCenter.Y += worldOff.Y;
@@ -160,7 +160,7 @@ public class itlRenderObject
 				m_vCenter = m_pBody.GetWorldCenter();
 				if (m_vOffset.X != 0.0f || m_vOffset.Y != 0.0f)
 				{
-					Mat22 tempRotMat = new Mat22((float)m_pBody.GetAngle());
+					Mat22 tempRotMat = new Mat22(m_pBody.GetAngle());
 					Vector2 worldOff = (Vector2)MathUtils.Multiply(ref tempRotMat,m_vOffset);
 					m_vCenter.X += worldOff.X;
 					m_vCenter.Y += worldOff.Y;
@@ -168,7 +168,7 @@ public class itlRenderObject
 			}
 			if (m_bUseAngleFromBody) 
 			{ 
-				m_fAngleFromObject = (float)m_pBody.GetAngle();
+				m_fAngleFromObject = m_pBody.GetAngle();
 			}
 		}
 		
@@ -388,7 +388,7 @@ public class itlRenderObject
             m_iFadeDuration = duration;
             // The alpha change is split evenly over the steps. Fading from 1 to 0 over 500 ms with
             // a 20 ms step gives 25 steps of -0.04 each. A zero step time would divide by zero.
-            float timeDeltas = ((float)duration)/((float)PhysicsView.getInstance().getTimeStepMS());
+            float timeDeltas = ((float)duration)/PhysicsView.getInstance().getTimeStepMS();
             float deltaAlpha = fAlpha - this.GetAlpha();
             m_fDeltaAlpha = deltaAlpha/timeDeltas;
         }

@@ -735,11 +735,11 @@ namespace Implode
 			// A dimension equal to the full screen side gets an extra half pixel per edge, making
 			// the quad one pixel larger so no gap shows at the edges. Width is compared with the
 			// screen height and height with the width.
-			if(m_vDimensions.X == (float)MainApp.getInstance.getActualScreenHeight())
+			if(m_vDimensions.X == MainApp.getInstance.getActualScreenHeight())
 			{
 				width += 0.5f;
 			}
-			if(m_vDimensions.Y == (float)MainApp.getInstance.getActualScreenWidth())
+			if(m_vDimensions.Y == MainApp.getInstance.getActualScreenWidth())
 			{
 				height += 0.5f;
 			}

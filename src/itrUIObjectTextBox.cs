@@ -157,10 +157,10 @@ namespace Implode
 	{
 		// Both coordinates are mirrored against the screen size before the bounds test, so the box
 		// bounds are in that mirrored space.
-		if( 	m_fMinX <= ((float)MainApp.getInstance.getActualScreenWidth()) - x1 && 
-				m_fMaxX >= ((float)MainApp.getInstance.getActualScreenWidth()) - x1 && 
-				m_fMinY <= ((float)MainApp.getInstance.getActualScreenHeight()) - y1 && 
-				m_fMaxY >= ((float)MainApp.getInstance.getActualScreenHeight()) - y1 )
+		if( 	m_fMinX <= MainApp.getInstance.getActualScreenWidth() - x1 && 
+				m_fMaxX >= MainApp.getInstance.getActualScreenWidth() - x1 && 
+				m_fMinY <= MainApp.getInstance.getActualScreenHeight() - y1 && 
+				m_fMaxY >= MainApp.getInstance.getActualScreenHeight() - y1 )
 			return true;
 		return false;
     }

@@ -3210,7 +3210,7 @@ namespace Implode
                         {
                             Vector2 vCenter = m_pSelectedFrame.GetBody().GetPosition(); ;
 
-                            float angle = (float)Math.Atan2((float)worldPoint.Y - vCenter.Y, (float)worldPoint.X - vCenter.X) - m_pSelectedFrame.GetBody().GetAngle();
+                            float angle = (float)Math.Atan2(worldPoint.Y - vCenter.Y, worldPoint.X - vCenter.X) - m_pSelectedFrame.GetBody().GetAngle();
                             m_fStartRotateAngle = angle;
 
                             m_bLeRotate = true;
@@ -3790,7 +3790,7 @@ namespace Implode
                             int iScreenPosX = 0;
                             int iScreenPosY = 0;
                             ConvertWorldToScreenCoords(pLevel.GetCamera().m_viewCenter, pLevel.GetCamera().m_fCameraZoom, end.X, end.Y, ref iScreenPosX, ref iScreenPosY);
-                            m_vMousePos = new Vector2((float)iScreenPosX, (float)MainApp.getInstance.getActualScreenHeight() - iScreenPosY);
+                            m_vMousePos = new Vector2((float)iScreenPosX, MainApp.getInstance.getActualScreenHeight() - iScreenPosY);
 
                             m_vPaintMagnifyPos = end;
                         }
@@ -3836,7 +3836,7 @@ namespace Implode
                     {
                         Vector2 vCenter = m_pSelectedFrame.GetBody().GetPosition(); ;
 
-                        float angle = (float)Math.Atan2((float)worldPoint.Y - vCenter.Y, (float)worldPoint.X - vCenter.X) - m_fStartRotateAngle;
+                        float angle = (float)Math.Atan2(worldPoint.Y - vCenter.Y, worldPoint.X - vCenter.X) - m_fStartRotateAngle;
                         int iStep = 0;
                         float fIncrement = MathHelper.ToRadians(15.0f);
                         iStep = (int)(angle / fIncrement + 0.5f);
