@@ -344,7 +344,7 @@ using System.Collections.Generic;
                     strData = new string(char_buffer);
                     data.m_sName = strData;
 
-                    data.m_fRating = ms.ReadByte() * (float)0.5f;
+                    data.m_fRating = ms.ReadByte() * 0.5f;
 
                     data.m_iDifficulty = ms.ReadByte();
                     data.m_iNumLevels = ms.ReadByte();

@@ -111,7 +111,7 @@ namespace Implode
             // fastRandFloat(1,3) plus 0.5 then truncated gives 1, 2 or 3, which picks one of three
             // texture variants; the switches in CreateMiddle and GetEdgeAnim only handle those
             // three values.
-            me.m_iRanAnim = (int)(cRand.fastRandFloat((float)1, (float)3) + 0.5f);
+            me.m_iRanAnim = (int)(cRand.fastRandFloat(1.0f, 3.0f) + 0.5f);
 
             me.CreateMiddle(parentEditor, leftEdgePart, middlePart, rightEdgePart, mainMaterial, me.m_iRanAnim, pos, angle);
 
@@ -345,28 +345,28 @@ namespace Implode
             if (leftEdgePart != eEdges.EDGE_NORMAL)
             {
                 FixedArray8<Vector2> pVerts = new FixedArray8<Vector2>();
-                Vector2 pLocalOffset = new Vector2((float)0, (float)0);
+                Vector2 pLocalOffset = new Vector2(0.0f, 0.0f);
 
                 if (leftEdgePart == eEdges.EDGE_SPIKE)
                 {
-                    pVerts[0] = new Vector2((float)-0.5, (float)0);
-                    pVerts[2] = new Vector2((float)0.5, (float)1);
-                    pVerts[1] = new Vector2((float)0.5, (float)-1);
+                    pVerts[0] = new Vector2(-0.5f, 0.0f);
+                    pVerts[2] = new Vector2(0.5f, 1.0f);
+                    pVerts[1] = new Vector2(0.5f, -1.0f);
 
                     // The spike triangle spans x from -0.5 to 0.5 around its local centre, so an
                     // offset of half the length plus 0.5 puts its flat side against the middle's
                     // end; for length 10 that is 5.5.
-                    pLocalOffset.X = m_fMiddleQuadWidthHalf + (float)0.5;
+                    pLocalOffset.X = m_fMiddleQuadWidthHalf + 0.5f;
                 }
                 else if (leftEdgePart == eEdges.EDGE_WEDGE)
                 {
-                    pVerts[0] = new Vector2((float)-1, (float)1);
-                    pVerts[2] = new Vector2((float)1, (float)1);
-                    pVerts[1] = new Vector2((float)1, (float)-1);
+                    pVerts[0] = new Vector2(-1.0f, 1.0f);
+                    pVerts[2] = new Vector2(1.0f, 1.0f);
+                    pVerts[1] = new Vector2(1.0f, -1.0f);
 
                     // The wedge spans x from -1 to 1, so it is offset by half the length plus 1 to
                     // sit against the end.
-                    pLocalOffset.X = m_fMiddleQuadWidthHalf + (float)1;
+                    pLocalOffset.X = m_fMiddleQuadWidthHalf + 1.0f;
                 }
 
                 itlPhysicsShapeData pEdgeShapeData = new itlPhysicsShapeData();
@@ -374,7 +374,7 @@ namespace Implode
                 pEdgeShapeData.Active = false;
                 // The three vertices are given in the order 0, 2, 1 by index, and the polygon is
                 // built from exactly three.
-                FixtureDef pFixture = itlPhysicsShape.createPolygonDef(pLevel, 3, pVerts, pEdgeShapeData, (float)1, true, pLocalOffset);
+                FixtureDef pFixture = itlPhysicsShape.createPolygonDef(pLevel, 3, pVerts, pEdgeShapeData, 1.0f, true, pLocalOffset);
 
                 //cleanup
                 itlUtil.SAFE_DELETE(pEdgeShapeData);
@@ -391,30 +391,30 @@ namespace Implode
             int dAnimID = -1;
             GetEdgeAnim(ref dAnimSetID, ref dAnimID, leftEdgePart, mainMaterial, iRanAnim);
 
-            float fOffsetX = (float)0;
-            float fOffsetY = (float)0;
-            float iWidth = (float)0;
-            float iDepth = (float)3;
+            float fOffsetX = 0.0f;
+            float fOffsetY = 0.0f;
+            float iWidth = 0.0f;
+            float iDepth = 3.0f;
 
             if (leftEdgePart == eEdges.EDGE_NORMAL)
             {
                 // A plain cap is 0.5 wide and sits 0.25 inside the end, covering the half unit
                 // trimmed from the middle quad.
-                fOffsetX = -m_fMiddleQuadWidthHalf + (float)0.25;
-                iWidth = (float)0.5;
+                fOffsetX = -m_fMiddleQuadWidthHalf + 0.25f;
+                iWidth = 0.5f;
             }
             else if (leftEdgePart == eEdges.EDGE_SPIKE)
             {
-                fOffsetX = -(float)0.165;
-                iWidth = (float)1;
+                fOffsetX = -0.165f;
+                iWidth = 1.0f;
             }
             else if (leftEdgePart == eEdges.EDGE_WEDGE)
             {
                 // These offsets are small and fixed, unlike the plain cap, because the quad
                 // attaches to the edge fixture's own shape rather than to the middle.
-                fOffsetX = -(float)0.333;
-                fOffsetY = -(float)0.333;
-                iWidth = (float)2;
+                fOffsetX = -0.333f;
+                fOffsetY = -0.333f;
+                iWidth = 2.0f;
             }
 
             m_pLeftQuad = itlRenderQuad.createInstance(iWidth, iDepth, (byte)dAnimSetID, (byte)dAnimID, true/*bUpdateBucket*/, 0u, false);
@@ -465,44 +465,44 @@ namespace Implode
             FixtureDef pNewFixturedef = new FixtureDef();
             pNewFixturedef.shape = new PolygonShape();
 
-            float iWidth = (float)0;
-            float iDepth = (float)3;
+            float iWidth = 0.0f;
+            float iDepth = 3.0f;
 
             // Each case makes a box with half width n and half height 1, so the full length is 2n;
             // for MIDDLE_TEN that is a 10 by 2 box.
             switch (middlePart)
             {
                 case eMiddle.MIDDLE_SIX:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)3, (float)1);
-                    iWidth = (float)6;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(3.0f, 1.0f);
+                    iWidth = 6.0f;
                     break;
                 case eMiddle.MIDDLE_EIGHT:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)4, (float)1);
-                    iWidth = (float)8;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(4.0f, 1.0f);
+                    iWidth = 8.0f;
                     break;
                 case eMiddle.MIDDLE_TEN:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)5, (float)1);
-                    iWidth = (float)10;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(5.0f, 1.0f);
+                    iWidth = 10.0f;
                     break;
                 case eMiddle.MIDDLE_TWELVE:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)6, (float)1);
-                    iWidth = (float)12;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(6.0f, 1.0f);
+                    iWidth = 12.0f;
                     break;
                 case eMiddle.MIDDLE_FOURTEEN:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)7, (float)1);
-                    iWidth = (float)14;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(7.0f, 1.0f);
+                    iWidth = 14.0f;
                     break;
                 case eMiddle.MIDDLE_SIXTEEN:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)8, (float)1);
-                    iWidth = (float)16;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(8.0f, 1.0f);
+                    iWidth = 16.0f;
                     break;
                 case eMiddle.MIDDLE_EIGHTEEN:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)9, (float)1);
-                    iWidth = (float)18;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(9.0f, 1.0f);
+                    iWidth = 18.0f;
                     break;
                 case eMiddle.MIDDLE_TWENTY:
-                    (pNewFixturedef.shape as PolygonShape).SetAsBox((float)10, (float)1);
-                    iWidth = (float)20;
+                    (pNewFixturedef.shape as PolygonShape).SetAsBox(10.0f, 1.0f);
+                    iWidth = 20.0f;
                     break;
             }
 
@@ -513,7 +513,7 @@ namespace Implode
             itlPhysicsShapeData pEdgeShapeData = new itlPhysicsShapeData();
             pEdgeShapeData.MaterialIndex = (byte)mainMaterial;
             pEdgeShapeData.Active = false;
-            FixtureDef pFixtureDef = itlPhysicsShape.createPolygonDef(pLevel, (pNewFixturedef.shape as PolygonShape)._vertexCount, (pNewFixturedef.shape as PolygonShape)._vertices, pEdgeShapeData, (float)1, true);
+            FixtureDef pFixtureDef = itlPhysicsShape.createPolygonDef(pLevel, (pNewFixturedef.shape as PolygonShape)._vertexCount, (pNewFixturedef.shape as PolygonShape)._vertices, pEdgeShapeData, 1.0f, true);
 
             //cleanup
             itlUtil.SAFE_DELETE(pEdgeShapeData);
@@ -567,7 +567,7 @@ namespace Implode
                     break;
             }
 
-            float fLocalOffsetX = (float)0;
+            float fLocalOffsetX = 0.0f;
 
             // A plain end draws its own half-unit cap quad over the middle, so the middle quad
             // shrinks by 0.5 on that side and shifts 0.25 away from it. With one plain end on the
@@ -575,13 +575,13 @@ namespace Implode
             // ends it is 9 wide and centred.
             if ((leftEdgePart == eEdges.EDGE_NORMAL) && (rightEdgePart != eEdges.EDGE_NORMAL))
             {
-                fLocalOffsetX = (float)0.25;
-                iWidth -= (float)0.5;
+                fLocalOffsetX = 0.25f;
+                iWidth -= 0.5f;
             }
             else if ((leftEdgePart != eEdges.EDGE_NORMAL) && (rightEdgePart == eEdges.EDGE_NORMAL))
             {
-                fLocalOffsetX = -(float)0.25;
-                iWidth -= (float)0.5;
+                fLocalOffsetX = -0.25f;
+                iWidth -= 0.5f;
             }
             else if ((leftEdgePart == eEdges.EDGE_NORMAL) && (rightEdgePart == eEdges.EDGE_NORMAL))
             {
@@ -636,31 +636,31 @@ namespace Implode
             if (rightEdgePart != eEdges.EDGE_NORMAL)
             {
                 FixedArray8<Vector2> pVerts = new FixedArray8<Vector2>();
-                Vector2 pLocalOffset = new Vector2((float)0, (float)0);
+                Vector2 pLocalOffset = new Vector2(0.0f, 0.0f);
 
                 if (rightEdgePart == eEdges.EDGE_SPIKE)
                 {
-                    pVerts[0] = new Vector2((float)-0.5, (float)1);
-                    pVerts[2] = new Vector2((float)0.5, (float)0);
-                    pVerts[1] = new Vector2((float)-0.5, (float)-1);
+                    pVerts[0] = new Vector2(-0.5f, 1.0f);
+                    pVerts[2] = new Vector2(0.5f, 0.0f);
+                    pVerts[1] = new Vector2(-0.5f, -1.0f);
 
                     // Offset is negative, the mirror of the left edge, so the shape sits on the
                     // other end of the middle.
-                    pLocalOffset.X = -m_fMiddleQuadWidthHalf - (float)0.5;
+                    pLocalOffset.X = -m_fMiddleQuadWidthHalf - 0.5f;
                 }
                 else if (rightEdgePart == eEdges.EDGE_WEDGE)
                 {
-                    pVerts[0] = new Vector2((float)-1, (float)1);
-                    pVerts[2] = new Vector2((float)1, (float)1);
-                    pVerts[1] = new Vector2((float)-1, (float)-1);
+                    pVerts[0] = new Vector2(-1.0f, 1.0f);
+                    pVerts[2] = new Vector2(1.0f, 1.0f);
+                    pVerts[1] = new Vector2(-1.0f, -1.0f);
 
-                    pLocalOffset.X = -m_fMiddleQuadWidthHalf - (float)1;
+                    pLocalOffset.X = -m_fMiddleQuadWidthHalf - 1.0f;
                 }
 
                 itlPhysicsShapeData pEdgeShapeData = new itlPhysicsShapeData();
                 pEdgeShapeData.MaterialIndex = (byte)mainMaterial;
                 pEdgeShapeData.Active = false;
-                FixtureDef pFixture = itlPhysicsShape.createPolygonDef(pLevel, 3, pVerts, pEdgeShapeData, (float)1, true, pLocalOffset);
+                FixtureDef pFixture = itlPhysicsShape.createPolygonDef(pLevel, 3, pVerts, pEdgeShapeData, 1.0f, true, pLocalOffset);
 
                 //cleanup
                 itlUtil.SAFE_DELETE(pEdgeShapeData);
@@ -678,26 +678,26 @@ namespace Implode
             int dAnimID = -1;
             GetEdgeAnim(ref dAnimSetID, ref dAnimID, rightEdgePart, mainMaterial, iRanAnim);
 
-            float fOffsetX = (float)0;
-            float fOffsetY = (float)0;
-            float iWidth = (float)0;
-            float iDepth = (float)3;
+            float fOffsetX = 0.0f;
+            float fOffsetY = 0.0f;
+            float iWidth = 0.0f;
+            float iDepth = 3.0f;
 
             if (rightEdgePart == eEdges.EDGE_NORMAL)
             {
-                fOffsetX = m_fMiddleQuadWidthHalf - (float)0.25;
-                iWidth = (float)0.5;
+                fOffsetX = m_fMiddleQuadWidthHalf - 0.25f;
+                iWidth = 0.5f;
             }
             else if (rightEdgePart == eEdges.EDGE_SPIKE)
             {
-                fOffsetX = (float)0.165;
-                iWidth = (float)1;
+                fOffsetX = 0.165f;
+                iWidth = 1.0f;
             }
             else if (rightEdgePart == eEdges.EDGE_WEDGE)
             {
-                fOffsetX = (float)0.333;
-                fOffsetY = -(float)0.333;
-                iWidth = (float)2;
+                fOffsetX = 0.333f;
+                fOffsetY = -0.333f;
+                iWidth = 2.0f;
             }
 
             m_pRightQuad = itlRenderQuad.createInstance(iWidth, iDepth, (byte)dAnimSetID, (byte)dAnimID, true/*bUpdateBucket*/, 0u, false);

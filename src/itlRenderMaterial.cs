@@ -118,10 +118,10 @@ namespace Implode
 
       returnMe.m_bColourFilled = pFile.readBool();
       // Colour channels are stored as floats from 0 to 1; 0.5 gives byte 127 after truncation.
-      returnMe.m_rColour[0] = (byte)(pFile.readFloat() * (float)(255));
-      returnMe.m_rColour[1] = (byte)(pFile.readFloat() * (float)(255));
-      returnMe.m_rColour[2] = (byte)(pFile.readFloat() * (float)(255));
-      returnMe.m_rColour[3] = (byte)(pFile.readFloat() * (float)(255));
+      returnMe.m_rColour[0] = (byte)(pFile.readFloat() * 255.0f);
+      returnMe.m_rColour[1] = (byte)(pFile.readFloat() * 255.0f);
+      returnMe.m_rColour[2] = (byte)(pFile.readFloat() * 255.0f);
+      returnMe.m_rColour[3] = (byte)(pFile.readFloat() * 255.0f);
       // The read order here is the file format; changing it breaks existing level files.
       returnMe.m_iSpriteSet = (byte)pFile.readInt();
       returnMe.m_iSpriteId = (byte)pFile.readInt();
