@@ -48,7 +48,7 @@ namespace Implode
             syveTiaManager.getInstance().soundMenuForward();
 
             dcTemplateManager pTemplateManager = syveTiaManager.getInstance().LevelEditor.GetTemplateManager();
-            dcTemplateManager.dcLevelTemplate pTemplate = pTemplateManager.getTemplate((int)pbtSender.Tag);
+            dcTemplateManager.dcLevelTemplate pTemplate = pTemplateManager.getTemplate(pbtSender.Tag);
             pThis.m_iSelectedTemplateFile = pTemplate.m_sLevelName;
 
             // When the editor already has frames, a confirm popup is shown instead of replacing
@@ -250,7 +250,7 @@ namespace Implode
 
             for(int iGroup = 0; iGroup < (int)dcTemplateManager.eTemplateGroupType.TEMPLATE_GROUP_COUNT; iGroup++)
             {
-                pimgGroup = (itrUIObjectImage)m_pTemplateGroupImages[iGroup];
+                pimgGroup = m_pTemplateGroupImages[iGroup];
                 iTemplateCountIndex = pTemplateManager.getTemplateCount(iGroup);
 
                 // Buttons were appended in the same group and template order, so
@@ -259,7 +259,7 @@ namespace Implode
                 for(nSizeCount = 0; nSizeCount < iTemplateCountIndex; iButtonTemplateIndex++, nSizeCount++)
                 {
                     dcTemplateManager.dcLevelTemplate pTemplate = pTemplateManager.getTemplate(iGroup, nSizeCount);
-                    pbtTemplate = (itrUIObjectButton)m_pTemplateButtons[iButtonTemplateIndex];
+                    pbtTemplate = m_pTemplateButtons[iButtonTemplateIndex];
 
                     // Change sprite depending on template size
                     switch(pTemplate.m_iSize)
@@ -288,7 +288,7 @@ namespace Implode
             // Blank
             for(int nBlank = 0; nBlank < m_pTemplateBlankImages.Count; nBlank++)
             {
-                pimgGroup = (itrUIObjectImage)m_pTemplateBlankImages[nBlank];
+                pimgGroup = m_pTemplateBlankImages[nBlank];
                 pimgGroup.setImage(pSpriteTexture, SpriteConstants.SP_SETID(8704), iEmptySprite);
             }
 

@@ -3363,7 +3363,7 @@ namespace Implode
             // The new fixture is a box the size of the first piece, centred on its offset in the
             // old body's local space. It is then re-centred on its own centroid, so the new body's
             // origin is that centroid.
-            fixDef.shape = (Shape)poly.Clone();
+            fixDef.shape = poly.Clone();
             ((PolygonShape)fixDef.shape)._vertexCount = poly.GetVertexCount();
             ((PolygonShape)fixDef.shape).SetAsBox(fFirstWidth / 2.0f, fFirstHeight / 2.0f);
 
@@ -3474,7 +3474,7 @@ namespace Implode
             {
                 // Create the second rectangle.
                 fixDef2 = new FixtureDef();
-                fixDef2.shape = (Shape)poly.Clone();
+                fixDef2.shape = poly.Clone();
                 ((PolygonShape)fixDef2.shape)._vertexCount = poly.GetVertexCount();
                 ((PolygonShape)fixDef2.shape).SetAsBox(fSecondWidth / 2.0f, fSecondHeight / 2.0f);
                 for (int i = 0; i < ((PolygonShape)fixDef2.shape)._vertexCount; i++)
@@ -3940,7 +3940,7 @@ namespace Implode
                 PolygonShape decidePoly = (PolygonShape)deciderShape;
 
                 attachDef = new FixtureDef();
-                attachDef.shape = (Shape)decidePoly.Clone();
+                attachDef.shape = decidePoly.Clone();
                 ((PolygonShape)attachDef.shape)._vertexCount = decidePoly.GetVertexCount();
 
                 FixedArray8<Microsoft.Xna.Framework.Vector2> decideVertices = decidePoly._vertices;

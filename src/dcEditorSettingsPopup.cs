@@ -117,10 +117,10 @@ namespace Implode
 
 			// These lookups assume the layout defines every named element; a missing one gives
 			// null and the next call throws.
-			pButton = (itrUIObjectButton) getButtonByName(elvevioHash.hashValue("m_btBack"));
+			pButton = getButtonByName(elvevioHash.hashValue("m_btBack"));
 			pButton.setTitle(EngineManager.Instance.GetString(20));
 			
-			pButton = (itrUIObjectButton) getButtonByName(elvevioHash.hashValue("m_btShowTutorial"));
+			pButton = getButtonByName(elvevioHash.hashValue("m_btShowTutorial"));
 			pButton.setTitle(EngineManager.Instance.GetString(262));
 
 			itrUIObjectText pText = getTextByName(elvevioHash.hashValue("m_txtTitle"));

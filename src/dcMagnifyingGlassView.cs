@@ -188,7 +188,7 @@ namespace Implode
 			int height = m_iHeight;
 
             // For a 175 wide crop the centre is 87 and the radius 87.
-            Microsoft.Xna.Framework.Vector2 center = new Microsoft.Xna.Framework.Vector2((int)(width >> 1), (int)(height >> 1));
+            Microsoft.Xna.Framework.Vector2 center = new Microsoft.Xna.Framework.Vector2(width >> 1, height >> 1);
             Microsoft.Xna.Framework.Color[] data = new Microsoft.Xna.Framework.Color[width * height];
 
 			sourceImage.GetData(data);
@@ -199,7 +199,7 @@ namespace Implode
                 int y = ((i + 1) / height);
 				Microsoft.Xna.Framework.Vector2 dist = new Microsoft.Xna.Framework.Vector2(System.Math.Abs(center.X - x), System.Math.Abs(center.Y - y));
 
-				if (System.Math.Sqrt((dist.X * dist.X) + (dist.Y * dist.Y)) > (int)(width >> 1)) //We know that this texture is always square
+				if (System.Math.Sqrt((dist.X * dist.X) + (dist.Y * dist.Y)) > (width >> 1)) //We know that this texture is always square
 				{
 					data[i].R = 0;
 					data[i].G = 0;

@@ -705,7 +705,7 @@ namespace Implode
 				{
 					if( m_pListOfBodies[ i ] != null )
 					{
-						return (Body)m_pListOfBodies[ i ].Body;
+						return m_pListOfBodies[ i ].Body;
 					}
 				}
 			}

@@ -150,7 +150,7 @@ public class itlRenderObject
 					// The offset is local to the body and is rotated by the body's angle before
 					// being added. At 90 degrees, an offset of (1,0) becomes about (0,1).
 					Mat22 tempRotMat = new Mat22(m_pBody.GetAngle());
-					Vector2 worldOff = (Vector2)MathUtils.Multiply(ref tempRotMat,m_vOffset);
+					Vector2 worldOff = MathUtils.Multiply(ref tempRotMat,m_vOffset);
 					m_vCenter.X += worldOff.X;
 					m_vCenter.Y += worldOff.Y;
 				}
@@ -161,7 +161,7 @@ public class itlRenderObject
 				if (m_vOffset.X != 0.0f || m_vOffset.Y != 0.0f)
 				{
 					Mat22 tempRotMat = new Mat22(m_pBody.GetAngle());
-					Vector2 worldOff = (Vector2)MathUtils.Multiply(ref tempRotMat,m_vOffset);
+					Vector2 worldOff = MathUtils.Multiply(ref tempRotMat,m_vOffset);
 					m_vCenter.X += worldOff.X;
 					m_vCenter.Y += worldOff.Y;
 				}

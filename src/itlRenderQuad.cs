@@ -110,7 +110,7 @@ namespace Implode
 
         public override Object Copy()
         {
-            return new itlRenderQuad((itlRenderQuad)this);
+            return new itlRenderQuad(this);
         }
 
         public static itlRenderQuad createInstance(FileIO pFile, itlPhysicsLevel pLevel)

@@ -311,7 +311,7 @@ namespace Implode
 
             Int32 name = (int)pFile.readInt();
 
-            m_iMaxChars = (int)name;
+            m_iMaxChars = name;
 
             m_fScale = pFile.readFloat();
 
@@ -321,7 +321,7 @@ namespace Implode
             m_renderVertexData = new VertexPositionColorTexture[numChars * 6];
             m_verticesWorld = new Vector2[numChars * 6];
 
-            int numVertices = (int)numChars * 6;
+            int numVertices = numChars * 6;
             int iVert = 0;
             int i = 0;
             for (i = 0; i < numVertices; i += 2)
@@ -347,7 +347,7 @@ namespace Implode
             Int32 fontNameLen = (int)pFile.readInt();
             // The font must be set before setText, because setText measures and prunes with
             // m_pFont.
-            this.setFont((int)fontNameLen);
+            this.setFont(fontNameLen);
 
             String pText = pFile.readString(false);
 
