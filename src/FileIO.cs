@@ -462,8 +462,7 @@ namespace Implode
 
                     // Unicode strings turn the two-char sequence backslash-n into a real newline;
                     // the 8-bit path does not, so the two forms do not decode alike.
-                    string temp = returnMe.Replace("\\n", "\n");
-                    returnMe = temp;
+                    returnMe = returnMe.Replace("\\n", "\n");
                 }
                 else
                 {

@@ -159,18 +159,17 @@ namespace Implode
                     m_pSubTexture.Dispose();
                 m_pSubTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(device, width, height);
             }
-            Microsoft.Xna.Framework.Graphics.Texture2D subTexture = m_pSubTexture;
             renderTarget.GetData(0, new Microsoft.Xna.Framework.Rectangle(m_iPosX, m_iPosY, width, height), data, 0, width * height);
-			subTexture.SetData(data, 0, width * height);
+			m_pSubTexture.SetData(data, 0, width * height);
 
 			//End up with our cropped image
-			CreateCircle(device, subTexture);
+			CreateCircle(device, m_pSubTexture);
 			// The crop is drawn at a fixed diameter; 175 plus 1 gives a 176 unit quad, whatever
 			// the crop size.
 			RebuildVerts(m_iDiameter + 1, m_iDiameter + 1);
 
 			device.SamplerStates[0] = MainApp.getInstance.getNonPowerOfTwoSampler;
-			effect.Texture = subTexture;
+			effect.Texture = m_pSubTexture;
 			effect.CurrentTechnique.Passes[0].Apply();
 			device.DrawUserPrimitives(Microsoft.Xna.Framework.Graphics.PrimitiveType.TriangleList, m_renderVertexData, 0, 2);
 			device.SamplerStates[0] = tempState;

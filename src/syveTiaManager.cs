@@ -3767,9 +3767,9 @@ namespace Implode
 
                         int iStep = 0;
                         float fIncrement = MathHelper.ToRadians(15.0f);
-                        float fBaseRad = MathHelper.ToRadians(0.0f);
                         // Rounds to the nearest step. For example, 40° / 15° + 0.5 truncates to 3,
                         // giving 45°.
+                        float fBaseRad = MathHelper.ToRadians(0.0f);
                         iStep = (int)((yAngle - fBaseRad) / fIncrement + 0.5f);
                         yAngle = fIncrement * iStep;
                         if (bNeg) yAngle = -yAngle;
@@ -4156,9 +4156,7 @@ namespace Implode
 
         public override void ShowScreen(int iScreenIndex, int numParams, Single[] pActionParams, int numIntParams, UInt32[] pIntActionParams)
         {
-            int iScreen = iScreenIndex;
-
-            switch (iScreen)
+            switch (iScreenIndex)
             {
                 case 1:
                     // go to option screen
