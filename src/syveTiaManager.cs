@@ -1101,7 +1101,7 @@ namespace Implode
                                 {
                                     saveLevel.highestScoreAchieved = m_pCommon.LevelScore;
                                     saveLevel.levelGrade = m_pCommon.determineLevelGrade();
-                                    m_pCommon.LevelClearMessage = 43; // highscore text
+                                    m_pCommon.LevelClearMessage = TextConstants.TEXT_HIGH_SCORE;
                                 }
 
                                 m_pCommon.m_pSaveGame.calculateScoreInfo();
@@ -1114,7 +1114,7 @@ namespace Implode
                                     // unlock message or achievement is given.
                                     if (MainApp.getInstance.IsTrialMode() == false || iUnlockedZonesCount <= 2)
                                     {
-                                        m_pCommon.LevelClearMessage = 42;
+                                        m_pCommon.LevelClearMessage = TextConstants.TEXT_ZONE_UNLOCKED;
 
                                         // unlocked more zones, test for unlock more zone achievement
                                         if (iUnlockedZonesCount == 4)
@@ -1148,7 +1148,7 @@ namespace Implode
                                 {
                                     // set this to remind the player that they just cleared an easy/normal level.
                                     // maybe they'd like to challenge themselves?
-                                    m_pCommon.LevelClearMessage = 114;
+                                    m_pCommon.LevelClearMessage = TextConstants.TEXT_HARDER_DIFFICULTIES;
                                 }
 
                                 if (m_pCommon.m_pSaveGame.getTotalLevelsCompleted() == 1)
@@ -1249,7 +1249,7 @@ namespace Implode
                         }
                         else
                         {
-                            m_pCommon.LevelClearMessage = 134; // "cheated" type text
+                            m_pCommon.LevelClearMessage = TextConstants.TEXT_CHEAT_NO_HIGH_SCORE;
                             m_bReplayImplosion = false;
                             m_pCommon.Paused = true;
                             ViewManager.getInstance().pushView(m_pClearedView, true);
@@ -1394,7 +1394,7 @@ namespace Implode
             itrUIObjectText pText = m_pHudView.TxtFramesUsed;
             if (pText != null)
             {
-                pText.setText(EngineManager.Instance.GetString(318) + "\n" + m_pLevelEditor.GetFrameCount() + "/50");
+                pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BLOCKS) + "\n" + m_pLevelEditor.GetFrameCount() + "/50");
             }
 
             itrUIObjectImage pPassLineImage = m_pBehindPhysicsHud.PassLineImg;
@@ -1599,7 +1599,7 @@ namespace Implode
                     {
                         m_pCommon.calculateGeneralPoints();
 
-                        m_pCommon.LevelClearMessage = 259; // test pass
+                        m_pCommon.LevelClearMessage = TextConstants.TEXT_EDITOR_TEST_CLEAR_MESSAGE;
                         m_pCommon.Paused = true;
                         ViewManager.getInstance().pushView(m_pClearedView, true);
 
@@ -1697,7 +1697,7 @@ namespace Implode
                                         if (czone.getLevelScore(m_pCommon.CurrentCustomLevelId - 1) < m_pCommon.LevelScore)
                                         {
                                             czone.setLevelScore(m_pCommon.CurrentCustomLevelId - 1, m_pCommon.LevelScore);
-                                            m_pCommon.LevelClearMessage = 43; // highscore text
+                                            m_pCommon.LevelClearMessage = TextConstants.TEXT_HIGH_SCORE;
                                         }
                                         EngineManager.Instance.GetAudioManager().PlaySound(9);
                                     }
@@ -1712,14 +1712,14 @@ namespace Implode
                                     if (czone.getLevelScore(m_pCommon.CurrentDownloadLevelId - 1) < m_pCommon.LevelScore)
                                     {
                                         czone.setLevelScore(m_pCommon.CurrentDownloadLevelId - 1, m_pCommon.LevelScore);
-                                        m_pCommon.LevelClearMessage = 43; // highscore text
+                                        m_pCommon.LevelClearMessage = TextConstants.TEXT_HIGH_SCORE;
                                     }
 
                                     if (m_pCommon.LevelClearMessage == -1 && m_pCommon.Difficulty != dcCommon.eDifficulty.DIFFICULTY_EXPERT)
                                     {
                                         // set this to remind the player that they just cleared an easy/normal level.
                                         // maybe they'd like to challenge themselves?
-                                        m_pCommon.LevelClearMessage = 114;
+                                        m_pCommon.LevelClearMessage = TextConstants.TEXT_HARDER_DIFFICULTIES;
                                     }
 
                                     EngineManager.Instance.GetAudioManager().PlaySound(9);
@@ -1743,7 +1743,7 @@ namespace Implode
                         }
                         else
                         {
-                            m_pCommon.LevelClearMessage = 134; // "cheated" type text
+                            m_pCommon.LevelClearMessage = TextConstants.TEXT_CHEAT_NO_HIGH_SCORE;
                             m_bReplayImplosion = false;
                             m_pCommon.Paused = true;
                             ViewManager.getInstance().pushView(m_pClearedView, true);
@@ -3564,7 +3564,7 @@ namespace Implode
                             if (m_pGenericPopupView != null)
                             {
                                 m_pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                m_pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(210));
+                                m_pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_4B));
                                 ViewManager.getInstance().pushView(m_pGenericPopupView, false);
                             }
                             break;
@@ -5226,7 +5226,7 @@ namespace Implode
         public override void onUnknownError(int iUnknownErrorCode)
         {
             m_pGenericPopupView.setPopupType(ePopupType.POPUP_UNKNOWN_ERROR);
-            m_pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(380) + ": " + iUnknownErrorCode);
+            m_pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_UNKNOWN_ERROR) + ": " + iUnknownErrorCode);
             ViewManager.getInstance().pushView(m_pGenericPopupView, true);
         }
 
