@@ -548,7 +548,7 @@ namespace Implode
 				syveTiaManager.getInstance().GenericPopupView.setPopupType( Implode.ePopupType.POPUP_FAILED );
 				// POPUP_FAILED's layout sets no description, so the overlap message set here is
 				// the one shown.
-				syveTiaManager.getInstance().GenericPopupView.setDescriptionText( EngineManager.Instance.GetString(267) );
+				syveTiaManager.getInstance().GenericPopupView.setDescriptionText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_TOO_MANY_OVERLAPS) );
 				ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, false);
 				return;
 			}
@@ -572,9 +572,9 @@ namespace Implode
 				bool bFileExists = FileIO.fileExists( filename );
 
 				if( bFileExists )
-					syveTiaManager.getInstance().GenericPopupView.setDescriptionText( EngineManager.Instance.GetString(253) );
+					syveTiaManager.getInstance().GenericPopupView.setDescriptionText( EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_SAVE_REPLACE_OLD) );
 				else
-					syveTiaManager.getInstance().GenericPopupView.setDescriptionText( EngineManager.Instance.GetString(252) );
+					syveTiaManager.getInstance().GenericPopupView.setDescriptionText( EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_SAVE_NEW_PROJECT) );
 			}
 
 		}	
@@ -694,14 +694,14 @@ namespace Implode
 			m_vDescTextPos		= m_pTxtDescription.getPosition();
 			m_vBgSize			= getImageByName( elvevioHash.hashValue("m_imgBg") ).getDimensions();
 			
-			m_pBtnOk.setTitle( EngineManager.Instance.GetString( 32 ) );
-			m_pBtnCancel.setTitle( EngineManager.Instance.GetString( 25 ) );
-            m_pBtnCasual.setTitle( EngineManager.Instance.GetString( 111 ) );
-            m_pBtnVeteran.setTitle( EngineManager.Instance.GetString( 112 ) );
-            m_pBtnExpert.setTitle( EngineManager.Instance.GetString( 113 ) );
-			m_pBtnRetry.setTitle( EngineManager.Instance.GetString( 22 ) );
-			m_pBtnKeepChanges.setTitle( EngineManager.Instance.GetString( 238 ) );
-			m_pBtnDiscardChanges.setTitle( EngineManager.Instance.GetString( 239 ) );
+			m_pBtnOk.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CONFIRM ) );
+			m_pBtnCancel.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CANCEL ) );
+            m_pBtnCasual.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CASUAL ) );
+            m_pBtnVeteran.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_VETERAN ) );
+            m_pBtnExpert.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_EXPERT ) );
+			m_pBtnRetry.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_RETRY ) );
+			m_pBtnKeepChanges.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_EDITOR_EXIT_KEEP_CHANGES ) );
+			m_pBtnDiscardChanges.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_EDITOR_EXIT_DISCARD_CHANGES ) );
 
 			m_pTxtDescription.setText( null );
 			m_pTxtTitle.setText(null);
@@ -726,19 +726,19 @@ namespace Implode
 			if( pTextEndCaps != null )
 			{
 				pTextEndCaps.setHidden( true );
-				pTextEndCaps.setText( EngineManager.Instance.GetString( 365 ) );
+				pTextEndCaps.setText( EngineManager.Instance.GetString( TextConstants.TEXT_TUTORIAL_ENDCAP_BTNS ) );
 			}			
 			pTextEndCaps = getTextByName( elvevioHash.hashValue("m_txtMaterial") );
 			if( pTextEndCaps != null )
 			{
 				pTextEndCaps.setHidden( true );
-				pTextEndCaps.setText( EngineManager.Instance.GetString( 366 ) );
+				pTextEndCaps.setText( EngineManager.Instance.GetString( TextConstants.TEXT_TUTORIAL_MATERIAL_BTNS ) );
 			}			
 			pTextEndCaps = getTextByName( elvevioHash.hashValue("m_txtDuplicate") );
 			if( pTextEndCaps != null )
 			{
 				pTextEndCaps.setHidden( true );
-				pTextEndCaps.setText( EngineManager.Instance.GetString( 367 ) );
+				pTextEndCaps.setText( EngineManager.Instance.GetString( TextConstants.TEXT_TUTORIAL_DUPLICATE_BLOCK ) );
 			}
 			
 			// Every button starts hidden. updateScreen only shows the ones a type needs.
@@ -788,8 +788,8 @@ namespace Implode
 			m_pBtnKeepChanges.setHidden( true );
 			m_pBtnDiscardChanges.setHidden( true );
 			
-			m_pBtnOk.setTitle( EngineManager.Instance.GetString( 32 ) );
-			m_pBtnCancel.setTitle( EngineManager.Instance.GetString( 25 ) );
+			m_pBtnOk.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CONFIRM ) );
+			m_pBtnCancel.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CANCEL ) );
 			
 			// Cancel gets OK's size back, because the editor menu resizes Cancel to match the
 			// discard button.
@@ -905,23 +905,23 @@ namespace Implode
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(384));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(383));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SWITCH_AUDIO_GAME_TTL));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CONFIRM_SWITCH_AUDIO_GAME));
                 break;
             case ePopupType.POPUP_CONNECTION_FAILED:
                 m_pBtnOk.setHidden(false);
                 m_pBtnRetry.setHidden(true);
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(44));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(47));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_FAILED_TO_CONNECT));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_FAILED_TO_CONNECT_DESC));
                 break;
             case ePopupType.POPUP_SUBMISSION_SUCCESSFUL:
                 m_pBtnOk.setHidden(false);
                 m_pBtnRetry.setHidden(true);
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(45));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SCORE_SUBMITTED));
 				EngineManager.Instance.GetAudioManager().PlaySound( 9 );
                 break;
             case ePopupType.POPUP_SUBMISSION_FAILED:
@@ -929,32 +929,32 @@ namespace Implode
                 m_pBtnRetry.setHidden(true);
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(46));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(48));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SUBMISSION_FAILED));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SUBMISSION_FAILED_DESC));
                 break;
             case ePopupType.POPUP_DIFFICULTY_CHANGED:
                 m_pBtnOk.setHidden(false);
                 m_pBtnRetry.setHidden(true);
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(49));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(50));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HANDICAP_ADJUSTED));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HANDICAP_ADJUSTED_DESC));
                 break;
             case ePopupType.POPUP_SUBMIT_NO_NAME:
                 m_pBtnOk.setHidden(false);
                 m_pBtnRetry.setHidden(true);
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(294));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(362));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_SUBMISSION_FAILED));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_SIGN_IN_XBL));
                 break;
             case ePopupType.POPUP_SUBMIT_NO_SCORE:
                 m_pBtnOk.setHidden(false);
                 m_pBtnRetry.setHidden(true);
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(294));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(270));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_SUBMISSION_FAILED));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SUBMIT_NO_SCORES_YET));
                 break;
             case ePopupType.POPUP_PLACE_BOMBS_HELP:
                 m_pBtnOk.setHidden(false);
@@ -962,7 +962,7 @@ namespace Implode
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
                 m_pTxtTitle.setText(null);
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(125));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_PLACE_BOMBS));
                 break;
             case ePopupType.POPUP_PLACE_DELAY_BOMBS_HELP:
                 m_pBtnOk.setHidden(false);
@@ -970,7 +970,7 @@ namespace Implode
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
                 m_pTxtTitle.setText(null);
-					m_pTxtDescription.setText(EngineManager.Instance.GetString(271));
+					m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_DETONATE));
                 break;
             // Only the three difficulty buttons are shown. OK and Cancel stay hidden from load or
             // release.
@@ -978,88 +978,88 @@ namespace Implode
                 m_pBtnCasual.setHidden(false);
                 m_pBtnVeteran.setHidden(false);
                 m_pBtnExpert.setHidden(false);
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(272));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(126));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_CHOOSE_DIFFICULTY));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_SELECT_DIFFICULTY));
                 break;
 			case ePopupType.POPUP_CLEAR_DATA:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(288));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(136));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CLEAR_DATA));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CLEAR_DATA));
 				break;
 			case ePopupType.POPUP_ENGINEER_UNLOCKED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(42));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(140));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_UNLOCKED));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_ENGINEER_UNLOCKED));
 				break;
 			case ePopupType.POPUP_WAYFARER_UNLOCKED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(42));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(141));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_UNLOCKED));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_WAYFARER_UNLOCKED));
 				break;
 			case ePopupType.POPUP_OUTDOORS_UNLOCKED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(42));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(142));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_UNLOCKED));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_OUTDOORS_UNLOCKED));
 				break;
 			case ePopupType.POPUP_PRODIGY_UNLOCKED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(42));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(143));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_UNLOCKED));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_PRODIGY_UNLOCKED));
 				break;
 			case ePopupType.POPUP_ZONE14_UNLOCKED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(42));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(144));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_UNLOCKED));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_DIRECTOR_UNLOCKED));
 				break;
 			case ePopupType.POPUP_ZONE15_UNLOCKED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(42));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(145));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_UNLOCKED));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_GALAXY_UNLOCKED));
 				break;
 			case ePopupType.POPUP_CANT_ADD_ZONE_BAD_NAME:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(273));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(247));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_ADD_ZONE));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_NAME_EXISTS));
 				break;
 			case ePopupType.POPUP_CANT_ADD_ZONE_MAX_ZONES:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(273));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(246));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_ADD_ZONE));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_MAX_REACHED));
 				break;
 			case ePopupType.POPUP_CANT_ADD_ZONE_NO_NAME:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(273));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(248));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_ADD_ZONE));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_NAME_INVALID));
 				break;
 			case ePopupType.POPUP_EDITOR_NEW_TEMPLATE:
 				m_pBtnOk.setHidden(false);
@@ -1067,15 +1067,15 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(274));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(249));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CHANGE_TEMPLATE));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_RESET_PROJECT));
 				break;
 			case ePopupType.POPUP_DELETE_ZONE:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( false );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(275));
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(166) );
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_DELETE));
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_DELETE) );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
 				break;
@@ -1083,7 +1083,7 @@ namespace Implode
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( false );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(275));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_DELETE));
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
 				break;
@@ -1093,9 +1093,9 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(263) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(20) );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(276));
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXIT) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK) );
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_KEEP_CHANGES));
 				break;
 			case ePopupType.POPUP_EDITOR_EXIT_NO_SAVE:
 				m_pBtnOk.setHidden(false);
@@ -1103,74 +1103,74 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(263) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(20) );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(277));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(250));
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EXIT) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK) );
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_DISCARD_CHANGES));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_ALL_CHANGES_LOST));
 				break;
 			case ePopupType.POPUP_EDITOR_TEST_INVALID_PASSLINE:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(278));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(256));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_TEST_YET));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_INVALID_PASSLINE));
 				break;
 			case ePopupType.POPUP_EDITOR_TEST_NOT_ENOUGH_FRAMES:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(278));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(257));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_TEST_YET));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_NOT_ENOUGH_FRAMES));
 				break;
 			case ePopupType.POPUP_EDITOR_TEST_NOT_ENOUGH_CONCRETE:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(278));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(258));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_TEST_YET));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_NOT_ENOUGH_CONCRETE));
 				break;
 			case ePopupType.POPUP_EDITOR_TEST_INVALID_BOMBS:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(279));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(245));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_CANT_CHANGE_BOMBS));
 				break;
 			case ePopupType.POPUP_EDITOR_SAVE_INVALID_PASSLINE:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(283));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(256));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_EXIT));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_INVALID_PASSLINE));
 				break;
 			case ePopupType.POPUP_EDITOR_SAVE_NOT_ENOUGH_FRAMES:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(283));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(257));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_EXIT));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_NOT_ENOUGH_FRAMES));
 				break;
 			case ePopupType.POPUP_EDITOR_SAVE_NOT_ENOUGH_CONCRETE:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(283));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(258));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_EXIT));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_NOT_ENOUGH_CONCRETE));
 				break;
 			case ePopupType.POPUP_EDITOR_SAVE_INVALID_BOMBS:		
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText(EngineManager.Instance.GetString(279));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(245));
+				m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_CANT_CHANGE_BOMBS));
 				break;
 			case ePopupType.POPUP_EDITOR_TUTORIAL_WELCOME:						// fall through the cases
 			case ePopupType.POPUP_EDITOR_TUTORIAL_START:
@@ -1179,18 +1179,18 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(235) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(236) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_YES_PLEASE) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_NO_THANKS) );
 				
 				if( m_ePopupType == ePopupType.POPUP_EDITOR_TUTORIAL_WELCOME )
 				{
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(292));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_WELCOME));
 				}
 				else
 				{
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(291));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TUTORIAL));
 				}
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(237));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_POPUP_PERFORM_TUTORIAL));
 				break;
 			
 			//
@@ -1203,7 +1203,7 @@ namespace Implode
 					m_pBtnRetry.setHidden(true);
 					m_pBtnCancel.setHidden( true );
 					m_pBtnOk.setPosition( m_vVeteranPosition );
-					m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
+					m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
 					
 					itrUIObjectImage pBackgroundImage = getImageByName( elvevioHash.hashValue("m_imgBg") );
 					if( pBackgroundImage != null )
@@ -1223,7 +1223,7 @@ namespace Implode
 					m_pBtnCancel.setHidden( true );
 					// OK sits 5 px left of the usual centre in this layout.
 					m_pBtnOk.setPosition( new Vector2( m_vVeteranPosition.X - 5, m_vVeteranPosition.Y) );
-					m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
+					m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
 					
 					itrUIObjectImage pBackgroundImage = getImageByName( elvevioHash.hashValue("m_imgBg") );
 					if( pBackgroundImage != null )
@@ -1262,8 +1262,8 @@ namespace Implode
 					m_pTxtTitle.setText( null );
 					m_pTxtDescription.setText( null );
 					
-					m_pTxtDesc7A.setText( EngineManager.Instance.GetString( 215 ) );
-					m_pTxtDesc7A_2.setText( EngineManager.Instance.GetString( 216 ) );
+					m_pTxtDesc7A.setText( EngineManager.Instance.GetString( TextConstants.TEXT_ETUTORIAL_STEP_7A ) );
+					m_pTxtDesc7A_2.setText( EngineManager.Instance.GetString( TextConstants.TEXT_ETUTORIAL_STEP_7B ) );
 				}
 				break;
 				
@@ -1274,11 +1274,11 @@ namespace Implode
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
 				
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString( 32 ) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString( 25 ) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CONFIRM ) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString( TextConstants.TEXT_BUTTON_CANCEL ) );
 				
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(290) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(320) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_REMOVE_BOMBS) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_REMOVE_BOMBS) );
 				break;
 			case ePopupType.POPUP_CONNECTING:
 				{
@@ -1290,57 +1290,57 @@ namespace Implode
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(285) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_SUCCESS) );
 				break;			
 			case ePopupType.POPUP_UPLOAD_SUBMIT_CONFIRM:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( false );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(25) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL) );
 				m_pBtnOk.setPosition( m_vOkPosition  );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(289) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CONFIRM_SUBMISSION) );
 				break;
 			case ePopupType.POPUP_CANT_SUBMIT:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(293) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_SUBMIT) );
 				break;	
 			case ePopupType.POPUP_FAILED:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(279) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR) );
 				break;		
 			case ePopupType.POPUP_CANT_CONNECT:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(287) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_FAILED_TO_CONNECT) );
 				break;		
 			case ePopupType.POPUP_SUCCESS:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(285) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_SUCCESS) );
 				break;				
 			case ePopupType.POPUP_REMINDER_TRASHCAN:
 				m_pBtnOk.setHidden(false);
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString( 251 ) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString( TextConstants.TEXT_EDITOR_REMINDER_DELETE_FRAME ) );
 				break;	
 			case ePopupType.POPUP_EDITOR_MENU:
 				m_pBtnOk.setHidden(true);
@@ -1352,8 +1352,8 @@ namespace Implode
 				// Cancel takes the discard button's size here. releaseImages resizes it back to
 				// OK's size.
 				m_pBtnCancel.setFrame( m_pBtnDiscardChanges.getDimensions().X, m_pBtnDiscardChanges.getDimensions().Y );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(20) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(286) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_EXIT) );
 				m_pTxtDescription.setText( null );
 				break;	
 			case ePopupType.POPUP_EDITOR_TEST:
@@ -1362,8 +1362,8 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(264) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(25) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_TEST) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL) );
 				m_pTxtDescription.setText( null );
 				break;	
 			case ePopupType.POPUP_EDITOR_MAX_FRAMES:
@@ -1371,9 +1371,9 @@ namespace Implode
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(284) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString( 255 ) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CANT_ADD_BLOCK) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString( TextConstants.TEXT_EDITOR_MAX_FRAMES_REACHED ) );
 				break;
 			
 			case ePopupType.POPUP_IPHONE_TUTORIAL_BASIC:
@@ -1382,7 +1382,7 @@ namespace Implode
 					m_pBtnRetry.setHidden(true);
 					m_pBtnCancel.setHidden( true );
 					m_pBtnOk.setPosition( m_vVeteranPosition );
-					m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
+					m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
 				}
 				break;
 			
@@ -1391,8 +1391,8 @@ namespace Implode
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(17) );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(16) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_PAUSED) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_RESUME) );
 				m_pTxtDescription.setText( null );
 				break;							
 			
@@ -1402,10 +1402,10 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(363).ToUpper() );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(34) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(24) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(361) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper() );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UPGRADE) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_FEATURE_NOT_AVAIL) );
 				break;
 			case ePopupType.POPUP_TRIAL_UPSELL:
 				m_pBtnOk.setHidden( false );
@@ -1413,10 +1413,10 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(364).ToUpper() );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(34) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(24) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(360) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper() );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UPGRADE) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL) );
 				break;
 			
 			case ePopupType.POPUP_TRIAL_EDITOR_SAVE_SUBMIT:
@@ -1425,9 +1425,9 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(363).ToUpper() );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(34) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(24) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper() );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UPGRADE) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER) );
 				break;
 			
 			case ePopupType.POPUP_NOT_LOGGED_IN:
@@ -1435,9 +1435,9 @@ namespace Implode
 				m_pBtnRetry.setHidden( true );
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(279) );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(362) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_SIGN_IN_XBL) );
 				break;
 				
 			case ePopupType.POPUP_PURCHASES_DISABLED:
@@ -1445,9 +1445,9 @@ namespace Implode
 				m_pBtnRetry.setHidden( true );
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(279) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(372) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_PURCHASES_DISABLED) );
 				break;
 				
 			case ePopupType.POPUP_NETWORKING_DISABLED:
@@ -1455,9 +1455,9 @@ namespace Implode
 				m_pBtnRetry.setHidden( true );
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(279) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(373) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_NETWORK_DISABLED) );
 				break;
 			
 			case ePopupType.POPUP_RESET_OPTIONS:
@@ -1466,10 +1466,10 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(377).ToUpper() );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(25) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(379) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_OPTIONS_RESET).ToUpper() );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_RESET_OPTIONS) );
 				break;
 			
 			case ePopupType.POPUP_CONFIRM_EXIT_GAMEPLAY:
@@ -1478,10 +1478,10 @@ namespace Implode
 				m_pBtnCancel.setHidden( false );
 				m_pBtnOk.setPosition( m_vOkPosition );
 				m_pBtnCancel.setPosition( m_vCancelPosition );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(286).ToUpper() );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(25) );
-				m_pTxtDescription.setText( EngineManager.Instance.GetString(382) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_EXIT).ToUpper() );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pBtnCancel.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL) );
+				m_pTxtDescription.setText( EngineManager.Instance.GetString(TextConstants.TEXT_CONFIRM_EXIT_GAME) );
 				break;
 				
 			case ePopupType.POPUP_UNKNOWN_ERROR:
@@ -1489,8 +1489,8 @@ namespace Implode
 				m_pBtnRetry.setHidden(true);
 				m_pBtnCancel.setHidden( true );
 				m_pBtnOk.setPosition( m_vVeteranPosition );
-				m_pBtnOk.setTitle( EngineManager.Instance.GetString(32) );
-				m_pTxtTitle.setText( EngineManager.Instance.GetString(279) );
+				m_pBtnOk.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM) );
+				m_pTxtTitle.setText( EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR) );
 				break;
 
 			default:
