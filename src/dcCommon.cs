@@ -2414,7 +2414,7 @@ namespace Implode
                 if ((m_eBombTypeButton1 == dcAiBomb.eBombType.BOMB_TYPE_BLAST && m_iInitialBomb1Count > 0) ||
                     (m_eBombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_BLAST && m_iInitialBomb2Count > 0))
                 {
-                    pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(67));
+                    pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_BLAST_BOMBS));
                     iDisplayCount++;
                     if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                     {
@@ -2425,7 +2425,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == 3 && m_pSaveGame.getZoneLevelsCompleted(3) == 0 && m_bNearbyBuildings)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(68));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_NEARBY_BUILDINGS));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2449,7 +2449,7 @@ namespace Implode
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_1_09.phys")) &&
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_1_10.phys")))
                     {
-                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(70));
+                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_STEEL_FRAMES));
                         iDisplayCount++;
                         if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
                     }
@@ -2459,7 +2459,7 @@ namespace Implode
             if ( m_pSaveGame.getTotalLevelsCompleted() == 0 && 
                 (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG) )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(69));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_GENERAL));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
@@ -2467,35 +2467,35 @@ namespace Implode
             if ( m_pSaveGame.getTotalLevelsCompleted() == 0 && 
                 (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_TOUCH) )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(135));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_GENERAL_TOUCH));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 2 )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(115));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_1));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 4 )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(116));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_2));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 6 )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(117));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_3));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 9 )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(118));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_4));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
@@ -2503,7 +2503,7 @@ namespace Implode
             if ( m_pSaveGame.getTotalLevelsCompleted() == 13 && 
                 (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_DRAG) )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(120));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_6A));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
@@ -2511,21 +2511,21 @@ namespace Implode
             if ( m_pSaveGame.getTotalLevelsCompleted() == 13 && 
                 (syveTiaManager.getInstance().BombPlacement == syveTiaManager.eBombPlacement.BOMB_PLACEMENT_TOUCH) )
             {
-                syveTiaManager.getInstance().GetHudView().setHelpText(iDisplayCount, EngineManager.Instance.GetString(121));
+                syveTiaManager.getInstance().GetHudView().setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_6B));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }            
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 16 )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(122));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_7));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
 
             if ( m_pSaveGame.getTotalLevelsCompleted() == 18 )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(123));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_8));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
@@ -2533,14 +2533,14 @@ namespace Implode
             // This compares the number of completed levels with MAX_BOMB_COUNT, which is 20.
             if ( m_pSaveGame.getTotalLevelsCompleted() == MAX_BOMB_COUNT )
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(124));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_TIP_9));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
             }
 
             if (m_iCurrentOfficialZone == 9 && m_pSaveGame.getZoneLevelsCompleted(9) == 0)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(146));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_DIR_BOMBS_1));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2550,7 +2550,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == 9 && m_pSaveGame.getZoneLevelsCompleted(9) == 2)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(147));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_DIR_BOMBS_2));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2560,7 +2560,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == 9 && m_pSaveGame.getZoneLevelsCompleted(9) == 4)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(148));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_DIR_BOMBS_3));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2584,7 +2584,7 @@ namespace Implode
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_10_05.phys")) &&
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_10_10.phys")))
                     {
-                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(149));
+                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_NATURE_1));
                         iDisplayCount++;
                         if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
                     }
@@ -2605,7 +2605,7 @@ namespace Implode
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_10_09.phys")) &&
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_10_10.phys")))
                     {
-                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(150));
+                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_NATURE_2));
                         iDisplayCount++;
                         if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
                     }
@@ -2630,7 +2630,7 @@ namespace Implode
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_11_08.phys")) &&
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_11_09.phys")))
                     {
-                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(152));
+                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_NATURE_4));
                         iDisplayCount++;
                         if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
                     }
@@ -2651,7 +2651,7 @@ namespace Implode
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_11_09.phys")) &&
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_11_10.phys")))
                     {
-                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(151));
+                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_NATURE_3));
                         iDisplayCount++;
                         if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
                     }
@@ -2660,7 +2660,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == 12 && m_pSaveGame.getZoneLevelsCompleted(12) == 0)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(153));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_DELAY_BOMBS_1));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2670,7 +2670,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == 12 && m_pSaveGame.getZoneLevelsCompleted(12) == 2)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(154));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_DELAY_BOMBS_2));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2680,7 +2680,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == 12 && m_pSaveGame.getZoneLevelsCompleted(12) == 4)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(155));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_DELAY_BOMBS_3));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2690,7 +2690,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == ZONE_COUNT && m_pSaveGame.getZoneLevelsCompleted(ZONE_COUNT) == 0)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(159));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_BLACK_HOLE_1));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2700,7 +2700,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == ZONE_COUNT && m_pSaveGame.getZoneLevelsCompleted(ZONE_COUNT) == 2)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(160));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_BLACK_HOLE_2));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2710,7 +2710,7 @@ namespace Implode
 
             if (m_iCurrentOfficialZone == ZONE_COUNT && m_pSaveGame.getZoneLevelsCompleted(ZONE_COUNT) == 6)
             {
-                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(161));
+                pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_BLACK_HOLE_3));
                 iDisplayCount++;
                 if (iDisplayCount >= 3 || iDisplayCount >= iTextCount)
                 {
@@ -2732,7 +2732,7 @@ namespace Implode
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_15_09.phys")) &&
                         !m_pSaveGame.isLevelCompleted(ELVEVIO.elvevioHash.hashValue("project_15_10.phys")))
                     {
-                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(162));
+                        pHudView.setHelpText(iDisplayCount, EngineManager.Instance.GetString(TextConstants.TEXT_HELP_LOW_GRAV));
                         iDisplayCount++;
                         if (iDisplayCount >= 3 || iDisplayCount >= iTextCount) return;
                     }

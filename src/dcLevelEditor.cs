@@ -851,7 +851,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(205)); 
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_1)); 
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -866,7 +866,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(206));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_2));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -878,7 +878,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(207));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_3A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -890,7 +890,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(209));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_4A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -902,7 +902,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(211));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_5A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -914,7 +914,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(213));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_6A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -926,7 +926,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_7A);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(215));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_7A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
 
@@ -949,7 +949,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(220));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_8A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -961,7 +961,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(224));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_9A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
 
@@ -977,7 +977,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(226));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_10A));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -989,7 +989,7 @@ namespace Implode
                         if (pGenericPopupView != null)
                         {
                             pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_LARGE);
-                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(229));
+                            pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_11));
                             ViewManager.getInstance().pushView(pGenericPopupView, false);
                         }
                     }
@@ -1028,7 +1028,7 @@ namespace Implode
                             if (pGenericPopupView != null)
                             {
                                 pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(206));
+                                pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_2));
                                 ViewManager.getInstance().pushView(pGenericPopupView, false);
                             }
                             m_fElapsedTutorialTime = 0.0f;
@@ -1045,7 +1045,7 @@ namespace Implode
                             if (pGenericPopupView != null)
                             {
                                 pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(208));
+                                pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_3B));
                                 ViewManager.getInstance().pushView(pGenericPopupView, false);
                             }
                             m_fElapsedTutorialTime = 0.0f;
@@ -1072,7 +1072,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(212));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_5B));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1097,7 +1097,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(214));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_6B));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1123,7 +1123,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(217));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_7C));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1136,7 +1136,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(218));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_7D));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1149,7 +1149,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(219));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_7E));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1180,7 +1180,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(222));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_8C));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1192,7 +1192,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(223));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_8D));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1223,7 +1223,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(224));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_9A));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1239,7 +1239,7 @@ namespace Implode
                             if (pGenericPopupView != null)
                             {
                                 pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(225));
+                                pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_9B));
                                 ViewManager.getInstance().pushView(pGenericPopupView, false);
                             }
                             m_fElapsedTutorialTime = 0.0f;
@@ -1267,7 +1267,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(227));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_10B));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
@@ -1279,7 +1279,7 @@ namespace Implode
                                 if (pGenericPopupView != null)
                                 {
                                     pGenericPopupView.setPopupType(ePopupType.POPUP_IPHONE_TUTORIAL_BASIC);
-                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(228));
+                                    pGenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ETUTORIAL_STEP_10C));
                                     ViewManager.getInstance().pushView(pGenericPopupView, false);
                                 }
                                 m_fElapsedTutorialTime = 0.0f;
