@@ -64,7 +64,7 @@ namespace Implode
 			base.LoadData (pFile);		
 			//update widgets
 			itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btBack"));
-			pButton.setTitle(EngineManager.Instance.GetString(20));
+			pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 			
 			// Creates the scrollview
 			m_pScrollView = itrUIObjectScrollView.createInstance(this,new Vector2(400,290),new Vector2(MainApp.getInstance.getActualScreenWidthHalf()+10,MainApp.getInstance.getActualScreenHeightHalf()));

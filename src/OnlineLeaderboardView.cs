@@ -278,7 +278,7 @@ namespace Implode
 		        ViewManager.getInstance().pushView(pPopup, true);
                 // The description is set after the push, which presumably lets the push reset the
                 // popup first.
-                pPopup.setDescriptionText(EngineManager.Instance.GetString(48));
+                pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_SUBMISSION_FAILED_DESC));
 	        }
 
 	        if (m_bShowGenericPopup)
@@ -328,38 +328,38 @@ namespace Implode
 	        base.LoadData(pFile);
 
 	        itrUIObjectButton pBtn = getButtonByName(elvevioHash.hashValue("m_btBack"));
-	        pBtn.setTitle(EngineManager.Instance.GetString(20));
+	        pBtn.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 
 	        // World Wide/Friends button
 	        pBtn = getButtonByName(elvevioHash.hashValue("m_btChangeType"));
-	        pBtn.setTitle(EngineManager.Instance.GetString(368));
+	        pBtn.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CHANGE_LEADERBOARD));
 	        // The friends/global switch is hidden, so only the worldwide board can be reached from
 	        // this screen's UI.
 	        pBtn.setHidden(true);
 
 	        itrUIObjectText pText = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-	        pText.setText(EngineManager.Instance.GetString(97).ToUpper());
+	        pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_WORLDWIDE_BEST).ToUpper());
 
 	        pText = getTextByName(elvevioHash.hashValue("m_txtRank"));
-	        pText.setText(EngineManager.Instance.GetString(296));
+	        pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_LEADERBOARD_RANK));
 
 	        pText = getTextByName(elvevioHash.hashValue("m_txtName"));
-	        pText.setText(EngineManager.Instance.GetString(297));
+	        pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_LEADERBOARD_NAME));
 
 	        pText = getTextByName(elvevioHash.hashValue("m_txtPayout"));
-	        pText.setText(EngineManager.Instance.GetString(298));
+	        pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_LEADERBOARD_PAYOUT));
 
 	        pText = getTextByName(elvevioHash.hashValue("m_txtDate"));
-	        pText.setText(EngineManager.Instance.GetString(300));
+	        pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_LEADERBOARD_DATE));
 
 	        m_pTxtNoHighscores = getTextByName(elvevioHash.hashValue("m_txtNoHighscores"));
-            m_pTxtNoHighscores.setText(EngineManager.Instance.GetString(103));
+            m_pTxtNoHighscores.setText(EngineManager.Instance.GetString(TextConstants.TEXT_RECORDS_NO_ONLINE_SCORES));
 
 	        m_pBtnNext = getButtonByName(elvevioHash.hashValue("m_btNext"));
 	        m_pBtnPrev = getButtonByName(elvevioHash.hashValue("m_btPrev"));
 
-            m_pBtnNext.setTitle(EngineManager.Instance.GetString(31));
-            m_pBtnPrev.setTitle(EngineManager.Instance.GetString(30));
+            m_pBtnNext.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_NEXT_100));
+            m_pBtnPrev.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PREV_100));
 	
 	        itrUIObjectImage pImg = getImageByName(elvevioHash.hashValue("m_imgBorder"));
 	        // The scroll view takes its size and position from the border image in the layout, so

@@ -91,7 +91,7 @@ using ELVEVIO;
             if (pPauseView != null)
             {
                 pPopup.setPopupType(ePopupType.POPUP_CONFIRM_EXIT_GAMEPLAY);
-                pPopup.setDescriptionText(EngineManager.Instance.GetString(382));
+                pPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_CONFIRM_EXIT_GAME));
                 ViewManager.getInstance().pushView(pPopup, false);
             }
         }
@@ -172,21 +172,21 @@ using ELVEVIO;
             itrUIObjectButton myButton;
 
             myButton = getButtonByName(elvevioHash.hashValue("m_btResume"));
-            myButton.setTitle(EngineManager.Instance.GetString(16));
+            myButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_RESUME));
 
             myButton = getButtonByName(elvevioHash.hashValue("m_btNextProject"));
-            myButton.setTitle(EngineManager.Instance.GetString(39));
+            myButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_NEXT_PROJECT));
 
             myButton = getButtonByName(elvevioHash.hashValue("m_btOptions"));
-            myButton.setTitle(EngineManager.Instance.GetString(302));
+            myButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
 
             itrUIObjectText txt = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-            txt.setText(EngineManager.Instance.GetString(17).ToUpper());
+            txt.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PAUSED).ToUpper());
 
             // No title is set for the download button, so its label comes from the layout data.
             m_pBtnDownloadZones = getButtonByName(elvevioHash.hashValue("m_btDownloadZones"));
             m_pBtnProjectSelect = getButtonByName(elvevioHash.hashValue("m_btProjectSelect"));
-            m_pBtnProjectSelect.setTitle(EngineManager.Instance.GetString(27));
+            m_pBtnProjectSelect.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PROJECT_SELECT));
             
             m_bLoaded = true;
         }

@@ -101,10 +101,10 @@ namespace Implode
 			base.LoadData( pFile );
 			
 			itrUIObjectButton	pButton = getButtonByName( ELVEVIO.elvevioHash.hashValue("m_btBack") );
-			pButton.setTitle( EngineManager.Instance.GetString(20) ); // Back.
+			pButton.setTitle( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK) );
 
 			itrUIObjectText		pText = getTextByName( ELVEVIO.elvevioHash.hashValue("m_txtTitle") );
-			pText.setText( EngineManager.Instance.GetString(303).ToUpper() );
+			pText.setText( EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS).ToUpper() );
 			
 			itrUIObjectImage	pImage = getImageByName( ELVEVIO.elvevioHash.hashValue("m_imgBorder") );
 			Vector2				vBorderPos = pImage.getPosition();

@@ -89,7 +89,7 @@ namespace Implode
 
             // Setup Continue
             itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btContinue"));
-            pButton.setTitle(EngineManager.Instance.GetString(36));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PRESS_TO_CONTINUE));
 
             m_bLoaded = true;
         }

@@ -282,15 +282,15 @@ namespace Implode
 			// labels
 			iNameUI = ELVEVIO.elvevioHash.hashValue("m_btChooseBombOk");
 			itrUIButton = getButtonByName(iNameUI);
-			itrUIButton.setTitle(EngineManager.Instance.GetString(231));
+			itrUIButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_DONE));
 
 			iNameUI = ELVEVIO.elvevioHash.hashValue("m_btChooseBombCancel");
 			itrUIButton = getButtonByName(iNameUI);
-			itrUIButton.setTitle(EngineManager.Instance.GetString(25));
+			itrUIButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL));
 			
 			iNameUI = ELVEVIO.elvevioHash.hashValue("m_txtTitle");
 			itrUIObjectText itrUIText = getTextByName(iNameUI);
-			itrUIText.setText(EngineManager.Instance.GetString(308));
+			itrUIText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CHOOSE_BOMBS));
 			
 			m_pLeImgBomb1 = getImageByName(m_iLeImgBomb1);
 			m_pLeImgBomb2 = getImageByName(m_iLeImgBomb2);

@@ -142,10 +142,10 @@ namespace Implode
 
             // Top-level
             itrUIObjectButton pbtCancel = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btCancel"));
-            pbtCancel.setTitle(EngineManager.Instance.GetString(25));
+            pbtCancel.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL));
 
             itrUIObjectText ptxtTitle = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
-            ptxtTitle.setText(EngineManager.Instance.GetString(314));
+            ptxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_CHOOSE_A_TEMPLATE));
 
             // Per-group
             itrUIObjectText ptxtGroupTitle = null;

@@ -118,19 +118,19 @@ namespace Implode
 			// These lookups assume the layout defines every named element; a missing one gives
 			// null and the next call throws.
 			pButton = getButtonByName(elvevioHash.hashValue("m_btBack"));
-			pButton.setTitle(EngineManager.Instance.GetString(20));
+			pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 			
 			pButton = getButtonByName(elvevioHash.hashValue("m_btShowTutorial"));
-			pButton.setTitle(EngineManager.Instance.GetString(262));
+			pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_SETTING_SHOW_TUTORIAL));
 
 			itrUIObjectText pText = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-			pText.setText(EngineManager.Instance.GetString(307));
+			pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_SETTINGS));
 
 			pText = getTextByName(elvevioHash.hashValue("m_txtGrid"));
-			pText.setText(EngineManager.Instance.GetString(260));
+			pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_SETTING_GRID));
 
 			pText = getTextByName(elvevioHash.hashValue("m_txtSnapBlocks"));
-			pText.setText(EngineManager.Instance.GetString(261));
+			pText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_EDITOR_SETTING_SNAP_FRAMES));
 
 			m_pImgGridCheck = getImageByName(elvevioHash.hashValue("m_imgGridCheck"));
 			m_pSnapBlocksCheck = getImageByName(elvevioHash.hashValue("m_imgSnapBlocksCheck"));

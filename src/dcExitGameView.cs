@@ -93,7 +93,7 @@ namespace Implode
                 else
                 {
                     pView.setPopupType(ePopupType.POPUP_CONFIRM_EXIT_GAMEPLAY);
-                    pView.setDescriptionText(EngineManager.Instance.GetString(382));
+                    pView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_CONFIRM_EXIT_GAME));
                     ViewManager.getInstance().pushView(pView, false);
                 }
             }
@@ -176,10 +176,10 @@ namespace Implode
             itrUIObjectText pField = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
             // Every lookup below assumes the layout file defines that name; a missing one gives
             // null and fails on first use.
-            pField.setText(EngineManager.Instance.GetString(17).ToUpper());
+            pField.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PAUSED).ToUpper());
 
             itrUIObjectButton pButton = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
-            pButton.setTitle(EngineManager.Instance.GetString(16));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_RESUME));
             if (!bIsTrialMode)
             {
                 // Outside trial mode the purchase button is hidden and the remaining buttons are
@@ -188,21 +188,21 @@ namespace Implode
             }
 
             pButton = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btLeaderboards"));
-            pButton.setTitle(EngineManager.Instance.GetString(97));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_WORLDWIDE_BEST));
             if (!bIsTrialMode)
             {
                 pButton.setPosition(new Vector2(pButton.getPosition().X - 25, pButton.getPosition().Y));
             }
 
             pButton = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btAchievements"));
-            pButton.setTitle(EngineManager.Instance.GetString(303));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS));
             if (!bIsTrialMode)
             {
                 pButton.setPosition(new Vector2(pButton.getPosition().X - 45, pButton.getPosition().Y));
             }
 
             pButton = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btOptions"));
-            pButton.setTitle(EngineManager.Instance.GetString(302));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
             if (!bIsTrialMode)
             {
                 pButton.setPosition(new Vector2(pButton.getPosition().X - 35, pButton.getPosition().Y));
@@ -210,7 +210,7 @@ namespace Implode
 
             m_pBtnDownloadZones = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btDownloadZones"));
             m_pBtnProjectSelect = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btProjectSelect"));
-            m_pBtnProjectSelect.setTitle(EngineManager.Instance.GetString(27));
+            m_pBtnProjectSelect.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PROJECT_SELECT));
             if (!bIsTrialMode)
             {
                 m_pBtnDownloadZones.setPosition(new Vector2(m_pBtnDownloadZones.getPosition().X - 55, m_pBtnDownloadZones.getPosition().Y));
@@ -218,7 +218,7 @@ namespace Implode
             }
 
             m_pBtnPurchaseGame = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btPurchase"));
-            m_pBtnPurchaseGame.setTitle(EngineManager.Instance.GetString(304));
+            m_pBtnPurchaseGame.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UNLOCK_FULL));
             if (!bIsTrialMode)
             {
                 m_pBtnPurchaseGame.setHidden(true);

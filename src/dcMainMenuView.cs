@@ -206,11 +206,11 @@ namespace Implode
             }
 
             itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btPlay"));
-            pButton.setTitle(EngineManager.Instance.GetString(28));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PLAY));
 
             // Setup Play Custom
             pButton = getButtonByName(elvevioHash.hashValue("m_btPlayCustom"));
-            pButton.setTitle(EngineManager.Instance.GetString(301));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PLAY_CREATE));
 
             // Setup Downloads
             pButton = getButtonByName(elvevioHash.hashValue("m_btDownloads"));
@@ -244,19 +244,19 @@ namespace Implode
 
             // Setup Options Button
             pButton = getButtonByName(elvevioHash.hashValue("m_btOptions"));
-            pButton.setTitle(EngineManager.Instance.GetString(302));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
 
             // Setup Leaderboards Button
             pButton = getButtonByName(elvevioHash.hashValue("m_btLeaderboards"));
-            pButton.setTitle(EngineManager.Instance.GetString(97));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_WORLDWIDE_BEST));
 
             // Setup Achievements Button
             pButton = getButtonByName(elvevioHash.hashValue("m_btAchievements"));
-            pButton.setTitle(EngineManager.Instance.GetString(303));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS));
 
             // Setup Full Version Buton
             pButton = getButtonByName(elvevioHash.hashValue("m_btUnlockFull"));
-            pButton.setTitle(EngineManager.Instance.GetString(304));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UNLOCK_FULL));
             // The unlock button is shown only in trial mode; onPurchaseFullVersion hides it after
             // a purchase.
             if (!MainApp.getInstance.IsTrialMode())

@@ -110,13 +110,13 @@ namespace Implode
                 return;
             base.LoadData(pFile);
             Implode.itrUIObjectButton btnBack = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btBack"));
-            btnBack.setTitle(Implode.EngineManager.Instance.GetString(20));
+            btnBack.setTitle(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_BUTTON_BACK));
             btnBack = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btClearData"));
-            btnBack.setTitle(Implode.EngineManager.Instance.GetString(268));
+            btnBack.setTitle(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_CLEAR_DATA));
             Implode.itrUIObjectText txtTitle = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
-            txtTitle.setText(Implode.EngineManager.Instance.GetString(280));
+            txtTitle.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_HDR_MY_RECORDS));
             m_pTxtNoHighScores = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtNoHighscores"));
-            m_pTxtNoHighScores.setText(Implode.EngineManager.Instance.GetString(104));
+            m_pTxtNoHighScores.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_RECORDS_NO_LOCAL_SCORES));
             m_pTxtProgress = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtProgress"));
             // Room for 15 zones with 10 projects each; updateScreen indexes these lists by zone
             // and project number, so a zone past 15 would index out of range.
@@ -211,17 +211,17 @@ namespace Implode
             // Each check uses the rank above as its upper limit, e.g. a payout of 300000 is not
             // below the UNBELIEVABLE bound, so it gets string 107.
             if (saveGame.m_iTotalPayout < (int)Implode.dcMyRecordsView.ePayoutProgressRange.PAYOUT_PROGRESS_KEEPBLASTIN)
-                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(105));
+                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_PROGRESS_GREENHORN));
             else if (saveGame.m_iTotalPayout < (int)Implode.dcMyRecordsView.ePayoutProgressRange.PAYOUT_PROGRESS_UNBELIEVABLE)
-                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(106));
+                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_PROGRESS_KEEPBLASTIN));
             else if (saveGame.m_iTotalPayout < (int)Implode.dcMyRecordsView.ePayoutProgressRange.PAYOUT_PROGRESS_EXPERT)
-                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(107));
+                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_PROGRESS_UNBELIEVABLE));
             else if (saveGame.m_iTotalPayout < (int)Implode.dcMyRecordsView.ePayoutProgressRange.PAYOUT_PROGRESS_KING)
-                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(108));
+                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_PROGRESS_EXPERT));
             else if (saveGame.m_iTotalPayout < (int)Implode.dcMyRecordsView.ePayoutProgressRange.PAYOUT_PROGRESS_DEV)
-                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(109));
+                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_PROGRESS_KING));
             else
-                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(110));
+                m_pTxtProgress.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_PROGRESS_DEVELOPER));
             // With no payout at all the scroll view is hidden and disabled and only the no-records
             // text shows; the rows below are still filled in.
             if (saveGame.m_iTotalPayout == 0)
@@ -232,11 +232,11 @@ namespace Implode
             }
             else
             {
-                m_pTxtPayoutLabel.setText(Implode.EngineManager.Instance.GetString(298) + ": " + Implode.syveTiaManager.getInstance().GetCommon().convertToDollarString(saveGame.m_iTotalPayout));
+                m_pTxtPayoutLabel.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_LEADERBOARD_PAYOUT) + ": " + Implode.syveTiaManager.getInstance().GetCommon().convertToDollarString(saveGame.m_iTotalPayout));
                 m_pTxtPayoutLabel.setCenter(10, 0);
-                m_pTxtProjectsClearLabel.setText(Implode.EngineManager.Instance.GetString(330) + ": " + saveGame.m_iSuccessfulDemos);
+                m_pTxtProjectsClearLabel.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_RECORDS_PROJECTS_CLEARED) + ": " + saveGame.m_iSuccessfulDemos);
                 m_pTxtProjectsClearLabel.setCenter(30, 0);
-                m_pTxtSGradesLabel.setText(Implode.EngineManager.Instance.GetString(299) + ": " + saveGame.m_iGrade_S_Demos);
+                m_pTxtSGradesLabel.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_LEADERBOARD_APLUS) + ": " + saveGame.m_iGrade_S_Demos);
                 m_pTxtSGradesLabel.setCenter(50, 0);
                 m_pTxtNoHighScores.setHidden(true);
                 m_pScrollView.setHidden(false);
@@ -259,7 +259,7 @@ namespace Implode
                 if (saveGame.getZoneScore(i + 1) != 0)
                 {
                     txtProject = m_pZonePayoutLabels[i];
-                    txtProject.setText(Implode.EngineManager.Instance.GetString(331) + " " + (i + 1) + " " + Implode.EngineManager.Instance.GetString(332) + ": " + Implode.syveTiaManager.getInstance().GetCommon().convertToDollarString(saveGame.getZoneScore(i + 1)));
+                    txtProject.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_RECORDS_ZONE) + " " + (i + 1) + " " + Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_RECORDS_PAYOUT) + ": " + Implode.syveTiaManager.getInstance().GetCommon().convertToDollarString(saveGame.getZoneScore(i + 1)));
                     txtProject.setCenter(curY, 0);
                     // Labels are added to the scroll view on each update and clearScrollView
                     // removes nothing, so a label may be added more than once.
@@ -274,7 +274,7 @@ namespace Implode
                 if (saveGame.getZoneScore(i + 1) != 0)
                 {
                     txtProject = m_pZoneSGradeLabels[i];
-                    txtProject.setText(Implode.EngineManager.Instance.GetString(331) + " " + (i + 1) + " " + Implode.EngineManager.Instance.GetString(299) + ": " + saveGame.getZoneSGradeCount(i + 1));
+                    txtProject.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_RECORDS_ZONE) + " " + (i + 1) + " " + Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_LEADERBOARD_APLUS) + ": " + saveGame.getZoneSGradeCount(i + 1));
                     txtProject.setCenter(sGradeY, 0);
                     m_pScrollView.AddSubview(txtProject, true, false);
                     sGradeY += spaceY;
@@ -301,7 +301,7 @@ namespace Implode
                         if (level.levelState == 1)
                         {
                             txtProject = m_pProjectLabels[projectCount - 1];
-                            txtProject.setText(Implode.EngineManager.Instance.GetString(319) + " " + level.zoneId + "-" + level.levelId + ": " + Implode.syveTiaManager.getInstance().GetCommon().convertToDollarString(level.highestScoreAchieved) + ", " + Implode.EngineManager.Instance.GetString(333) + " " + Implode.syveTiaManager.getInstance().GetCommon().getGradeString((Implode.dcCommon.eDemolitionGrade)level.levelGrade));
+                            txtProject.setText(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_HUD_PROJECT) + " " + level.zoneId + "-" + level.levelId + ": " + Implode.syveTiaManager.getInstance().GetCommon().convertToDollarString(level.highestScoreAchieved) + ", " + Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_RECORDS_GRADE) + " " + Implode.syveTiaManager.getInstance().GetCommon().getGradeString((Implode.dcCommon.eDemolitionGrade)level.levelGrade));
                             txtProject.setCenter(projectY, 0);
                             m_pScrollView.AddSubview(txtProject, true, false);
                             projectY += spaceY;

@@ -54,7 +54,7 @@ namespace Implode
                 case -408:
                 case -401:
                     syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_CANT_CONNECT);
-                    syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(0xb9));
+                    syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_CANT_CONNECT_1));
                     ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, false);
                     break;
 
@@ -174,13 +174,13 @@ namespace Implode
                 base.LoadData(pFile);
                 buttonByName = base.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btSend"));
                 buttonByName = base.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btCancel"));
-                buttonByName.setTitle(EngineManager.Instance.GetString(0x19));
+                buttonByName.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL));
                 this.m_pBtnDone = base.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btDone"));
-                this.m_pBtnDone.setTitle(EngineManager.Instance.GetString(0xe7));
+                this.m_pBtnDone.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_DONE));
                 this.m_pBtnDone.setHidden(true);
                 this.m_pBtnDone.setEnable(false);
                 itrUIObjectText textByName = base.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
-                textByName.setText(EngineManager.Instance.GetString(0xa7).ToUpper());
+                textByName.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_REPORT_CONCERN).ToUpper());
                 textByName = base.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtEmailLabel"));
                 this.m_pWarningText = base.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtWarning"));
                 itrUIObjectImage imageByName = base.getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgCommentBorder"));
@@ -291,7 +291,7 @@ namespace Implode
                     if (genericPopupView != null)
                     {
                         genericPopupView.setPopupType(ePopupType.POPUP_CONNECTING);
-                        genericPopupView.setDescriptionText(EngineManager.Instance.GetString(0xb8));
+                        genericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_CONNECTING_5));
                         ViewManager.getInstance().pushView(genericPopupView, true);
                     }
                     // Each send gets a new LevelShare, and this screen is the callback that

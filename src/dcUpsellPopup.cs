@@ -102,17 +102,17 @@ namespace Implode
 			
 			//	the main title
 			m_pTxtTitle = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-			m_pTxtTitle.setText(EngineManager.Instance.GetString(364).ToUpper());
+			m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
 				
 			//	the description
 			m_pTxtDescription = getTextByName(elvevioHash.hashValue("m_txtDescription"));
-			m_pTxtDescription.setText(EngineManager.Instance.GetString(360));
+			m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
 
 			m_pBtnLater = getButtonByName(elvevioHash.hashValue("m_btLater"));
-			m_pBtnLater.setTitle(EngineManager.Instance.GetString(24));
+			m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
 
 			m_pBtnPurchaseGame = getButtonByName(elvevioHash.hashValue("m_btPurchase"));
-			m_pBtnPurchaseGame.setTitle(EngineManager.Instance.GetString(304));
+			m_pBtnPurchaseGame.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UNLOCK_FULL));
 			
 			m_bLoaded = true;
         }
@@ -152,33 +152,33 @@ namespace Implode
 			switch(m_eUpsellState)
 			{
 			case eUpsellState.UPSELL_STATE_NORMAL:
-				m_pBtnLater.setTitle(EngineManager.Instance.GetString(24));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(360));
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(364).ToUpper());
+				m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
 				break;
 			case eUpsellState.UPSELL_STATE_SUBMIT_SCORE:
-				m_pBtnLater.setTitle(EngineManager.Instance.GetString(24));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(375));
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(363).ToUpper());
+				m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_TRIAL_SUBMIT_SCORE));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
 				break;
 			case eUpsellState.UPSELL_STATE_CUSTOM_ZONES:
-				m_pBtnLater.setTitle(EngineManager.Instance.GetString(24));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(374));
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(363).ToUpper());
+				m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_TRIAL_CUSTOM_LEVELS));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
 				break;
 			case eUpsellState.UPSELL_STATE_UPLOAD_ZONE:
-				m_pBtnLater.setTitle(EngineManager.Instance.GetString(24));
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(363).ToUpper());
+				m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
 				break;
 			case eUpsellState.UPSELL_STATE_ACHIEVEMENTS:
-				m_pBtnLater.setTitle(EngineManager.Instance.GetString(24));
-				m_pTxtDescription.setText(EngineManager.Instance.GetString(381));
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(363).ToUpper());
+				m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+				m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_TRIAL_ACHIEVEMENT));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
                 break;
 			case eUpsellState.UPSELL_STATE_EXITING:
-				m_pBtnLater.setTitle(EngineManager.Instance.GetString(378));
-                m_pTxtDescription.setText(EngineManager.Instance.GetString(360));
-                m_pTxtTitle.setText(EngineManager.Instance.GetString(364).ToUpper());
+				m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_QUIT));
+                m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
+                m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
 				break;
 			case eUpsellState.UPSELL_STATE_DOWNLOADS:
 				break;

@@ -91,7 +91,7 @@ namespace Implode
                                 if (pFailPopup != null)
                                 {
                                     pFailPopup.setPopupType(ePopupType.POPUP_FAILED);
-                                    pFailPopup.setDescriptionText(EngineManager.Instance.GetString(203));
+                                    pFailPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_WRITE_ERROR_SPACE));
                                     ViewManager.getInstance().pushView(pFailPopup, false);
                                 }
                             }
@@ -108,7 +108,7 @@ namespace Implode
                                 if (pFailPopup != null)
                                 {
                                     pFailPopup.setPopupType(ePopupType.POPUP_FAILED);
-                                    pFailPopup.setDescriptionText(EngineManager.Instance.GetString(203));
+                                    pFailPopup.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_WRITE_ERROR_SPACE));
                                     ViewManager.getInstance().pushView(pFailPopup, false);
                                     return;
                                 }
@@ -129,7 +129,7 @@ namespace Implode
                         if (zoneName == null || zoneName == "" || zoneName.Length == 0)
                         {
                             syveTiaManager.getInstance().GenericPopupView.setPopupType(ePopupType.POPUP_FAILED);
-                            syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(248));
+                            syveTiaManager.getInstance().GenericPopupView.setDescriptionText(EngineManager.Instance.GetString(TextConstants.TEXT_ZONE_NAME_INVALID));
                             ViewManager.getInstance().pushView(syveTiaManager.getInstance().GenericPopupView, true);
                             return;
                         }
@@ -175,8 +175,8 @@ namespace Implode
             // Text box for up to 30 characters; the default text is shown while it is empty.
             pView.m_pTextBox = itrUIObjectTextBox.createInstance(pView, 30, new Vector2(280, 50), new Vector2(255, 405));
             pView.m_pTextBox.setRotation(90.0f);
-            pView.m_pTextBox.setTitle(EngineManager.Instance.GetString(306));
-            pView.m_pTextBox.setDefaultText(EngineManager.Instance.GetString(306));
+            pView.m_pTextBox.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_ENTER_ZONE_NAME));
+            pView.m_pTextBox.setDefaultText(EngineManager.Instance.GetString(TextConstants.TEXT_ENTER_ZONE_NAME));
             pView.m_pTextBox.m_pCallback = pView;
 	
 	        return pView;
@@ -205,13 +205,13 @@ namespace Implode
 	        base.LoadData(pFile);
 
 	        itrUIObjectButton pBtn = getButtonByName(elvevioHash.hashValue("m_btOk"));
-            pBtn.setTitle(EngineManager.Instance.GetString(32));
+            pBtn.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
 	
 	        pBtn = getButtonByName(elvevioHash.hashValue("m_btCancel"));
-            pBtn.setTitle(EngineManager.Instance.GetString(25));
+            pBtn.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL));
 
 	        m_pTxtTitle = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-            m_pTxtTitle.setText(EngineManager.Instance.GetString(305));
+            m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ADD_ZONE));
 
 	        m_pTxtDescription = getTextByName(elvevioHash.hashValue("m_txtDesc"));
 	
@@ -236,7 +236,7 @@ namespace Implode
 
 	        if (m_ePopupType == eZonePopupType.ZONE_POPUP_NEW_ZONE)
 	        {
-		        m_pTxtTitle.setText(EngineManager.Instance.GetString(305));
+		        m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ADD_ZONE));
 		        m_pTxtDescription.setText(null);
 	        }
         }

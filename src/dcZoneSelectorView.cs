@@ -65,7 +65,7 @@ namespace Implode
                 return;
             base.LoadData(pFile);
             Implode.itrUIObjectButton btCancel = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btCancel"));
-            btCancel.setTitle(Implode.EngineManager.Instance.GetString(25));
+            btCancel.setTitle(Implode.EngineManager.Instance.GetString(Implode.TextConstants.TEXT_BUTTON_CANCEL));
             Implode.itrUIObjectImage imgBorder = getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgBorder"));
             // The table fits 20 units inside the border image on each axis and sits at the
             // border's position.
