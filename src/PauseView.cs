@@ -50,7 +50,7 @@ using ELVEVIO;
             // The view closes before nextLevel so that gameplay is unpaused when the new level
             // starts.
             syveTiaManager.getInstance().PauseView.close();
-            EngineManager.Instance.GetAudioManager().PlaySound(8);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_MENU_LOAD);
             syveTiaManager.getInstance().nextLevel();
         }
 

@@ -46,7 +46,7 @@ namespace Implode
                 return;
             }
             syveTiaManager.getInstance().ClearedView.close();
-            EngineManager.Instance.GetAudioManager().PlaySound(8);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_MENU_LOAD);
             syveTiaManager.getInstance().nextLevel();
         }
 
@@ -57,7 +57,7 @@ namespace Implode
                 return;
             }
             syveTiaManager.getInstance().ClearedView.close();
-            EngineManager.Instance.GetAudioManager().PlaySound(8);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_MENU_LOAD);
             syveTiaManager.getInstance().nextZone();
         }
 

@@ -922,7 +922,7 @@ namespace Implode
                 m_pBtnCancel.setHidden( true );
                 m_pBtnOk.setPosition( m_vVeteranPosition );
                 m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_SCORE_SUBMITTED));
-				EngineManager.Instance.GetAudioManager().PlaySound( 9 );
+				EngineManager.Instance.GetAudioManager().PlaySound( AudioConstants.AUDIO_EFFECTS_SUCCEED_NORMAL );
                 break;
             case ePopupType.POPUP_SUBMISSION_FAILED:
                 m_pBtnOk.setHidden(false);

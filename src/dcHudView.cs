@@ -3195,14 +3195,14 @@ namespace Implode
                     pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_DELAY_3 ||
                     pCommon.BombTypeButton2 == dcAiBomb.eBombType.BOMB_TYPE_DELAY_5) && pCommon.BombCount2 < pCommon.InitialBomb2Count)
                 {
-                    EngineManager.Instance.GetAudioManager().PlaySound(5);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NONE);
                     bDetonate = false;
                     bDelayHelp = true;
                 }
                 else
                 {
                     // Unused bombs available, warn about it in a seperate popup
-                    EngineManager.Instance.GetAudioManager().PlaySound(5);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_DETONATE_NONE);
                     bDetonate = false;
                 }
 

@@ -889,7 +889,7 @@ namespace Implode
 
             m_fAlphaLoad = 0.0f;
 
-            EngineManager.Instance.GetAudioManager().LoadMusic(29);
+            EngineManager.Instance.GetAudioManager().LoadMusic(AudioConstants.AUDIO_MUSIC_BGM_GAMEPLAY);
         }
 
         /// <summary>
@@ -1258,11 +1258,11 @@ namespace Implode
                         if (m_pCommon.NotificationType != dcCommon.eNotificationType.NOTIFICATION_NONE)
                         {
                             // Sound 10 plays when a notification follows, and sound 9 otherwise.
-                            EngineManager.Instance.GetAudioManager().PlaySound(10);
+                            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_EXTRA);
                         }
                         else
                         {
-                            EngineManager.Instance.GetAudioManager().PlaySound(9);
+                            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_NORMAL);
                         }
                     }
                     else
@@ -1603,7 +1603,7 @@ namespace Implode
                         m_pCommon.Paused = true;
                         ViewManager.getInstance().pushView(m_pClearedView, true);
 
-                        EngineManager.Instance.GetAudioManager().PlaySound(9);
+                        EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_NORMAL);
                     }
                     else
                     {
@@ -1699,7 +1699,7 @@ namespace Implode
                                             czone.setLevelScore(m_pCommon.CurrentCustomLevelId - 1, m_pCommon.LevelScore);
                                             m_pCommon.LevelClearMessage = TextConstants.TEXT_HIGH_SCORE;
                                         }
-                                        EngineManager.Instance.GetAudioManager().PlaySound(9);
+                                        EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_NORMAL);
                                     }
                                     else
                                     {
@@ -1722,7 +1722,7 @@ namespace Implode
                                         m_pCommon.LevelClearMessage = TextConstants.TEXT_HARDER_DIFFICULTIES;
                                     }
 
-                                    EngineManager.Instance.GetAudioManager().PlaySound(9);
+                                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_NORMAL);
                                 }
                             }
 
@@ -1751,11 +1751,11 @@ namespace Implode
 
                         if (m_pCommon.NotificationType != dcCommon.eNotificationType.NOTIFICATION_NONE)
                         {
-                            EngineManager.Instance.GetAudioManager().PlaySound(10);
+                            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_EXTRA);
                         }
                         else
                         {
-                            EngineManager.Instance.GetAudioManager().PlaySound(9);
+                            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCEED_NORMAL);
                         }
                     }
                     else
@@ -3116,7 +3116,7 @@ namespace Implode
                         }
                     }
 
-                    EngineManager.Instance.GetAudioManager().PlaySound(2);
+                    EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
                     m_pSelectedBomb = (dcAiBomb)pActor;
                     m_pSelectedBomb.CommandMove(worldPoint.X, worldPoint.Y);
 
@@ -4371,7 +4371,7 @@ namespace Implode
 
         public override void soundMenuForward()
         {
-            EngineManager.Instance.GetAudioManager().PlaySound(2);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CONFIRM_CLICK1);
         }
 
         public override void soundMenuBack2()
