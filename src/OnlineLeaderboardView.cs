@@ -209,7 +209,7 @@ namespace Implode
             pView.setFunction(prevPressed, elvevioHash.hashValue("prevPressed"));
 
             pView.m_pActivityIndicator = itrUIObjectActivityIndicator.createInstance(new Vector2(40, 40), new Vector2(MainApp.getInstance.getActualScreenWidthHalf(), MainApp.getInstance.getActualScreenHeightHalf()), pView);
-            pView.m_pActivityIndicator.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(5120)), AnimationConstants.ANI_SETID(3584), AnimationConstants.ANI_ANIMID(3584), true);
+            pView.m_pActivityIndicator.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(5120)), AnimationConstants.ANI_SETID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), true);
 
             pView.m_pRankLabels = new List<itrUIObjectText>();
             pView.m_pNameLabels = new List<itrUIObjectText>();

@@ -70,8 +70,8 @@ namespace Implode
             byte iAnimId = 255;
             uint iFileName = 0;
             bool bCompressed = false;
-            iSetId = AnimationConstants.ANI_SETID(2048);
-            iAnimId = AnimationConstants.ANI_ANIMID(2048);
+            iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_2_GOAL_HEIGHT);
+            iAnimId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_2_GOAL_HEIGHT);
             iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId( iSetId ));
             bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iSetId));
             // Pass line and both height lines are 250 by 2 with the texture tiled 40 times
@@ -80,16 +80,16 @@ namespace Implode
             pInstance.m_pPassLineImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, true);
             pInstance.m_pPassLineImg.setUV(0, 0, 40.0f, 1);
 
-            iSetId = AnimationConstants.ANI_SETID(1792);
-            iAnimId = AnimationConstants.ANI_ANIMID(1792);
+            iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_1_HEIGHT_MARKER);
+            iAnimId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_HEIGHT_MARKER);
             iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iSetId));
             bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iSetId));
             pInstance.m_pBuildingHeightImg = itrUIObjectImage.createInstance(new Vector2(250.0f, 2.0f), Vector2.Zero, pInstance);
             pInstance.m_pBuildingHeightImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, true);
             pInstance.m_pBuildingHeightImg.setUV(0, 0, 40.0f, 1);
 
-            iSetId = AnimationConstants.ANI_SETID(2304);
-            iAnimId = AnimationConstants.ANI_ANIMID(2304);
+            iSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_XTILE_3_HEIGHT_M_DOTTED);
+            iAnimId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_3_HEIGHT_M_DOTTED);
             iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iSetId));
             bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iSetId));
             pInstance.m_pBuildingHeightPassImg = itrUIObjectImage.createInstance(new Vector2(250.0f, 2.0f), Vector2.Zero, pInstance);

@@ -459,43 +459,43 @@ namespace Implode
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, false);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_NORMAL:
-					iImgSetId = AnimationConstants.ANI_SETID(6);
-					iImgSprId = AnimationConstants.ANI_ANIMID(6);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_DYNAMITE);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_DYNAMITE);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_BLAST:
-					iImgSetId = AnimationConstants.ANI_SETID(3);
-					iImgSprId = AnimationConstants.ANI_ANIMID(3);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_BLAST_BOMB);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_BLAST_BOMB);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_DIR_UP:
-					iImgSetId = AnimationConstants.ANI_SETID(777);
-					iImgSprId = AnimationConstants.ANI_ANIMID(777);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_UP_B);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_UP_B);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_DIR_DOWN:
-					iImgSetId = AnimationConstants.ANI_SETID(772);
-					iImgSprId = AnimationConstants.ANI_ANIMID(772);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_DOWN_B);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_DOWN_B);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_DIR_LEFT:
-					iImgSetId = AnimationConstants.ANI_SETID(774);
-					iImgSprId = AnimationConstants.ANI_ANIMID(774);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_LEFT_B);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_LEFT_B);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_DIR_RIGHT:
-					iImgSetId = AnimationConstants.ANI_SETID(776);
-					iImgSprId = AnimationConstants.ANI_ANIMID(776);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_6_DB_RIGHT_B);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_6_DB_RIGHT_B);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);
@@ -522,8 +522,8 @@ namespace Implode
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, false);
 					break;
 				case dcAiBomb.eBombType.BOMB_TYPE_BLACKHOLE: 
-					iImgSetId = AnimationConstants.ANI_SETID(257);
-					iImgSprId = AnimationConstants.ANI_ANIMID(257);
+					iImgSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_10_BHB);
+					iImgSprId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_10_BHB);
 					iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(EngineManager.Instance.GetAnimationLibrary().getSpriteSetId(iImgSetId));
 					pageElement.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iImgSetId, iImgSprId, true);

@@ -207,8 +207,8 @@ namespace Implode
             pCommon.m_pEndCapRight = itlRenderQuad.createInstance(
                 FRAME_ENDCAP_WIDTH,
                 3.0f,
-                AnimationConstants.ANI_SETID(18),
-                AnimationConstants.ANI_ANIMID(18),
+                AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
+                AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
                 true);
 
             // The left cap uses the same texture as the right one, mirrored by swapping U1 and U2
@@ -216,8 +216,8 @@ namespace Implode
             pCommon.m_pEndCapLeft = itlRenderQuad.createInstance(
                 FRAME_ENDCAP_WIDTH,
                 3.0f,
-                AnimationConstants.ANI_SETID(18),
-                AnimationConstants.ANI_ANIMID(18),
+                AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
+                AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
                 true);
             pCommon.m_pEndCapLeft.U1 = 1.0f;
             pCommon.m_pEndCapLeft.U2 = 0.0f;
@@ -225,8 +225,8 @@ namespace Implode
             pCommon.m_pEndCapLeft.onUVsChanged();
 
             // Building hit explosion.
-            byte aniSetId = AnimationConstants.ANI_SETID(8);
-            byte aniAnimId = AnimationConstants.ANI_ANIMID(8);
+            byte aniSetId = AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_EXPLOSION);
+            byte aniAnimId = AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_EXPLOSION);
 
             // The explosion quad is a template. addBuildingHitExplosion places copies of it, and
             // this name hash lets other code find those copies.
@@ -2981,49 +2981,49 @@ namespace Implode
                         // Apply animation change.
                         if (!pLevel.getMaterial(shapeData.MaterialIndex).IsStickable)
                         {
-                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1793))
+                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(12),
-                                    AnimationConstants.ANI_ANIMID(12),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1794))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_2))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(13),
-                                    AnimationConstants.ANI_ANIMID(13),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_2),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_2),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1795))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_3))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(14),
-                                    AnimationConstants.ANI_ANIMID(14),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_3),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_3),
                                     true);
                             }                            
                         }
                         else
                         {
-                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1796))
+                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(18),
-                                    AnimationConstants.ANI_ANIMID(18),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1797))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_2))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(19),
-                                    AnimationConstants.ANI_ANIMID(19),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1798))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_3))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(20),
-                                    AnimationConstants.ANI_ANIMID(20),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
                                     true);
                             }                            
                         }
@@ -3065,49 +3065,49 @@ namespace Implode
                         // Apply animation change.
                         if (!pLevel.getMaterial(shapeData.MaterialIndex).IsStickable)
                         {
-                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1793))                                 
+                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL))                                 
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(12),
-                                    AnimationConstants.ANI_ANIMID(12),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1794))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_2))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(13),
-                                    AnimationConstants.ANI_ANIMID(13),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_2),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_2),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1795))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_IND_WALL_3))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(14),
-                                    AnimationConstants.ANI_ANIMID(14),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_3),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_IND_CAP_3),
                                     true);
                             }                            
                         }
                         else
                         {
-                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1796))
+                            if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(18),
-                                    AnimationConstants.ANI_ANIMID(18),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1797))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_2))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(19),
-                                    AnimationConstants.ANI_ANIMID(19),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
                                     true);
                             }
-                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1798))
+                            else if (pRenderQuad != null && pRenderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_3))
                             {
                                 renderObject.CommandModifyTexture(
-                                    AnimationConstants.ANI_SETID(20),
-                                    AnimationConstants.ANI_ANIMID(20),
+                                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
+                                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
                                     true);
                             }                            
                         }
@@ -4225,25 +4225,25 @@ namespace Implode
                 return;
             }
 
-            if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1796))
+            if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL))
             {
                 m_pEndCapLeft.CommandModifyTexture(
-                    AnimationConstants.ANI_SETID(18),
-                    AnimationConstants.ANI_ANIMID(18),
+                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
+                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
                     true, false);
             }
-            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1797))
+            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_2))
             {
                 m_pEndCapLeft.CommandModifyTexture(
-                    AnimationConstants.ANI_SETID(19),
-                    AnimationConstants.ANI_ANIMID(19),
+                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
+                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
                     true, false);
             }
-            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1798))
+            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_3))
             {
                 m_pEndCapLeft.CommandModifyTexture(
-                    AnimationConstants.ANI_SETID(20),
-                    AnimationConstants.ANI_ANIMID(20),
+                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
+                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
                     true, false);
             }
 
@@ -4281,25 +4281,25 @@ namespace Implode
                 return;
             }
 
-            if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1796))
+            if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL))
             {
                 m_pEndCapRight.CommandModifyTexture(
-                    AnimationConstants.ANI_SETID(18),
-                    AnimationConstants.ANI_ANIMID(18),
+                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
+                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP),
                     true, false);
             }
-            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1797))
+            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_2))
             {
                 m_pEndCapRight.CommandModifyTexture(
-                    AnimationConstants.ANI_SETID(19),
-                    AnimationConstants.ANI_ANIMID(19),
+                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
+                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_2),
                     true, false);
             }
-            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(1798))
+            else if (renderQuad.m_rMaterial.m_pAnimationInfo.m_iAnimationId == AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_XTILE_1_NORM_WALL_3))
             {
                 m_pEndCapRight.CommandModifyTexture(
-                    AnimationConstants.ANI_SETID(20),
-                    AnimationConstants.ANI_ANIMID(20),
+                    AnimationConstants.ANI_SETID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
+                    AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_1_NOTILE_1_NORM_CAP_3),
                     true, false);
             }
 

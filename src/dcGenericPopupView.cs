@@ -618,7 +618,7 @@ namespace Implode
 				new Vector2(50, 50),
 				new Vector2(MainApp.getInstance.getActualScreenWidthHalf()-40, MainApp.getInstance.getActualScreenHeightHalf()),
 				pScreen );
-			pScreen.m_pActivity.setImage( EngineManager.Instance.getImage( SpriteConstants.SP_SETID( 5120 ) ), AnimationConstants.ANI_SETID( 3584 ), AnimationConstants.ANI_ANIMID( 3584 ), true );
+			pScreen.m_pActivity.setImage( EngineManager.Instance.getImage( SpriteConstants.SP_SETID( 5120 ) ), AnimationConstants.ANI_SETID( AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY ), AnimationConstants.ANI_ANIMID( AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY ), true );
 		
 			syveTiaManager.getInstance().LoadHudView(pScreen, EngineManager.Instance.getUiConfigFilename( 9 ) );
 						

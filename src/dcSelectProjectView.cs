@@ -731,10 +731,10 @@ namespace Implode
 			
 			m_pImageActivity = itrUIObjectActivityIndicator.createInstance(new Vector2(40.0f, 40.0f), m_pImgLevelPreview.getPosition(), this);
 			m_pImageActivity.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(5120)),
-				AnimationConstants.ANI_SETID(3584), AnimationConstants.ANI_ANIMID(3584), true);
+				AnimationConstants.ANI_SETID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), true);
 			m_pDownloadActivity = itrUIObjectActivityIndicator.createInstance(new Vector2(40.0f, 40.0f), m_pBtnDownload.getPosition(), this);
 			m_pDownloadActivity.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(5120)),
-				AnimationConstants.ANI_SETID(3584), AnimationConstants.ANI_ANIMID(3584), true);
+				AnimationConstants.ANI_SETID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), true);
 			
 			PushViewRender(m_pImageActivity);
 			PushViewRender(m_pDownloadActivity);

@@ -139,7 +139,7 @@ namespace Implode
 			// Sits where the quick buttons are and replaces them while a download is in progress.
 			pObject.m_pActivity = itrUIObjectActivityIndicator.createInstance(new Vector2(40,40), new Vector2(pObject.getDimensions().Y/2, pObject.getDimensions().X - 60), pObject);
 			pObject.m_pActivity.setImage(EngineManager.Instance.getImage(SpriteConstants.SP_SETID(5120)),
-				AnimationConstants.ANI_SETID(3584), AnimationConstants.ANI_ANIMID(3584), true);
+				AnimationConstants.ANI_SETID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), AnimationConstants.ANI_ANIMID(AnimationConstants.ANIM_ACTIVITY_INDICATOR_ACTIVITY), true);
 			pObject.AddSubview(pObject.m_pActivity, true);
 
 
