@@ -1236,7 +1236,7 @@ namespace Implode
 					if( pImageTutorialScreen7A != null )
 					{
 						pImageTutorialScreen7A.setHidden( false );
-						pImageTutorialScreen7A.setImage( EngineManager.Instance.GetSpriteLibrary().getTexture( SpriteConstants.SP_SETID( 5888 ) )
+						pImageTutorialScreen7A.setImage( EngineManager.Instance.GetSpriteLibrary().getTexture( SpriteConstants.SP_SETID( SpriteConstants.SP_MISC_EDITORBAR ) )
 										, SpriteConstants.SP_SETID( 5908 ), SpriteConstants.SP_SPRITEID( 5908 ) );
 					}
 					itrUIObjectText pTextEndCaps = getTextByName( elvevioHash.hashValue("m_txtEndCaps") );

@@ -160,10 +160,10 @@ namespace Implode
 
             // Texture sets excluded from global loading and unloading, and passed to
             // loadGlobalTextures, loadGlobalTexturesFromList and unloadGlobalTextures.
-            m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(6144));
+            m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(SpriteConstants.SP_MISC_LOADING_SCREEN));
             m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(0));
             m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(256));
-            m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(2816));
+            m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(SpriteConstants.SP_UIGENERIC));
             m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(3072));
             m_iTextureSkipList.Add((int)SpriteConstants.SP_SETID(3328));
 
@@ -4348,7 +4348,7 @@ namespace Implode
         {
             if (m_eGameMode == eGameMode.GAME_MODE_EDITOR)
             {
-                return (int)SpriteConstants.SP_SETID(5888);
+                return (int)SpriteConstants.SP_SETID(SpriteConstants.SP_MISC_EDITORBAR);
             }
 
             return -1;
