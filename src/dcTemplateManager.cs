@@ -310,71 +310,71 @@ namespace Implode
             switch( (eTemplateType)iTempIndex )
             {
                 case eTemplateType.TEMPLATE_PLAIN_SM:
-                    return (uint)0;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NONE;
                 case eTemplateType.TEMPLATE_PLAIN_MED:
-                    return (uint)0;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NONE;
                 case eTemplateType.TEMPLATE_PLAIN_LG:
-                    return (uint)0;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NONE;
                 case eTemplateType.TEMPLATE_RGT_BLD_SM:
-                    return (uint)256;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS;
                 case eTemplateType.TEMPLATE_RGT_BLD_MED:
-                    return (uint)256;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS;
                 case eTemplateType.TEMPLATE_RGT_BLD_LG:
-                    return (uint)256;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS;
                 case eTemplateType.TEMPLATE_L_R_BLD_SM:
-                    return (uint)256;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS;
                 case eTemplateType.TEMPLATE_L_R_BLD_MED:
-                    return (uint)256;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS;
                 case eTemplateType.TEMPLATE_SNGL_BLDR_SM:
-                    return (uint)512;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_BOULDERS;
                 case eTemplateType.TEMPLATE_SNGL_BLDR_MED:
-                    return (uint)512;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_BOULDERS;
                 case eTemplateType.TEMPLATE_TWO_BLDR_SM:
-                    return (uint)512;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_BOULDERS;
                 case eTemplateType.TEMPLATE_TWO_BLDR_MED:
-                    return (uint)512;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_BOULDERS;
                 case eTemplateType.TEMPLATE_HILL_LEFT_SM:
-                    return (uint)1024;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_HILLS;
                 case eTemplateType.TEMPLATE_HILL_LEFT_MED:
-                    return (uint)1024;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_HILLS;
                 case eTemplateType.TEMPLATE_HILL_MID_SM:
-                    return (uint)1024;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_HILLS;
                 case eTemplateType.TEMPLATE_HILL_MID_MED:
-                    return (uint)1024;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_HILLS;
                 case eTemplateType.TEMPLATE_RIVER_L_SM:
-                    return (uint)2048;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_RIVERS;
                 case eTemplateType.TEMPLATE_RIVER_L_MED:
-                    return (uint)2048;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_RIVERS;
                 case eTemplateType.TEMPLATE_RIVER_L_R_MED:
-                    return (uint)2048;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_RIVERS;
                 case eTemplateType.TEMPLATE_WIND_R_SM:
-                    return (uint)4096;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_WINDY;
                 case eTemplateType.TEMPLATE_WIND_R_MED:
-                    return (uint)4096;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_WINDY;
                 case eTemplateType.TEMPLATE_WIND_R_LG:
-                    return (uint)4096;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_WINDY;
                 case eTemplateType.TEMPLATE_LOW_GRAVITY_SM:
-                    return (uint)8192;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_LOW_GRAVITY;
                 case eTemplateType.TEMPLATE_LOW_GRAVITY_MED:
-                    return (uint)8192;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_LOW_GRAVITY;
                 case eTemplateType.TEMPLATE_LOW_GRAVITY_LG:
-                    return (uint)8192;
+                    return (uint)dcCustomZone.eLS_FilterFlags.LSF_LOW_GRAVITY;
                 case eTemplateType.TEMPLATE_RVR_HILL_MED:
                     // The combined types return the OR of their parts: river 2048 plus hill 1024
                     // gives 3072, wind 4096 plus building 256 gives 4352, and river 2048 plus
                     // boulder 512 gives 2560.
-                    return (uint)3072;
+                    return (uint)(dcCustomZone.eLS_FilterFlags.LSF_RIVERS | dcCustomZone.eLS_FilterFlags.LSF_HILLS);
                 case eTemplateType.TEMPLATE_RVR_HILL_LG:
-                    return (uint)3072;
+                    return (uint)(dcCustomZone.eLS_FilterFlags.LSF_RIVERS | dcCustomZone.eLS_FilterFlags.LSF_HILLS);
                 case eTemplateType.TEMPLATE_WIND_BLD_MED:
-                    return (uint)4352;
+                    return (uint)(dcCustomZone.eLS_FilterFlags.LSF_WINDY | dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS);
                 case eTemplateType.TEMPLATE_WIND_BLD_LG:
-                    return (uint)4352;
+                    return (uint)(dcCustomZone.eLS_FilterFlags.LSF_WINDY | dcCustomZone.eLS_FilterFlags.LSF_NEARBY_BUILDINGS);
                 case eTemplateType.TEMPLATE_RVR_BLDR_MED:
-                    return (uint)2560;
+                    return (uint)(dcCustomZone.eLS_FilterFlags.LSF_RIVERS | dcCustomZone.eLS_FilterFlags.LSF_BOULDERS);
             }
 
-            return (uint)0;
+            return (uint)dcCustomZone.eLS_FilterFlags.LSF_NONE;
         }
 
         /// <summary>
