@@ -4158,7 +4158,7 @@ namespace Implode
         {
             switch (iScreenIndex)
             {
-                case 1:
+                case ShowScreenConstants.SHOWSCREEN_OPTIONS:
                     // go to option screen
                     if (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())
                     {
@@ -4169,7 +4169,7 @@ namespace Implode
                     m_pCommon.Paused = true;
                     ViewManager.getInstance().pushView(m_pOptionsView, true);
                     break;
-                case 5:
+                case ShowScreenConstants.SHOWSCREEN_CREATELEVEL:
                     soundMenuForward();
                     {
                         m_iReturnView = eReturnView.RETURN_VIEW_PROJ_SELECT;
@@ -4178,7 +4178,7 @@ namespace Implode
                         ViewManager.getInstance().pushView(m_pProjectSelectView, true);
                     }
                     break;
-                case 6:
+                case ShowScreenConstants.SHOWSCREEN_DOWNLOADS:
                     soundMenuForward();
                     m_iReturnView = eReturnView.RETURN_VIEW_DOWNLOAD_LIST;
                     loadMenuAssets();
@@ -4197,7 +4197,7 @@ namespace Implode
             short iAction = (short)pActionParams[0];
             switch (iAction)
             {
-                case 1:
+                case CustomActionConstants.CUSTOMACTION_BUILDINGHIT:
                     // fail case - touched a building
                     if (PhysicsView.getInstance().isNormalState() == false)
                     {
@@ -4216,7 +4216,7 @@ namespace Implode
                     // show where the explosion is
                     playBuildingHitExplosion(worldManifold._points[0]);
                     break;
-                case 2:
+                case CustomActionConstants.CUSTOMACTION_PLAYGAME:
                     if (ViewManager.getInstance().getCurrentView() != PhysicsView.getInstance())
                     {
                         return;
