@@ -49,7 +49,7 @@ namespace Implode
 
             dcTemplateManager pTemplateManager = syveTiaManager.getInstance().LevelEditor.GetTemplateManager();
             dcTemplateManager.dcLevelTemplate pTemplate = pTemplateManager.getTemplate(pbtSender.Tag);
-            pThis.m_iSelectedTemplateFile = pTemplate.m_sLevelName;
+            pThis.m_iSelectedTemplateFile = pTemplate.m_uiLevelHash;
 
             // When the editor already has frames, a confirm popup is shown instead of replacing
             // the level at once. The chosen file is kept in m_iSelectedTemplateFile for that

@@ -78,7 +78,7 @@ namespace Implode
 
         public class dcLevelTemplate
         {
-            public uint m_sLevelName;
+            public uint m_uiLevelHash;
             public int m_iSize;
             public string m_sGroupId;
 
@@ -198,7 +198,7 @@ namespace Implode
                     dcLevelTemplate pTemplate = new dcLevelTemplate();
                     // Every template in a group shares the same group string.
                     pTemplate.m_sGroupId = EngineManager.Instance.GetString( pTemplateManager.m_sTemplateGroupIds[ i ] );
-                    pTemplateManager.GetTemplateInfo( iDataIndex, ref pTemplate.m_iSize, ref pTemplate.m_sLevelName );
+                    pTemplateManager.GetTemplateInfo( iDataIndex, ref pTemplate.m_iSize, ref pTemplate.m_uiLevelHash );
                     pTempList.Add( pTemplate );
                     iDataIndex++;
                 }
@@ -292,7 +292,7 @@ namespace Implode
                 for( int j = 0; j < m_iTemplateCounts[ i ]; j++ )
                 {
                     pTemp = pTempList[ j ];
-                    if( pTemp.m_sLevelName == iTemplateFile )
+                    if( pTemp.m_uiLevelHash == iTemplateFile )
                     {
                         // iFullIndex is not incremented on a match, so it equals the template's
                         // flat index, which is its eTemplateType value.
@@ -381,7 +381,7 @@ namespace Implode
         /// Fills the size and hashed file name for a flat template index. An index outside
         /// eTemplateType leaves both outputs unchanged.
         /// </summary>
-        private void GetTemplateInfo( int iTemplateIndex, ref int iSize, ref uint sLevelName )
+        private void GetTemplateInfo( int iTemplateIndex, ref int iSize, ref uint uiLevelHash )
         {
             switch( (eTemplateType)iTemplateIndex )
             {
@@ -389,123 +389,123 @@ namespace Implode
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
                     // The file name is stored only as a hash. getFilterFlag matches the caller's
                     // hash against this value, so both sides must hash names the same way.
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_a_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_a_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_PLAIN_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_a_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_a_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_PLAIN_LG:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_LG;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_a_3.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_a_3.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RGT_BLD_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_b_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_b_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RGT_BLD_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_b_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_b_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RGT_BLD_LG:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_LG;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_b_3.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_b_3.phys" );
                     break;
                 case eTemplateType.TEMPLATE_L_R_BLD_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_c_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_c_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_L_R_BLD_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_c_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_c_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_SNGL_BLDR_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_d_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_d_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_SNGL_BLDR_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_d_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_d_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_TWO_BLDR_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_e_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_e_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_TWO_BLDR_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_e_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_e_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_HILL_LEFT_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_f_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_f_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_HILL_LEFT_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_f_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_f_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_HILL_MID_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_g_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_g_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_HILL_MID_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_g_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_g_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RIVER_L_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_h_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_h_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RIVER_L_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_h_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_h_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RIVER_L_R_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_i_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_i_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_WIND_R_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_j_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_j_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_WIND_R_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_j_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_j_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_WIND_R_LG:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_LG;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_j_3.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_j_3.phys" );
                     break;
                 case eTemplateType.TEMPLATE_LOW_GRAVITY_SM:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_SM;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_k_1.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_k_1.phys" );
                     break;
                 case eTemplateType.TEMPLATE_LOW_GRAVITY_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_k_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_k_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_LOW_GRAVITY_LG:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_LG;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_k_3.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_k_3.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RVR_HILL_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_l_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_l_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RVR_HILL_LG:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_LG;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_l_3.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_l_3.phys" );
                     break;
                 case eTemplateType.TEMPLATE_WIND_BLD_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_m_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_m_2.phys" );
                     break;
                 case eTemplateType.TEMPLATE_WIND_BLD_LG:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_LG;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_m_3.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_m_3.phys" );
                     break;
                 case eTemplateType.TEMPLATE_RVR_BLDR_MED:
                     iSize = (int)eTemplateSize.TEMPLATE_SIZE_MED;
-                    sLevelName = (uint)ELVEVIO.elvevioHash.hashValue( "template_n_2.phys" );
+                    uiLevelHash = ELVEVIO.elvevioHash.hashValue( "template_n_2.phys" );
                     break;
             }
         }
