@@ -773,6 +773,22 @@ namespace Implode
         /// <summary>
         /// Only the upper bound is checked; callers must not pass a negative index.
         /// </summary>
+        /// <summary>
+        /// The row of the browse list holding the zone with this creator and name, or -1 when the
+        /// list is gone or no longer holds it.
+        /// </summary>
+        private int listedZoneIndex(ZoneInfo pZone)
+        {
+            for (int i = 0; (this.m_pZoneInfoList != null) && (i < this.m_pZoneInfoList.Count); i++)
+            {
+                if ((pZone.m_sName == this.m_pZoneInfoList[i].m_sName) && (pZone.m_sCreator == this.m_pZoneInfoList[i].m_sCreator))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
         public ZoneInfo getZoneInfo(int iZone)
         {
             if ((this.m_pZoneInfoList != null) && (iZone < this.m_pZoneInfoList.Count))
@@ -1277,20 +1293,11 @@ namespace Implode
                         // Marks the entry as no longer in flight before its folder is checked and
                         // it is removed from the pending list.
                         pPending.m_iDownloadId = -1;
-                        ZoneInfo pZoneInfo = null;
                         // The browse list may have been replaced since the download started, for
                         // example by a category change. The pending entry is therefore matched to
-                        // a row by creator and name rather than by index. iZone stays -1 when the
+                        // a row by creator and name rather than by index. iZone is -1 when the
                         // zone is no longer listed.
-                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                        {
-                            pZoneInfo = this.m_pZoneInfoList[j];
-                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                            {
-                                iZone = j;
-                                break;
-                            }
-                        }
+                        iZone = this.listedZoneIndex(pPending);
                         string sPath = "DownloadLevels\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         string sProjectPrefix = sPath + "\\" + pPending.m_sName + "_project_";
                         bool bMissingFile = false;
@@ -1411,16 +1418,7 @@ namespace Implode
                     }
                     if (pPending != null)
                     {
-                        ZoneInfo pZoneInfo = null;
-                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                        {
-                            pZoneInfo = this.m_pZoneInfoList[j];
-                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                            {
-                                iZone = j;
-                                break;
-                            }
-                        }
+                        iZone = this.listedZoneIndex(pPending);
                         string sPath = "DownloadLevels";
                         sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         FileIO.remove(sPath, true);
@@ -1482,16 +1480,7 @@ namespace Implode
                     }
                     if (pPending != null)
                     {
-                        ZoneInfo pZoneInfo = null;
-                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                        {
-                            pZoneInfo = this.m_pZoneInfoList[j];
-                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                            {
-                                iZone = j;
-                                break;
-                            }
-                        }
+                        iZone = this.listedZoneIndex(pPending);
                         string sPath = "DownloadLevels";
                         sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         FileIO.remove(sPath, true);
@@ -1522,16 +1511,7 @@ namespace Implode
                     }
                     if (pPending != null)
                     {
-                        ZoneInfo pZoneInfo = null;
-                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                        {
-                            pZoneInfo = this.m_pZoneInfoList[j];
-                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                            {
-                                iZone = j;
-                                break;
-                            }
-                        }
+                        iZone = this.listedZoneIndex(pPending);
                         string sPath = "DownloadLevels";
                         sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                         FileIO.remove(sPath, true);
@@ -1567,16 +1547,7 @@ namespace Implode
                         }
                         if (pPending != null)
                         {
-                            ZoneInfo pZoneInfo = null;
-                            for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                            {
-                                pZoneInfo = this.m_pZoneInfoList[j];
-                                if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                                {
-                                    iZone = j;
-                                    break;
-                                }
-                            }
+                            iZone = this.listedZoneIndex(pPending);
                             string sPath = "DownloadLevels";
                             sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                             FileIO.remove(sPath, true);
@@ -1612,16 +1583,7 @@ namespace Implode
                         }
                         if (pPending != null)
                         {
-                            ZoneInfo pZoneInfo = null;
-                            for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                            {
-                                pZoneInfo = this.m_pZoneInfoList[j];
-                                if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                                {
-                                    iZone = j;
-                                    break;
-                                }
-                            }
+                            iZone = this.listedZoneIndex(pPending);
                             string sPath = "DownloadLevels";
                             sPath = sPath + "\\" + pPending.m_sCreator + "_" + pPending.m_sName;
                             FileIO.remove(sPath, true);
@@ -1667,16 +1629,7 @@ namespace Implode
                     }
                     if (pPending != null)
                     {
-                        ZoneInfo pZoneInfo = null;
-                        for (int j = 0; (this.m_pZoneInfoList != null) && (j < this.m_pZoneInfoList.Count); j++)
-                        {
-                            pZoneInfo = this.m_pZoneInfoList[j];
-                            if ((pPending.m_sName == pZoneInfo.m_sName) && (pPending.m_sCreator == pZoneInfo.m_sCreator))
-                            {
-                                iZone = j;
-                                break;
-                            }
-                        }
+                        iZone = this.listedZoneIndex(pPending);
                         this.m_pZoneDownloadIds.Remove(pPending);
                         this.onDownloadComplete(iZone);
                     }
