@@ -54,6 +54,18 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Leaves the editor through its menu's Discard Changes, back to the main menu.
+		/// </summary>
+		private void discardAndLeave()
+		{
+			TapHud(m_game, "m_btMenu");
+			m_game.Press("m_btDiscardChanges");
+			m_game.Press("m_btOk");
+			m_game.RunUntil(() => m_game.Current == Manager.ProjectSelect);
+			Screens.ToMainMenu(m_game);
+		}
+
+		/// <summary>
 		/// Two columns of 16 standing 6 above the ground under a beam: detonated, the building
 		/// falls to the ground (18 high); the pass line at 16 needs both columns cut.
 		/// </summary>
@@ -197,11 +209,7 @@ namespace Tests
 				Assert.Equal(1.25f, centres[0], 3);
 				Assert.Equal(8.667f, centres[1], 2);
 
-				TapHud(m_game, "m_btMenu");
-				m_game.Press("m_btDiscardChanges");
-				m_game.Press("m_btOk");
-				m_game.RunUntil(() => m_game.Current == Manager.ProjectSelect);
-				Screens.ToMainMenu(m_game);
+				discardAndLeave();
 			}
 			finally
 			{
@@ -302,11 +310,7 @@ namespace Tests
 				assertApart(Manager.GenericPopupView, "m_btKeepChanges", "m_btDiscardChanges", "m_btCancel");
 				m_game.Press("m_btCancel");
 				Assert.Same(PhysicsView.getInstance(), m_game.Current);
-				TapHud(m_game, "m_btMenu");
-				m_game.Press("m_btDiscardChanges");
-				m_game.Press("m_btOk");
-				m_game.RunUntil(() => m_game.Current == Manager.ProjectSelect);
-				Screens.ToMainMenu(m_game);
+				discardAndLeave();
 			}
 			finally
 			{
