@@ -202,11 +202,12 @@ namespace Implode
             m_pPassLineImg.setPosition(new Vector2(0.0f, worldY));
 
             {
-                // Left and right edges are set with set and animation ids of 255 and file 0.
-                byte iSetId = 255;
-                byte iAnimId = 255;
-                uint iFileName = 0;
-                bool bCompressed = false;
+                // Left and right edges use the grid edge sprite of the top and bottom; their UVs
+                // tile it along the strip's height.
+                byte iSetId = SpriteConstants.SP_SETID(3078);
+                byte iAnimId = SpriteConstants.SP_SPRITEID(3078);
+                uint iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(iSetId);
+                bool bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(iSetId);
                 m_pLeftGridImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, false);
                 m_pRightGridImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, false);
             }
