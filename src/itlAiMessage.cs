@@ -84,6 +84,11 @@ namespace Implode
         {
             get { return m_iParamCount; }
         }
+        public float DispatchTime
+        {
+            get { return m_fDispatchTime; }
+            set { m_fDispatchTime = value; }
+        }
 
 
 

@@ -35,7 +35,11 @@ namespace Implode
 			{
 				itlAiActor pReceiver = pLevel.GetActorManager().GetActorFromID(pMessage.Receiver);
 							
-				pReceiver.HandleMessage(pMessage);
+				// A delayed message's receiver may have been removed while the message waited.
+				if(pReceiver != null)
+				{
+					pReceiver.HandleMessage(pMessage);
+				}
 				
 			}
 			else if(-1 != pMessage.ReceiverType)
@@ -70,7 +74,37 @@ namespace Implode
 				// Delivery is synchronous, so the handlers run before DispatchMessage returns.
 				Discharge(pMessage, PhysicsView.getInstance().m_pCurrentLevel);
             }
+            else
+            {
+				// A delayed message waits in the queue until DispatchDelayedMessages has counted
+				// its delay, in seconds, down to zero.
+				m_pQueue.Add(pMessage);
+            }
         }
+
+		/// <summary>
+		/// Called after each update of the level's actors, once per physics step; messages whose
+		/// delay has run out are delivered in the order they were queued.
+		/// </summary>
+		public void DispatchDelayedMessages(itlPhysicsLevel pLevel)
+		{
+			float fTimeStep = PhysicsView.getInstance().getTimeStepMS() / 1000.0f;
+			int i = 0;
+			while(i < m_pQueue.Count)
+			{
+				itlAiMessage pMessage = m_pQueue[i];
+				pMessage.DispatchTime -= fTimeStep;
+				if(pMessage.DispatchTime <= 0.0f)
+				{
+					m_pQueue.RemoveAt(i);
+					Discharge(pMessage, pLevel);
+				}
+				else
+				{
+					i++;
+				}
+			}
+		}
 		
 		private List<itlAiMessage> m_pQueue;
 	}

@@ -1094,6 +1094,8 @@ namespace Implode
 
                 m_pActorManager.Update( );
 
+                m_pMessageDispatcher.DispatchDelayedMessages( this );
+
 				updateActionTimers( );
 
                 // Up to four touch points are handled; m_iCurTouch is set first so that sensor
@@ -1123,6 +1125,7 @@ namespace Implode
             else if (EngineManager.Instance.GetGameManager().canUpdateAiWhenPaused())
             {
                 m_pActorManager.Update();
+                m_pMessageDispatcher.DispatchDelayedMessages(this);
             }
 
 			// The physics layer updates even while paused, passing the pause state on.
