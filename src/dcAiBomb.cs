@@ -5,7 +5,7 @@ namespace Implode
     using Box2D.XNA;
     using Microsoft.Xna.Framework;
 
-    public class dcAiBomb : itlAiActor
+    public class dcAiBomb : itlAiActor, IDisposable
     {
         // Member variables
         private float m_fForceAmt;
@@ -180,9 +180,12 @@ namespace Implode
             Init();
         }
 
-        ~dcAiBomb()
+        /// <summary>
+        /// The actor manager calls this on the game thread when it removes the bomb.
+        /// </summary>
+        public void Dispose()
         {
-            // A delay bomb destroyed while still counting is counted as detonated, provided the
+            // A delay bomb removed while still counting is counted as detonated, provided the
             // round has completed, so the tally can still finish.
             if (this.isDelay() && this.m_iDelayTime > 0)
             {
