@@ -521,7 +521,7 @@ namespace Implode
 		{
 			if(m_bAnimated && m_pAnimationInfo != null)
 			{
-				m_pAnimationInfo.m_iAnimationFrame = 0;
+				m_pAnimationInfo.m_iAnimationFrame = (byte)iFrame;
 				m_pAnimationInfo.m_iAnimationFrameDuration = 0;
 			}
 		}
