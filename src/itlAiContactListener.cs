@@ -69,16 +69,20 @@ namespace Implode
 			m_bActive = true;
 			m_vPosition = point._manifold._localPoint;
 			m_iContactCount = 1;
-            // The normal points from the body's world centre to the manifold local point; if both
-            // match, normalizing gives no usable direction.
-            m_vNormal = point._manifold._localPoint - m_pActorShape.GetBody().GetWorldCenter();
+            // The normal points from the body's world centre to the contact's first world point;
+            // if both match, normalizing gives no usable direction.
+            WorldManifold worldManifold;
+            point.GetWorldManifold(out worldManifold);
+            m_vNormal = worldManifold._points[0] - m_pActorShape.GetBody().GetWorldCenter();
 			m_vNormal.Normalize();
 		}
 
         public void InitPersist(Contact point)
 		{
             m_vPosition = point._manifold._localPoint;
-            m_vNormal = point._manifold._localPoint - m_pActorShape.GetBody().GetWorldCenter();
+            WorldManifold worldManifold;
+            point.GetWorldManifold(out worldManifold);
+            m_vNormal = worldManifold._points[0] - m_pActorShape.GetBody().GetWorldCenter();
 			m_vNormal.Normalize();
 		}
     }
