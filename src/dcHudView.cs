@@ -455,7 +455,7 @@ namespace Implode
             m_bZoomStarted = false;
             m_vZoomCentre = Vector2.Zero;
             m_bSecondTouchValid = false;
-            m_fTouch1StartTime = 0.0f;
+            m_lTouch1StartTicks = 0;
             m_eEditorInputType = eEditorInputType.EDITOR_INPUT_NONE;
             m_iTotalTouchCount = 0;
             // GetCommon is only touched when it exists. ResetInput can run before a level's common
@@ -1007,13 +1007,13 @@ namespace Implode
                     {
                         // The start time is taken from the first pressed touch in a frame, or from
                         // the single touch when it is alone.
-                        if ((touches.Count == 1 && m_fTouch1StartTime == 0) || (touches.Count > 1 && m_fTouch1StartTime == 0 && index == 0))
+                        if ((touches.Count == 1 && m_lTouch1StartTicks == 0) || (touches.Count > 1 && m_lTouch1StartTicks == 0 && index == 0))
                         {
-                            m_fTouch1StartTime = (float)DateTime.Now.Ticks;
+                            m_lTouch1StartTicks = DateTime.Now.Ticks;
                         }
-                        else if (m_fTouch1StartTime != 0 && m_bSecondTouchValid == false)
+                        else if (m_lTouch1StartTicks != 0 && m_bSecondTouchValid == false)
                         {
-                            float scrollTime = Math.Abs(DateTime.Now.Ticks - m_fTouch1StartTime);
+                            float scrollTime = (float)TimeSpan.FromTicks(DateTime.Now.Ticks - m_lTouch1StartTicks).TotalSeconds;
                             if (scrollTime <= INPUT_TWO_TOUCH_WAIT_TIME)
                             {
                                 m_bSecondTouchValid = true;
@@ -1201,7 +1201,7 @@ namespace Implode
             // Update after handling
             if (m_vPressDownIds.Count == 0 && m_vAllPressDownIds.Count == 0)
             {
-                m_fTouch1StartTime = 0.0f;
+                m_lTouch1StartTicks = 0;
                 m_iTotalTouchCount = 0;
                 if (syveTiaManager.getInstance().DetonateState == syveTiaManager.eDetonateState.DEMOLITION_DETONATE_STATE_NONE)
                 {
@@ -3038,7 +3038,7 @@ namespace Implode
         float m_fZoomStartDist = 0.0f;
         float m_fZoomStart = 0.0f;
         bool m_bSecondTouchValid = false;
-        float m_fTouch1StartTime = 0.0f;
+        long m_lTouch1StartTicks = 0;
         eEditorInputType m_eEditorInputType = eEditorInputType.EDITOR_INPUT_NONE;
 
         uint m_iDetonateName = 0;
