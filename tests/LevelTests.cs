@@ -109,6 +109,30 @@ namespace Tests
 			}
 		}
 
+		/// <summary>
+		/// Holds a finger on the sky, puts a second one down iDelayMS later and lifts both;
+		/// returns whether the HUD took the two fingers as a pinch.
+		/// </summary>
+		private static bool secondFingerIsPinch(int iDelayMS)
+		{
+			bool bValid = false;
+			PhysicsView.getInstance().HandleInputBegan(new TouchCollection(new[] { new TouchLocation(901, TouchLocationState.Pressed, new Vector2(300, 40)) }), ref bValid);
+			System.Threading.Thread.Sleep(iDelayMS);
+			PhysicsView.getInstance().HandleInputBegan(new TouchCollection(new[] { new TouchLocation(902, TouchLocationState.Pressed, new Vector2(500, 40)) }), ref bValid);
+			bool bPinch = Screens.Field<bool>(syveTiaManager.getInstance().GetHudView(), "m_bSecondTouchValid");
+			PhysicsView.getInstance().HandleInputEnd(new TouchCollection(new[] { new TouchLocation(901, TouchLocationState.Released, new Vector2(300, 40)), new TouchLocation(902, TouchLocationState.Released, new Vector2(500, 40)) }));
+			return bPinch;
+		}
+
+		/// <summary>
+		/// A bomb made for a level's actor record and dropped before it is loaded.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static void dropUnloadedBomb()
+		{
+			Assert.NotNull(syveTiaManager.getInstance().AddAiActor((int)dcMessageTypes.ReceiverTypes.RT_BOMB, PhysicsView.getInstance().m_pCurrentLevel));
+		}
+
 		private static dcSaveGame.dcSaveLevel savedProjectOne()
 		{
 			dcSaveGame save = dcSaveGame.createInstance();
@@ -163,6 +187,10 @@ namespace Tests
 			PhysicsView.getInstance().HandleInputEnd(new TouchCollection(new[] { new TouchLocation(900, TouchLocationState.Released, new Vector2(400, 40)) }));
 			Assert.InRange(PhysicsView.getInstance().TouchTimeStampDiff, 0.09f, 1.0f);
 
+			// A second finger within half a second of the first makes a pinch, a later one not.
+			Assert.True(secondFingerIsPinch(0));
+			Assert.False(secondFingerIsPinch(600));
+
 			// The magnifier draws each frame's crop into the one texture it keeps.
 			dcMagnifyingGlassView pGlass = syveTiaManager.getInstance().MagnifyingGlassView;
 			pGlass.setScaledViewInfo(175, 175, 100, 100);
@@ -170,6 +198,25 @@ namespace Tests
 			Texture pCrop = MainApp.getInstance.getHudEffect.Texture;
 			pGlass.GenerateScaledViewAndRender();
 			Assert.Same(pCrop, MainApp.getInstance.getHudEffect.Texture);
+
+			// A message sent with a delay reaches the bomb once the delay has run: the bomb on
+			// the right column comes off it half a second later, then goes back to stock.
+			placeBomb(RIGHT_COLUMN);
+			itlPhysicsLevel pLevel = PhysicsView.getInstance().m_pCurrentLevel;
+			itlAiActor pBomb = pLevel.GetActorManager().GetActorsFromType((int)dcMessageTypes.ReceiverTypes.RT_BOMB).Find(b => b.GetBody() != null);
+			pLevel.GetMessageDispatcher().DispatchMessage(0.5f, -1, pBomb.UniqueId, -1, -1, (int)dcMessageTypes.General.DETACH, null, 0);
+			m_game.Frames(10);
+			Assert.NotNull(pBomb.GetBody());
+			m_game.Frames(30);
+			Assert.Null(pBomb.GetBody());
+			pLevel.GetMessageDispatcher().DispatchMessage(0, -1, pBomb.UniqueId, -1, -1, (int)dcMessageTypes.General.ATTACH, null, 0);
+			m_game.Frames(60);
+			Assert.Equal(2, common.BombCount1);
+
+			// A bomb dropped before it is loaded is collected without harm.
+			dropUnloadedBomb();
+			System.GC.Collect();
+			System.GC.WaitForPendingFinalizers();
 
 			placeBomb(LEFT_COLUMN);
 			detonate();
@@ -212,6 +259,9 @@ namespace Tests
 				Assert.Equal(elvevioHash.hashValue("template_a_1.phys"), PhysicsView.getInstance().getLevelHash());
 				Assert.Contains(PhysicsView.getInstance().m_pCurrentLevel.ListOfRegions, r => r.Name == elvevioHash.hashValue("grid"));
 				Assert.Equal(ePopupType.POPUP_EDITOR_TUTORIAL_WELCOME, syveTiaManager.getInstance().GenericPopupView.getPopupType());
+				// All four edges of the grid are drawn.
+				dcBehindPhysicsHud pGrid = syveTiaManager.getInstance().BehindPhysicsHud;
+				Assert.All(new[] { "m_pLeftGridImg", "m_pRightGridImg", "m_pTopGridImg", "m_pBottomGridImg" }, f => Assert.True(Screens.Field<itrUIObjectImage>(pGrid, f).HasTexture));
 
 				// No tutorial; leave the editor without keeping the project.
 				m_game.Press("m_btCancel");
