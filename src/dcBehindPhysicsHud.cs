@@ -202,21 +202,13 @@ namespace Implode
             m_pPassLineImg.setPosition(new Vector2(0.0f, worldY));
 
             {
-                // Left and right edges use the grid edge sprite of the top and bottom; their UVs
-                // tile it along the strip's height.
+                // All four edges use the grid edge sprite; their UVs tile it along each strip.
                 byte iSetId = SpriteConstants.SP_SETID(3078);
                 byte iAnimId = SpriteConstants.SP_SPRITEID(3078);
                 uint iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(iSetId);
                 bool bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(iSetId);
                 m_pLeftGridImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, false);
                 m_pRightGridImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, false);
-            }
-
-            {
-                byte iSetId = SpriteConstants.SP_SETID(3078);
-                byte iAnimId = SpriteConstants.SP_SPRITEID(3078);
-                uint iFileName = EngineManager.Instance.GetSpriteLibrary().getFileName(iSetId);
-                bool bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(iSetId);
                 m_pTopGridImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, false);
                 m_pBottomGridImg.setImage(iFileName, EngineManager.Instance.g_szPakFile, bCompressed, iSetId, iAnimId, false);
             }
