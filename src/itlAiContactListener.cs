@@ -67,16 +67,14 @@ namespace Implode
 			m_pActorSelf = actorSelf;
 			m_pActorOther = actorOther;
 			m_bActive = true;
-			m_vPosition = point._manifold._localPoint;
 			m_iContactCount = 1;
-            // The normal points from the body's world centre to the contact's first world point;
-            // if both match, normalizing gives no usable direction.
-            WorldManifold worldManifold;
-            point.GetWorldManifold(out worldManifold);
-            m_vNormal = worldManifold._points[0] - m_pActorShape.GetBody().GetWorldCenter();
-			m_vNormal.Normalize();
+			InitPersist(point);
 		}
 
+        /// <summary>
+        /// The normal points from the body's world centre to the contact's first world point; if
+        /// both match, normalizing gives no usable direction.
+        /// </summary>
         public void InitPersist(Contact point)
 		{
             m_vPosition = point._manifold._localPoint;
